@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class MenuTempData : MonoBehaviour {
+
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+    
+}

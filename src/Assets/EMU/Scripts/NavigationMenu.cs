@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class NavigationMenu : MonoBehaviour {
+
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class BackButton_DeletePrfb : MonoBehaviour
+{
+
+    public BackButton_DeletePrfb()
+    {
+
+    }
+    public void BackButton()
+    {
+        DestroyObject(transform.parent.gameObject.transform.parent.gameObject);
+    }
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class ClosePrefabPanel : MonoBehaviour
+{
+    public Transform deleteThisPrefab;
+
+    public void ClosePrefabPanelDel()
+    {
+        Destroy(deleteThisPrefab.gameObject);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StoreSystem : MonoBehaviour
+{
+    public int storeIndexColor;
+    public int storeIndexCar;
+}

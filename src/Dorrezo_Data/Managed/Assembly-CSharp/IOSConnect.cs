@@ -1,0 +1,66 @@
+using System.Collections;
+using UnityEngine;
+
+public class IOSConnect : MonoBehaviour
+{
+  private static IOSConnect Instance;
+  private Coroutine waitCor;
+  private static bool alreadyStarted;
+  private static bool checking;
+
+  public static bool DontAskForAuthAgain
+  {
+    get
+    {
+      bool hasKey = PlayerPrefs.HasKey("GPSLogoutPressed");
+      Debug.Log((object) ("Get DontAskForAuthAgain=" + (object) hasKey));
+      return hasKey;
+    }
+    set
+    {
+      Debug.Log((object) ("Set DontAskForAuthAgain=" + (object) value));
+      if (value)
+        PlayerPrefs.SetInt("GPSLogoutPressed", 1);
+      else
+        PlayerPrefs.DeleteKey("GPSLogoutPressed");
+    }
+  }
+
+  private static string userIdSaved
+  {
+    get
+    {
+      return PlayerPrefs.GetString("3oi4uy5fn");
+    }
+    set
+    {
+      PlayerPrefs.SetString("3oi4uy5fn", value);
+    }
+  }
+
+  private void Awake()
+  {
+    IOSConnect.Instance = this;
+  }
+
+  public static void Connect()
+  {
+  }
+
+  private IEnumerator Authenticate()
+  {
+    Debug.Log((object) "Authenticate starts");
+    yield return (object) new WaitForEndOfFrame();
+    yield return (object) new WaitForEndOfFrame();
+  }
+
+  private IEnumerator waitForAuth()
+  {
+    Debug.Log((object) "Authenticate wait for auth start");
+    yield return (object) new WaitForSeconds(12f);
+    IOSConnect.alreadyStarted = true;
+    IOSConnect.checking = false;
+    Debug.Log((object) "Authenticate start without google play account");
+    FirebaseController.AuthToken(string.Empty);
+  }
+}

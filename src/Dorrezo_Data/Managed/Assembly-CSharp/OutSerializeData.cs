@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class OutSerializeData : MonoBehaviour
+{
+    public List<int> LevelsMaxXp;
+
+    public OutSerializeData()
+    {
+    }
+}

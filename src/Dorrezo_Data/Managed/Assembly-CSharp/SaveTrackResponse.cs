@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+    public class SaveTrackResponse
+    {
+        public string status;
+    }

@@ -1,0 +1,10 @@
+using UnityEngine;
+ public class CheckPermissions : MonoBehaviour
+ {
+     void Start()
+     {
+     }
+     void Update()
+ {
+ }
+ }

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Newtonsoft.Json;
+
+public class TestSaveLoad : MonoBehaviour
+{
+
+	void Start ()
+	{
+		
+	}
+	
+	void Update () {
+		
+	}
+}

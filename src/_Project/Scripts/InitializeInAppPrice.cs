@@ -1,0 +1,114 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class InitializeInAppPrice : MonoBehaviour
+{
+    [SerializeField] Text priceField;
+    [SerializeField] int productId;
+    [SerializeField] Text countField;
+    [SerializeField] Text moneyTypeField;
+    [SerializeField] Text bottomText;
+    [SerializeField] Image bottomImage;
+    [SerializeField] Text oldPrice;
+    [SerializeField] Text oldReward;
+    [SerializeField] Sprite bonusSprite;
+    [SerializeField] Sprite discountSprite;
+    [SerializeField] GameObject bestOffer;
+    [SerializeField] Image moneyIcon;
+
+    public string ProductID { get => GameData.Instance.GameDataBase.GetGooglePlayProduct(productId).GetStoreProductID(); }
+
+    public bool FirstPurchaseBonus { get; set; }
+
+    private void Start()
+    {
+        updateTranslations();
+        Localizator.onLanguageUpdated += updateTranslations;
+    }
+
+    private void OnDestroy()
+    {
+        Localizator.onLanguageUpdated -= updateTranslations;
+    }
+
+    public void updateTranslations()
+    {
+        GooglePlayProduct g = GameData.Instance.GameDataBase.GetGooglePlayProduct(productId);
+        switch ((MoneyType)g.Rewards[0].SubIndex)
+        {
+            case MoneyType.Gold:
+                moneyTypeField.text = Localizator.Get("gold");
+                break;
+            case MoneyType.InGame:
+                moneyTypeField.text = Localizator.Get("money");
+                break;
+        }
+        if (!string.IsNullOrEmpty(g.Price))
+        {
+            priceField.text = g.Price;
+            if (moneyIcon != null)
+                moneyIcon.gameObject.SetActive(false);
+        }
+        else if (g.IngamePrice != null)
+        {
+            priceField.text = g.IngamePrice.PriceCount.ToString();
+            if (moneyIcon != null)
+            {
+                moneyIcon.gameObject.SetActive(true);
+                moneyIcon.sprite = BuyManager.GetPriceIcon(g.IngamePrice);
+            }
+        }
+        
+        countField.text = g.Rewards[0].Value.ToString();
+        oldPrice.gameObject.SetActive(false);
+        oldReward.gameObject.SetActive(false);
+        bestOffer.SetActive(false);
+        if (FirstPurchaseBonus)
+        {
+            oldReward.gameObject.SetActive(true);
+            oldReward.text = g.Rewards[0].Value.ToString();
+            countField.text = (g.Rewards[0].Value * 2).ToString();
+            bottomImage.gameObject.SetActive(true);
+            bottomImage.sprite = bonusSprite;
+            bottomText.text = string.Format(Localizator.Get("first_purchase_bonus"));
+        }
+        else if (g.Bonus > 0)
+        {
+            oldReward.gameObject.SetActive(true);
+            float persantage = (100 + g.Bonus) / 100f;
+            float tmp = g.Rewards[0].Value / persantage;
+            tmp = (int)(tmp / 1000) * 1000;
+            oldReward.text = tmp.ToString();
+            bottomImage.gameObject.SetActive(true);
+            bottomImage.sprite = bonusSprite;
+            bottomText.text = string.Format(Localizator.Get("bonus"), g.Bonus);
+        }
+        else if (g.Discount > 0)
+        {
+            oldPrice.gameObject.SetActive(true);
+            float persantage = (100 - g.Discount) / 100f;
+            if (!string.IsNullOrEmpty(g.Price))
+                oldPrice.text = (g.IntPrice / persantage).ToString("#0");
+            else if (g.IngamePrice != null)
+                oldPrice.text = ((g.IngamePrice.PriceCount / persantage)).ToString("#0");
+            bottomImage.gameObject.SetActive(true);
+            bottomImage.sprite = discountSprite;
+            bottomText.text = string.Format("{0} {1}%", Localizator.Get("discount"), g.Discount);
+        }
+        else
+        {
+            bottomImage.gameObject.SetActive(false);
+        }
+
+        if (g.BestOffer && !FirstPurchaseBonus)
+        {
+            bestOffer.SetActive(true);
+            bottomImage.gameObject.SetActive(false);
+        }
+    }
+
+    public void onClick()
+    {
+        BankUI.OnClick_item(productId);
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Farm.Code
+{
+    public class FarmQuest : MonoBehaviour
+    {
+        public StateQuest State;
+
+        private UiQuest _quest;
+
+        public void Initialize(params object[] initializeObjects)
+        {
+            State = StateQuest.Available;
+        }
+
+        public void Create()
+        {
+            _quest = new UiQuest
+            {
+                HeaderQuest = Object.Instantiate(Resources.Load<GameObject>("UI/Quest[Farm]"))
+            };
+            _quest.HeaderQuest.transform.SetParent(transform);
+        }
+
+        public void Complete(params Reward[] rewards)
+        {
+            foreach (var reward in rewards)
+                reward.TakeReward(MoneySource.Unknown);
+
+            State = StateQuest.Unavailable;
+        }
+    }
+}
