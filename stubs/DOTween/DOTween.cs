@@ -1,4 +1,7 @@
-// Stand-in for DOTween (DG.Tweening): only imported by src, so an empty namespace.
+// Stand-in for DOTween (DG.Tweening): only imported by src; an assembly only shows a namespace that holds a type, hence the one internal marker type.
 namespace DG.Tweening
 {
+    internal static class Imported
+    {
+    }
 }

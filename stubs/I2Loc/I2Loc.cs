@@ -1,4 +1,7 @@
-// Stand-in for I2 Localization (I2.Loc): only imported by src, so an empty namespace.
+// Stand-in for I2 Localization (I2.Loc): only imported by src; an assembly only shows a namespace that holds a type, hence the one internal marker type.
 namespace I2.Loc
 {
+    internal static class Imported
+    {
+    }
 }

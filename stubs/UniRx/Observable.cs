@@ -7,58 +7,28 @@ namespace UniRx
 {
     public static class Observable
     {
-        class AnonymousObservable<T> : IObservable<T>
+        internal class Source<T> : IObservable<T>
         {
-            readonly Func<IObserver<T>, IDisposable> subscribe;
-
-            public AnonymousObservable(Func<IObserver<T>, IDisposable> subscribe)
-            {
-                this.subscribe = subscribe;
-            }
-
-            public IDisposable Subscribe(IObserver<T> observer)
-            {
-                return subscribe(observer);
-            }
+            public Func<IObserver<T>, IDisposable> subscribe;
+            public IDisposable Subscribe(IObserver<T> observer) => subscribe(observer);
         }
 
-        internal class AnonymousObserver<T> : IObserver<T>
+        internal class Observer<T> : IObserver<T>
         {
-            readonly Action<T> onNext;
-
-            public AnonymousObserver(Action<T> onNext)
-            {
-                this.onNext = onNext;
-            }
-
-            public void OnNext(T value)
-            {
-                onNext(value);
-            }
-
-            public void OnError(Exception error)
-            {
-                throw error;
-            }
-
-            public void OnCompleted()
-            {
-            }
+            public Action<T> onNext;
+            public void OnNext(T value) => onNext(value);
+            public void OnError(Exception error) => throw error;
+            public void OnCompleted() { }
         }
 
-        internal class Disposable : IDisposable
+        class Subscription : IDisposable
         {
-            Action dispose;
-
-            public Disposable(Action dispose)
-            {
-                this.dispose = dispose;
-            }
+            public Action handler;
 
             public void Dispose()
             {
-                dispose?.Invoke();
-                dispose = null;
+                Engine.FrameUpdated -= handler;
+                frameHandlers.Remove(handler);
             }
         }
 
@@ -66,37 +36,29 @@ namespace UniRx
 
         public static IObservable<long> EveryUpdate()
         {
-            return new AnonymousObservable<long>(observer =>
+            return new Source<long>
             {
-                long frame = 0;
-                Action handler = () =>
+                subscribe = observer =>
                 {
-                    try
+                    long frame = 0;
+                    Action handler = () =>
                     {
-                        observer.OnNext(frame++);
-                    }
-                    catch (Exception e)
-                    {
-                        Debug.LogException(e);
-                    }
-                };
-                Engine.FrameUpdated += handler;
-                frameHandlers.Add(handler);
-                return new Disposable(() =>
-                {
-                    Engine.FrameUpdated -= handler;
-                    frameHandlers.Remove(handler);
-                });
-            });
+                        try { observer.OnNext(frame++); }
+                        catch (Exception e) { Debug.LogException(e); }
+                    };
+                    Engine.FrameUpdated += handler;
+                    frameHandlers.Add(handler);
+                    return new Subscription { handler = handler };
+                }
+            };
         }
 
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate)
         {
-            return new AnonymousObservable<T>(observer => source.Subscribe(new AnonymousObserver<T>(x =>
+            return new Source<T>
             {
-                if (predicate(x))
-                    observer.OnNext(x);
-            })));
+                subscribe = observer => source.Subscribe(new Observer<T> { onNext = x => { if (predicate(x)) observer.OnNext(x); } })
+            };
         }
     }
 
@@ -104,7 +66,7 @@ namespace UniRx
     {
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext)
         {
-            return source.Subscribe(new Observable.AnonymousObserver<T>(onNext));
+            return source.Subscribe(new Observable.Observer<T> { onNext = onNext });
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (AndroidJavaClass, AndroidJavaObject): a device stand-in with no Java side; every call answers the default value of the asked type.
+// Stand-in for the Unity engine (AndroidJavaClass, AndroidJavaObject): a device stand-in with no Java side; every call answers the default value of the asked type (a Java object is a device object that answers the same way).
 using System;
 
 namespace UnityEngine
@@ -6,9 +6,10 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
-        public FieldType GetStatic<FieldType>(string fieldName) => default(FieldType);
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) => default(ReturnType);
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => default(ReturnType);
+        public FieldType GetStatic<FieldType>(string fieldName) => Answer<FieldType>(fieldName);
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) => Answer<ReturnType>(methodName);
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => Answer<ReturnType>(methodName);
+        static T Answer<T>(string name) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default(T);
         public void Call(string methodName, params object[] args) { }
         public void Dispose() { }
     }

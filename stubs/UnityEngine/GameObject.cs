@@ -50,7 +50,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = Object.NewComponent(type);
             Attach(c);
             if (c is MonoBehaviour mb) Engine.Register(mb);
             Engine.Refresh(this);

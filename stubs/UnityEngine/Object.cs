@@ -13,6 +13,18 @@ namespace UnityEngine
         string _name;
         public virtual string name { get { return _name; } set { _name = value; } }
 
+        // Unity creates components without a constructor that takes arguments: then only the engine bases' constructors run
+        internal static Component NewComponent(Type type)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (type.GetConstructor(all, null, Type.EmptyTypes, null) != null) return (Component)Activator.CreateInstance(type, true);
+            var o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var t = type.BaseType;
+            while (t.GetConstructor(all, null, Type.EmptyTypes, null) == null) t = t.BaseType;
+            t.GetConstructor(all, null, Type.EmptyTypes, null).Invoke(o, null);
+            return (Component)o;
+        }
+
         internal static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
         public static bool operator ==(Object a, Object b)
         {
@@ -80,7 +92,7 @@ namespace UnityEngine
             foreach (var c in src.components)
             {
                 if (c is Transform) continue;
-                var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+                var nc = NewComponent(c.GetType());
                 go.Attach(nc);
                 if (nc is MonoBehaviour mb) Engine.Register(mb);
                 map[c] = nc;

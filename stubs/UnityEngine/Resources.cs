@@ -33,8 +33,9 @@ namespace UnityEngine
             {
                 if (!prefabs.TryGetValue(path, out var go) && builders.TryGetValue(path, out var build))
                 {
+                    bool outer = Engine.buildingPrefab;
                     Engine.buildingPrefab = true;
-                    try { go = build(); } finally { Engine.buildingPrefab = false; }
+                    try { go = build(); } finally { Engine.buildingPrefab = outer; }
                     prefabs[path] = go;
                 }
                 if (go == null) { Debug.LogWarning("Resources.Load: no prefab '" + path + "'"); return null; }

@@ -653,10 +653,3 @@ public class UIPanelController : MonoBehaviour
         }
     }
 }
-
-public class UpgradeUI : MonoBehaviour
-{
-    void OnEnable()
-    {
-    }
-}

@@ -252,7 +252,7 @@ public class OffersButtonsController : MonoBehaviour
 
         if (!Singleton<GameManager>.Instance.IsActiveTutorial)
         {
-            for (int i = 0; i < GameData.Instance.GameDataBase.Offers.Count; i++)
+            for (int i = 0; i < GameData.Instance.GameDataBase.Offers.Length; i++)
             {
                 var currentOffer = GameData.Instance.GameDataBase.Offers[i];
 

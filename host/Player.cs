@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    // The player's touches and eyes, and what the physics engine reports during a race.
+    public static class Player
+    {
+        public static float Step = 0.5f;
+
+        static IEnumerable<T> Active<T>() where T : Component =>
+            UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(c => c != null && c.gameObject.activeInHierarchy);
+
+        public static bool Click(string name)
+        {
+            var button = Active<Button>().FirstOrDefault(b => b.gameObject.name == name && b.interactable);
+            if (button == null) return false;
+            try { button.onClick.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
+            Engine.Run(Step);
+            return true;
+        }
+
+        public static List<string> Screen()
+        {
+            var lines = Active<Text>().Where(t => !string.IsNullOrEmpty(t.text)).Select(t => t.gameObject.name + ": " + t.text).ToList();
+            lines.AddRange(Active<Button>().Where(b => b.interactable).Select(b => "[" + b.gameObject.name + "]"));
+            return lines;
+        }
+
+        public static void Wait(float seconds) => Engine.Run(seconds);
+
+        public static RCC_CarControllerV3 Car()
+        {
+            var car = GameManager.Instance != null ? GameManager.Instance.CurrentCar : null;
+            return car != null && car.gameObject.activeInHierarchy ? car.GetComponent<RCC_CarControllerV3>() : null;
+        }
+
+        public static bool Drive(float speed, bool drifting)
+        {
+            var car = Car();
+            if (car == null) return false;
+            car.speed = speed;
+            car.driftingNow = drifting;
+            Engine.Run(Step);
+            return true;
+        }
+
+        // The car passes through the trigger of that name: both sides get OnTriggerEnter and OnTriggerExit.
+        public static bool Checkpoint(string name)
+        {
+            var car = Car();
+            var point = Active<Collider>().FirstOrDefault(c => c.gameObject.name == name);
+            if (car == null || point == null) return false;
+            var carCollider = car.GetComponent<Collider>();
+            foreach (var message in new[] { "OnTriggerEnter", "OnTriggerExit" })
+            {
+                Send(car.gameObject, message, point);
+                Send(point.gameObject, message, carCollider);
+            }
+            Engine.Run(Step);
+            return true;
+        }
+
+        static void Send(GameObject target, string message, Collider other)
+        {
+            foreach (var m in target.GetComponents<MonoBehaviour>())
+            {
+                var method = m.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Collider) }, null);
+                if (method == null) continue;
+                try { method.Invoke(m, new object[] { other }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
+        }
+
+        // One typed line; returns false on quit.
+        public static bool Do(string line, Action<string> print)
+        {
+            var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) { Engine.Run(Step); return true; }
+            var arg = parts.Length > 1 ? parts[1] : "";
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "click":
+                    if (!Click(arg)) print("no active button " + arg);
+                    break;
+                case "screen":
+                    foreach (var l in Screen()) print(l);
+                    break;
+                case "wait":
+                    Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "drive":
+                    var v = arg.Split(' ');
+                    if (!Drive(float.Parse(v[0], CultureInfo.InvariantCulture), v.Length > 1 && v[1] != "0" && v[1] != "false")) print("no car");
+                    break;
+                case "checkpoint":
+                    if (!Checkpoint(arg)) print("no trigger " + arg);
+                    break;
+                default:
+                    print("commands: click NAME, screen, wait SECONDS, drive SPEED DRIFT, checkpoint NAME, quit");
+                    break;
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.Linq;
+using QuestSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    // The scenes the code loads by name, each with the components it carries.
+    public static class Scenes
+    {
+        static readonly System.Reflection.Assembly GameAsm = typeof(GameManager).Assembly;
+
+        public static void Register()
+        {
+            SceneManager.AddBuilder(Loader.PRELOAD_SCENE, Preload);
+            SceneManager.AddBuilder(Loader.INITIALIZATION, Initialization);
+            SceneManager.AddBuilder(Loader.LOADING_SCENE, Loading);
+            SceneManager.AddBuilder(Loader.GARAGE_SCENE, Garage);
+            foreach (var track in new[] { Loader.TRACK1_SCENE, Loader.TRACK2_SCENE, Loader.TRACK3_SCENE, Loader.TRACK4_SCENE, Loader.TRACK5_SCENE, Loader.TRACK6_SCENE })
+                SceneManager.AddBuilder(track, Track);
+        }
+
+        // Game types that other parts declare: added when they are components.
+        public static Type[] Types(params string[] names) => names.Select(n => GameAsm.GetTypes().FirstOrDefault(t => t.Name == n))
+            .Where(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t)).ToArray();
+
+        static void Preload()
+        {
+            var canvas = Build.Root("Canvas", typeof(Canvas));
+            var first = (FirstSceneManager)Build.Add(Build.Child(canvas, "FirstSceneManager"), typeof(FirstSceneManager));
+            var view = Build.Child(canvas, "PermissionRequired");
+            Build.Label(view, "PermissionText", "read_external_storage_is_required");
+            Build.Set(first, "okButton", Build.Button(view, "Ok", "ok", first, "onClick_permission").gameObject);
+            Build.Set(first, "settingsButton", Build.Button(view, "Settings", "go_to_settings", first, "onClick_settings").gameObject);
+            Build.Set(first, "permissionRequiredView", view);
+            view.SetActive(false);
+            Build.Scene(canvas);
+        }
+
+        static void Initialization()
+        {
+            var managers = Build.Root("GameManager", typeof(GameManager), typeof(JsonManager), typeof(GameData), typeof(ProfileData), typeof(Localizator),
+                typeof(FirebaseController), typeof(GPSConnect), typeof(In_app_purchasing), typeof(FuelController), typeof(DailyBonusChecker),
+                typeof(TournamentManager), typeof(QualityManager), typeof(NotificationsManager), typeof(UpgrateTimersManager), typeof(PremiumController),
+                typeof(AudioSource), typeof(SoundSystem), typeof(CampainManager), typeof(TournamentController), typeof(TournamentQuestController),
+                typeof(TempPlayerDB), typeof(Regulation));
+            Build.Get<SoundSystem>(managers).Source = Build.Get<AudioSource>(managers);
+            var rules = Build.Get<Regulation>(managers);
+            rules.MSecToScoreValue = 0.01f;
+            rules.DriftToScoreValue = 1f;
+            rules.ComboToScoreValue = 100;
+
+            var canvas = Build.Root("Canvas", typeof(Canvas));
+            var init = (InitializationManager)Build.Add(Build.Child(canvas, "InitializationManager"), typeof(InitializationManager));
+            var bar = Build.Child(canvas, "LoadingBar");
+            Build.Label(bar, "LoadingLabel", "loading");
+            Build.Set(init, "loadingPercentage", Build.Child(bar, "LoadingPercentage", typeof(Text)).GetComponent<Text>());
+            Build.Set(init, "objectsForDisabling", new[] { bar });
+            var update = Build.Child(canvas, "UpdateRequired");
+            Build.Label(update, "UpdateText", "update_is_required");
+            Build.Button(update, "GooglePlay", "go_to_googleplay", init, "onClick_openGooglePlay");
+            Build.Set(init, "updateIsRequiredView", update);
+            update.SetActive(false);
+            Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+            Build.Wire(false, managers);
+            managers.SetActive(true);
+            Build.Scene(canvas);
+        }
+
+        static void Loading()
+        {
+            var canvas = Build.Root("Canvas", typeof(Canvas));
+            var loader = (Loader)Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+            var garage = Build.Child(canvas, "GarageLoading");
+            Build.Label(garage, "LoadingLabel", "loading");
+            Build.Set(loader, "garageLoadingScreen", garage);
+            var race = Build.Child(canvas, "RaceLoading");
+            Build.Set(loader, "raceLoadingScreen", race);
+            Build.Set(loader, "gameModeField", Build.Child(race, "GameMode", typeof(Text)).GetComponent<Text>());
+            Build.Set(loader, "gameModeDescField", Build.Child(race, "GameModeDesc", typeof(Text)).GetComponent<Text>());
+            Build.Set(loader, "trackName", Build.Child(race, "TrackName", typeof(Text)).GetComponent<Text>());
+            Build.Set(loader, "trackDir", Build.Child(race, "TrackDir", typeof(Text)).GetComponent<Text>());
+            var tournament = Build.Child(canvas, "TournamentLoading", typeof(TournamentLoadingScreen));
+            Build.Set(loader, "tournamentScreen", tournament.GetComponent<TournamentLoadingScreen>());
+            Build.Wire(true, canvas);
+            tournament.SetActive(false);
+            canvas.SetActive(true);
+        }
+
+        static void Garage()
+        {
+            var canvas = Build.Root("Canvas", typeof(Canvas));
+            var garage = Build.Child(canvas, "Garage");
+            var main = Build.Child(garage, "MainPanel", typeof(Canvas));
+            var ui = (UIPanelController)Build.Add(main, typeof(UIPanelController));
+            foreach (var counter in ui.GarageCounters)
+                counter.body = Build.Child(main, counter.ID, typeof(Text)).GetComponent<Text>();
+            ui.fuelCounter = Build.Child(main, "FuelCount", typeof(Text)).GetComponent<Text>();
+            var buttons = (Buttons)Build.Add(Build.Child(main, "CarButtons"), typeof(Buttons));
+            var system = Build.Child(garage, "SystemPanel");
+            var top = Build.Child(garage, "TopPanel");
+            ui.SystemPanel = (RectTransform)system.transform;
+            ui.TopPanel = (RectTransform)top.transform;
+            ui.PanelBars = (RectTransform)Build.Child(garage, "PanelBars").transform;
+            string[,] keys = { { "AutoStore", "autoshop" }, { "Custom", "castom" }, { "Upgrade", "upgrade" }, { "Go", "go" },
+                { "FakeButtonTournament", "tournament" }, { "OpenChest", "open_chests" }, { "PrevCar", null }, { "NextCar", null },
+                { "Back", null }, { "Settings", "settings" }, { "Daily", "daily_take" }, { "Leaderboard", "leaderboard" }, { "Fuel", "fuel" },
+                { "FreeGold", "free" }, { "Silver", "money" }, { "Gold", "gold" }, { "BankPlus", null } };
+            for (int i = 0; i < keys.GetLength(0); i++)
+                typeof(UIPanelController).GetField(keys[i, 0]).SetValue(ui, Build.Button(i < 8 ? main : i < 14 ? system : top, keys[i, 0], keys[i, 1]));
+            ui.fuelCounter.transform.SetParent(ui.Fuel.transform, false);
+            Build.OnClick(ui.PrevCar, buttons, "ChoiseCar", "PREV");
+            Build.OnClick(ui.NextCar, buttons, "ChoiseCar", "FORWARD");
+            Build.Add(Build.Child(main, "StatsBar"), typeof(UI.StatsBar));
+            Build.Add(Build.Child(main, "BestResults"), typeof(BestResultsUI));
+            Build.Add(Build.Child(main, "Offers"), typeof(OffersButtonsController));
+
+            foreach (var t in Types("RewardPanel", "NotEnoughMoneyUI", "FuelPanel", "ErrorPanel", "PurchasePanel", "ChestsPopup"))
+                Build.Add(Build.Child(canvas, t.Name), t);
+            Build.Add(Build.Child(canvas, "LoadingOverlay", typeof(CanvasGroup)), typeof(LoadingOverlay));
+            Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+
+            Tutorial(Build.Child(canvas, "Tutorial"));
+
+            var world = Build.Root("World", Types("Spawn", "reflectionCustom", "BuyManager"));
+            Build.Child(world, "TournamentCamera", typeof(Camera)).tag = "TournamentCamera";
+            Build.Scene(world, canvas);
+        }
+
+        static void Track()
+        {
+            var world = Build.Root("World", Types("reflectionCustom"));
+            var spawn = Build.Child(world, "Spawn", typeof(Spawn));
+            var track = Build.Child(world, "Waypoints", typeof(RCC_AIWaypointsContainer)).GetComponent<RCC_AIWaypointsContainer>();
+            track.spawn = spawn.transform;
+            track.angle = 160f;
+            for (int i = 0; i < 4; i++)
+            {
+                var point = Build.Child(track, "Checkpoint" + i, typeof(BoxCollider), typeof(CarSideDetection));
+                point.tag = "checkPoint";
+                point.GetComponent<CarSideDetection>().SetId(i);
+                track.waypoints.Add(point.transform);
+            }
+            Build.Child(world, "Camera", typeof(Camera), typeof(RCC_Camera));
+            Build.Child(world, "TraceManager", typeof(AudioSource), typeof(TraceManager));
+            var particles = (ParticleTraceManager)Build.Add(Build.Child(world, "FinishParticles"), typeof(ParticleTraceManager));
+            particles.ParticleFinish = new[] { Build.Child(particles, "Finish0"), Build.Child(particles, "Finish1") };
+            foreach (var p in particles.ParticleFinish) p.SetActive(false);
+
+            var canvas = Build.Root("Canvas", typeof(Canvas));
+            Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+            Build.Child(canvas, "MobileButtons", typeof(RCC_MobileButtons)).GetComponent<RCC_MobileButtons>().GasDummy = Build.Child(canvas, "Gas");
+            var score = (ScoreCounter)Build.Add(Build.Child(canvas, "Score"), typeof(ScoreCounter));
+            score.NoGoodSideDialog = Build.Child(score, "WrongWay");
+            score.NoGoodSideDialog.SetActive(false);
+            Build.Add(Build.Child(canvas, "Time"), typeof(UITimeCounter));
+            var race = (RaceCanvasManager)Build.Add(Build.Child(canvas, "RaceCanvas"), typeof(RaceCanvasManager));
+            var finish = Build.Asset("Finish", Finish);
+            Build.Set(race, "finishPrefabSingleMode", finish);
+            Build.Set(race, "finishPrefabBetMode", finish);
+            Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
+            Build.Set(race, "CampainFinishPrefab", Asset("CampainFinish", typeof(CompainFinish)));
+            Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
+            Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
+            Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
+            Build.Add(Build.Child(canvas, "InputScaner"), typeof(InputScaner));
+            if (SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE) Tutorial(Build.Child(canvas, "Tutorial"));
+            Build.Scene(world, canvas);
+        }
+
+        // The finish screen: Finish_UI with its score controllers (shown by Finish_UI) and the results table of ten rows.
+        static GameObject Finish()
+        {
+            var root = Build.Root("Finish", typeof(Finish_UI));
+            var finish = root.GetComponent<Finish_UI>();
+            var score = Build.Child(root, "FinalScore", typeof(FinalScoreController));
+            var table = (TableController)Build.Add(Build.Child(score, "Table"), typeof(TableController));
+            var rows = Build.Child(table, "Rows");
+            var places = new Text[10];
+            for (int i = 0; i < 10; i++)
+            {
+                Build.Child(rows, "Row" + i, typeof(TableRowController));
+                places[i] = Build.Child(table, "Place" + i, typeof(Text)).GetComponent<Text>();
+            }
+            Build.Set(table, "animatedRow", Build.Child(rows, "PlayerRow", typeof(TableRowController)).GetComponent<TableRowController>());
+            Build.Set(table, "rowsContainer", rows.transform);
+            Build.Set(table, "placeFields", places);
+            Build.Set(score.GetComponent<FinalScoreController>(), "table", table);
+            Build.Set(finish, "finalScoreController", score.GetComponent<FinalScoreController>());
+            var bet = Build.Child(root, "FinalScoreBet", typeof(FinalScoreControllerBet));
+            Build.Set(finish, "finalScoreControllerBet", bet.GetComponent<FinalScoreControllerBet>());
+            score.SetActive(false);
+            bet.SetActive(false);
+            return Build.Prefab(root);
+        }
+
+        static GameObject Asset(string name, Type type) => Build.Asset(name, () => Build.Prefab(Build.Root(name, type)));
+
+        // The tutorial's dialogue canvas (scene object in the garage and the first track, and the prefab Tutorial/CanvasTutorial).
+        public static void Tutorial(GameObject root)
+        {
+            var quest = (QuestManager)Build.Add(root, typeof(QuestManager));
+            var brief = quest.QuestBriefPanel = new QuestBriefing();
+            brief.Panel = Build.Child(root, "Briefing", typeof(Canvas), typeof(Animator));
+            brief.Briefing = Build.Child(brief.Panel, "BriefingText", typeof(Text)).GetComponent<Text>();
+            brief.ButtonActiveQuest = Build.Button(brief.Panel, "Next");
+            brief.TextButton = Build.Child(brief.ButtonActiveQuest.gameObject, "NextLabel", typeof(Text)).GetComponent<Text>();
+            brief.Panel.SetActive(false);
+        }
+    }
+}

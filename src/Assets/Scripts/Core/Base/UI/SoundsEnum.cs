@@ -1,0 +1,4 @@
+public static class SoundsEnum
+{
+    public const int BUY = 0;
+}

@@ -1,0 +1,6 @@
+public enum ErrorType
+{
+    InternetIsRequired,
+    LoginIsRequired,
+    NoOpponent
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ILoadPrefab
+{
+    GameObject LoadedObject(string path);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class reflectionCustom : MonoBehaviour
+{
+    public Texture[] CubeMaps;
+}

@@ -1,0 +1,7 @@
+namespace UI.Interfaces
+{
+    public interface IStatsUpdate
+    {
+        void AcceptAction(int carId);
+    }
+}

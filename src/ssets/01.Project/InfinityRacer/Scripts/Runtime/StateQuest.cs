@@ -1,0 +1,10 @@
+namespace Farm.Code
+{
+    public enum StateQuest
+    {
+        Unavailable,
+        Available,
+        InProgress,
+        Complete
+    }
+}

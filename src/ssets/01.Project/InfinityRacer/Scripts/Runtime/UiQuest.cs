@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Farm.Code
+{
+    public class UiQuest
+    {
+        public GameObject HeaderQuest;
+    }
+}
