@@ -22,7 +22,6 @@ namespace Host
             if (button == null) return false;
             try { button.onClick.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
-            Engine.Run(Step);
             return true;
         }
 
@@ -47,7 +46,6 @@ namespace Host
             if (car == null) return false;
             car.speed = speed;
             car.driftingNow = drifting;
-            Engine.Run(Step);
             return true;
         }
 
@@ -63,7 +61,6 @@ namespace Host
                 Send(car.gameObject, message, point);
                 Send(point.gameObject, message, carCollider);
             }
-            Engine.Run(Step);
             return true;
         }
 
@@ -78,16 +75,15 @@ namespace Host
             }
         }
 
-        // One typed line; returns false on quit.
+        // One typed line, then a little game time passes; returns false on quit.
         public static bool Do(string line, Action<string> print)
         {
             var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) { Engine.Run(Step); return true; }
+            if (parts[0] == "quit") return false;
             var arg = parts.Length > 1 ? parts[1] : "";
             switch (parts[0])
             {
-                case "quit":
-                    return false;
                 case "click":
                     if (!Click(arg)) print("no active button " + arg);
                     break;
@@ -108,6 +104,7 @@ namespace Host
                     print("commands: click NAME, screen, wait SECONDS, drive SPEED DRIFT, checkpoint NAME, quit");
                     break;
             }
+            Engine.Run(Step);
             return true;
         }
     }

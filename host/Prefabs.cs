@@ -16,8 +16,8 @@ namespace Host
         public static void Register()
         {
             item = Build.Asset("ItemPanel", () => Build.Prefab(Build.Root("ItemPanel", typeof(ItemPanel))));
-            Panel("UI/Panel[AutoStore]", "AutoStoreUIController", "RentBar", "PurchaseUI");
-            Panel("UI/Panel[Customization]", "CustomizationUI");
+            Resources.AddPrefab("UI/Panel[AutoStore]", AutoStore);
+            Resources.AddPrefab("UI/Panel[Customization]", Customization);
             Panel("UI/Panel[Upgrade]", "UpgradeUi");
             betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
             multiplayerView = Build.Asset("MultiplayerView", () => Build.Prefab(Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI))));
@@ -26,7 +26,12 @@ namespace Host
             Panel("UI/Panel[Settings]");
             Resources.AddPrefab("UI/Panel[Leaderboard]", Leaderboard);
             Panel("UI/Panel[DailyGift]", "DailyGiftController");
-            Panel("UI/Panel[Tournament]", "UITournament");
+            Resources.AddPrefab("UI/Panel[Tournament]", () =>
+            {
+                var root = Build.Root("Panel[Tournament]", typeof(UITournament));
+                root.GetComponent<UITournament>().RewardPanel = new T_RewardPanel { PanelImage = Build.Button(root, "QuestReward").image };
+                return Build.Prefab(root);
+            });
             Panel("Campain/Panel[Campain]", "UICampainController");
             Panel("UI/Panel[Assessment]", "AssessmentPanel");
             Panel("UI/Canvas-prem popup", "PremPanel");
@@ -38,6 +43,7 @@ namespace Host
                 return Build.Prefab(root);
             });
             Panel("Chests/Box01", "ChestModelController");
+            Panel("Chests/Box02", "ChestModelController");
             var data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
             foreach (var car in data["Automobile"])
             {
@@ -101,6 +107,44 @@ namespace Host
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
+            return Build.Prefab(root);
+        }
+
+        // The car store: the car list (ItemPanel per car), the stats bar and the rent bar whose buttons show a price (child 0) and a coin (child 1).
+        static GameObject AutoStore()
+        {
+            var root = Build.Root("Panel[AutoStore]", typeof(AutoStoreUIController));
+            var store = root.GetComponent<AutoStoreUIController>();
+            store.PrefabItem = item;
+            store.PanelStatistic = (UI.StatsBar)Build.Add(Build.Child(root, "Stats"), typeof(UI.StatsBar));
+            var rent = store.PanelPricesAndRent = (RentBar)Build.Add(Build.Child(root, "RentBar"), typeof(RentBar));
+            RentButton Rent(string name)
+            {
+                var b = Build.Button(rent.gameObject, name);
+                Build.Child(b, name + "Price", typeof(Text));
+                Build.Child(b, name + "Coin", typeof(Image));
+                return new RentButton { btn = b };
+            }
+            rent.For5Track = Rent("Rent5");
+            rent.For10Track = Rent("Rent10");
+            rent.Full = Rent("Buy");
+            rent.Details = Rent("BuyForDetails");
+            rent.Offer = Rent("Offer");
+            return Build.Prefab(root);
+        }
+
+        // Paint and rims: the two views the scene switches with OnInitialized("Color"/"Disk"), the buy buttons with their prices.
+        static GameObject Customization()
+        {
+            var root = Build.Root("Panel[Customization]", typeof(CustomizationUI));
+            var ui = root.GetComponent<CustomizationUI>();
+            ui.PrefabItem = item;
+            ui.defaultViewButton = Build.Button(root, "Colors", "Car_colors", ui, "OnInitialized", "Color");
+            ui.DisksButton = Build.Button(root, "Disks", "Disks", ui, "OnInitialized", "Disk");
+            ui.goldButton = Build.Button(root, "BuyForGold", ui, "onClick_purchase");
+            ui.goldPrice = Build.Child(ui.goldButton, "GoldPrice", typeof(Text)).GetComponent<Text>();
+            ui.moneyButton = Build.Button(root, "BuyForSilver", ui, "onClick_purchase");
+            ui.moneyPrice = Build.Child(ui.moneyButton, "SilverPrice", typeof(Text)).GetComponent<Text>();
             return Build.Prefab(root);
         }
 

@@ -6,9 +6,10 @@ namespace Host
     {
         public static void Main()
         {
+            UnityEngine.Debug.Quiet = Environment.GetEnvironmentVariable("HOST_LOG") == null;
             Game.Start();
             string line;
-            while ((line = Console.ReadLine()) != null && Player.Do(line, Console.WriteLine)) { }
+            while (!UnityEngine.Application.QuitRequested && (line = Console.ReadLine()) != null && Player.Do(line, Console.WriteLine)) { }
         }
     }
 }

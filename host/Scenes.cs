@@ -34,6 +34,7 @@ namespace Host
             Build.Label(view, "PermissionText", "read_external_storage_is_required");
             Build.Set(first, "okButton", Build.Button(view, "Ok", "ok", first, "onClick_permission").gameObject);
             Build.Set(first, "settingsButton", Build.Button(view, "Settings", "go_to_settings", first, "onClick_settings").gameObject);
+            Build.Button(view, "Exit", "exit", first, "onClick_exit");
             Build.Set(first, "permissionRequiredView", view);
             view.SetActive(false);
             Build.Scene(canvas);
@@ -56,6 +57,8 @@ namespace Host
             var init = (InitializationManager)Build.Add(Build.Child(canvas, "InitializationManager"), typeof(InitializationManager));
             var bar = Build.Child(canvas, "LoadingBar");
             Build.Label(bar, "LoadingLabel", "loading");
+            Build.Child(bar, "Tip", typeof(Text), typeof(TipsLoader));
+            Build.Child(canvas, "Version", typeof(Text), typeof(ShowAppVersion));
             Build.Set(init, "loadingPercentage", Build.Child(bar, "LoadingPercentage", typeof(Text)).GetComponent<Text>());
             Build.Set(init, "objectsForDisabling", new[] { bar });
             var update = Build.Child(canvas, "UpdateRequired");
@@ -75,6 +78,7 @@ namespace Host
             var loader = (Loader)Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
             var garage = Build.Child(canvas, "GarageLoading");
             Build.Label(garage, "LoadingLabel", "loading");
+            Build.Child(garage, "Tip", typeof(Text), typeof(TipsLoader));
             Build.Set(loader, "garageLoadingScreen", garage);
             var race = Build.Child(canvas, "RaceLoading");
             Build.Set(loader, "raceLoadingScreen", race);
@@ -109,7 +113,11 @@ namespace Host
                 { "Back", null }, { "Settings", "settings" }, { "Daily", "daily_take" }, { "Leaderboard", "leaderboard" }, { "Fuel", "fuel" },
                 { "FreeGold", "free" }, { "Silver", "money" }, { "Gold", "gold" }, { "BankPlus", null } };
             for (int i = 0; i < keys.GetLength(0); i++)
-                typeof(UIPanelController).GetField(keys[i, 0]).SetValue(ui, Build.Button(i < 8 ? main : i < 14 ? system : top, keys[i, 0], keys[i, 1]));
+            {
+                var button = Build.Button(i < 8 ? main : i < 14 ? system : top, keys[i, 0], keys[i, 1]);
+                Build.Child(button, "dummy");
+                typeof(UIPanelController).GetField(keys[i, 0]).SetValue(ui, button);
+            }
             ui.fuelCounter.transform.SetParent(ui.Fuel.transform, false);
             Build.OnClick(ui.PrevCar, buttons, "ChoiseCar", "PREV");
             Build.OnClick(ui.NextCar, buttons, "ChoiseCar", "FORWARD");
@@ -117,9 +125,13 @@ namespace Host
             Build.Add(Build.Child(main, "BestResults"), typeof(BestResultsUI));
             Build.Add(Build.Child(main, "Offers"), typeof(OffersButtonsController));
 
-            foreach (var t in Types("RewardPanel", "NotEnoughMoneyUI", "FuelPanel", "ErrorPanel", "PurchasePanel", "ChestsPopup"))
+            foreach (var t in Types("RewardPanel", "NotEnoughMoneyUI", "FuelPanel", "ErrorPanel", "PurchasePanel", "ChestsPopup", "PurchaseUI"))
                 Build.Add(Build.Child(canvas, t.Name), t);
             Build.Add(Build.Child(canvas, "LoadingOverlay", typeof(CanvasGroup)), typeof(LoadingOverlay));
+            Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
+            var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
+            Build.Set(adv, "btn", ui.FreeGold);
+            Build.OnClick(ui.FreeGold, adv, "onClick");
             Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
 
             Tutorial(Build.Child(canvas, "Tutorial"));
@@ -201,6 +213,7 @@ namespace Host
         // The tutorial's dialogue canvas (scene object in the garage and the first track, and the prefab Tutorial/CanvasTutorial).
         public static void Tutorial(GameObject root)
         {
+            Build.Add(root, typeof(Canvas));
             var quest = (QuestManager)Build.Add(root, typeof(QuestManager));
             var brief = quest.QuestBriefPanel = new QuestBriefing();
             brief.Panel = Build.Child(root, "Briefing", typeof(Canvas), typeof(Animator));

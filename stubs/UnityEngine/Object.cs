@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -18,7 +19,7 @@ namespace UnityEngine
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             if (type.GetConstructor(all, null, Type.EmptyTypes, null) != null) return (Component)Activator.CreateInstance(type, true);
-            var o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var o = RuntimeHelpers.GetUninitializedObject(type);
             var t = type.BaseType;
             while (t.GetConstructor(all, null, Type.EmptyTypes, null) == null) t = t.BaseType;
             t.GetConstructor(all, null, Type.EmptyTypes, null).Invoke(o, null);
@@ -130,7 +131,14 @@ namespace UnityEngine
                 foreach (var e in (IList)v) nl.Add(Remap(e, map));
                 return nl;
             }
-            return v;
+            if (!vt.IsSerializable || vt.IsPrimitive || vt.IsEnum || v is string || v is Delegate || vt.Assembly == typeof(object).Assembly) return v;
+            if (map.TryGetValue(v, out var done)) return done;
+            // a serializable class or struct is serialized with its component, so the clone gets its own copy
+            var copy = RuntimeHelpers.GetUninitializedObject(vt);
+            if (!vt.IsValueType) map[v] = copy;
+            foreach (var f in vt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                f.SetValue(copy, Remap(f.GetValue(v), map));
+            return copy;
         }
     }
 }

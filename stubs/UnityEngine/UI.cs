@@ -7,7 +7,8 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public Material material { get; set; }
+        private Material _material;
+        public Material material { get => _material ?? (_material = new Material { name = "Default UI Material" }); set => _material = value; }
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => (RectTransform)transform;
     }

@@ -17,5 +17,7 @@ public class Spawn : MonoBehaviour
             Destroy(currentCar);
         currentCar = Instantiate(carPrefab, transform);
         GameManager.Instance.CurrentCar = currentCar.GetComponent<Car>();
+        if (InputScaner.Instance != null)
+            InputScaner.Instance.Initialize(currentCar.transform);
     }
 }
