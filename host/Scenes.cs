@@ -67,6 +67,7 @@ namespace Host
             Build.Set(init, "updateIsRequiredView", update);
             update.SetActive(false);
             Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+            DebugOverlay(managers);
             Build.Wire(false, managers);
             managers.SetActive(true);
             Build.Scene(canvas);
@@ -153,6 +154,7 @@ namespace Host
                 var point = Build.Child(track, "Checkpoint" + i, typeof(BoxCollider), typeof(CarSideDetection));
                 point.tag = "checkPoint";
                 point.GetComponent<CarSideDetection>().SetId(i);
+                point.transform.position = new Vector3(i == 1 || i == 2 ? 100f : -100f, 0f, i < 2 ? -50f : 50f);
                 track.waypoints.Add(point.transform);
             }
             Build.Child(world, "Camera", typeof(Camera), typeof(RCC_Camera));
@@ -178,6 +180,7 @@ namespace Host
             Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
             Build.Add(Build.Child(canvas, "InputScaner"), typeof(InputScaner));
+            RaceHelpers(canvas);
             if (SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE) Tutorial(Build.Child(canvas, "Tutorial"));
             Build.Scene(world, canvas);
         }
@@ -206,6 +209,31 @@ namespace Host
             score.SetActive(false);
             bet.SetActive(false);
             return Build.Prefab(root);
+        }
+
+        // The race's map (the map turns with the car and moves under it, the opponent on the map), the speed bar and the combo letters.
+        static void RaceHelpers(GameObject canvas)
+        {
+            var mini = (MiniMap)Build.Add(Build.Child(canvas, "MiniMap"), typeof(MiniMap));
+            var container = Build.Child(mini, "Container");
+            var map = Build.Child(container, "Map", typeof(Image));
+            Build.Set(mini, "container", container.transform);
+            Build.Set(mini, "map", map.transform);
+            Build.Set(mini, "opponentImage", Build.Child(map, "Opponent", typeof(Image)).transform);
+            Build.Child(Build.Child(canvas, "Speedometer"), "SpeedBar", typeof(Image), typeof(ColorForSpeedUI));
+            var combo = Build.Child(canvas, "Sensational");
+            var letters = Enumerable.Range(0, 14).Select(i => Build.Child(combo, "Letter" + i, typeof(Text)).GetComponent<Text>()).ToArray();
+            ((UITextAnim)Build.Add(combo, typeof(UITextAnim))).TextCombo = letters;
+        }
+
+        // The FPS counter that GameManager.SecretTrigger shows and hides, with the quest state under it.
+        static void DebugOverlay(GameObject managers)
+        {
+            var fps = Build.Child(managers, "FPSCounter", typeof(GUIFpsCounter));
+            var tour = (DebugTour)Build.Add(Build.Child(fps, "DebugTour"), typeof(DebugTour));
+            tour.Texts = Enumerable.Range(0, 4).Select(i => Build.Child(tour, "DebugTour" + i, typeof(Text)).GetComponent<Text>()).ToArray();
+            fps.SetActive(false);
+            Build.Get<GameManager>(managers).FPSCounter = fps;
         }
 
         static GameObject Asset(string name, Type type) => Build.Asset(name, () => Build.Prefab(Build.Root(name, type)));

@@ -111,6 +111,7 @@ public class InputScaner : MonoBehaviour {
 		Debug.Log("Initialize Input Scaner");
 		CarMain = Car;
 		OpponentCamera.SetTraget1(Car);
+		MiniMap.SetTarget(Car);
 		initializeFields();
 	}
 
