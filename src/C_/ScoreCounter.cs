@@ -68,7 +68,17 @@ public class ScoreCounter : MonoBehaviour
             drifting = false;
             pauseTime += Time.deltaTime;
             if (pauseTime >= ComboTime)
+            {
                 addDriftScore();
+                QuestSystem.QuestManager quest = QuestSystem.QuestManager.Instance;
+                if (quest != null && quest.IsTraceTutorial && !quest.QuestBriefPanel.Panel.activeSelf)
+                {
+                    if (quest.TutorialUltimatum(GameManager.Instance.CurrentTutorial))
+                        quest.CompleteTutorial();
+                    else
+                        quest.RestartTutorial();
+                }
+            }
         }
     }
 
