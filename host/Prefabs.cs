@@ -15,10 +15,17 @@ namespace Host
 
         public static void Register()
         {
-            item = Build.Asset("ItemPanel", () => Build.Prefab(Build.Root("ItemPanel", typeof(ItemPanel))));
+            item = Build.Asset("ItemPanel", () =>
+            {
+                var root = Build.Root("ItemPanel", typeof(ItemPanel));
+                var panel = root.GetComponent<ItemPanel>();
+                panel.StarsPanel = Build.Child(root, "StarsPanel");
+                panel.Stars = Build.Child(panel.StarsPanel, "Stars", typeof(Text)).GetComponent<Text>();
+                return Build.Prefab(root);
+            });
             Resources.AddPrefab("UI/Panel[AutoStore]", AutoStore);
             Resources.AddPrefab("UI/Panel[Customization]", Customization);
-            Panel("UI/Panel[Upgrade]", "UpgradeUi");
+            Resources.AddPrefab("UI/Panel[Upgrade]", Upgrade);
             betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
             multiplayerView = Build.Asset("MultiplayerView", () => Build.Prefab(Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI))));
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
@@ -81,29 +88,32 @@ namespace Host
             Build.Button(type, "Campaign", "gamemode_campain", ui, "onClick_ChooseCampain");
             Build.Button(type, "Tournament", "tournament", ui, "onClick_ChooseTournament");
             var single = ui.ScrollViewSingle = Build.Child(root, "ScrollViewSingle");
+            var modesRect = Build.Child(single, "Modes");
             string[] modes = { "Drift", "gamemode_drift_menu", "Time", "gamemode_time_menu", "TrainingDrift", "gamemode_training_drift", "TrainingTime", "gamemode_training_time" };
             int[] ids = { (int)TypeGame.DRIFT, (int)TypeGame.TIME, (int)TypeGame.TRAINING_DRIFT, (int)TypeGame.TRAINING_TIME };
             for (int i = 0; i < ids.Length; i++)
-                Build.Button(single, modes[2 * i], modes[2 * i + 1], ui, "onClick_selectMode", ids[i]);
+                Build.Child(Build.Button(modesRect, modes[2 * i], modes[2 * i + 1], ui, "onClick_selectMode", ids[i]), "dummy");
             var level = ui.ScrollViewLevel = Build.Child(root, "ScrollViewLevel");
             Build.Set(ui, "left", Build.Button(level, "LeftTrack", ui, "onClick_leftTrack"));
             Build.Set(ui, "right", Build.Button(level, "RightTrack", ui, "onClick_rightTrack"));
             var scroll = (ScrollRect)Build.Add(Build.Child(level, "Tracks"), typeof(ScrollRect));
-            scroll.content = (RectTransform)Build.Child(scroll, "Content").transform;
+            scroll.content = (RectTransform)Build.Child(scroll, "Content", typeof(HorizontalLayoutGroup)).transform;
+            scroll.transform.SetAsFirstSibling();
             Build.Set(ui, "tracksScroll", scroll);
             var data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
             foreach (var t in data["Traces"])
             {
                 int id = (int)t["Id"];
                 var go = Build.Child(scroll.content, "Trace" + id, typeof(LayoutElement));
-                Build.Child(go, "Card");
+                var card = Build.Child(go, "Card");
+                Build.Child(Build.Child(card, "Button_play"), "dummy");
                 var trace = (TraceContainerUI)Build.Add(go, typeof(TraceContainerUI));
                 trace.traceId = id;
                 trace.TraceSceneName = TrackScenes[(id - 1) / 2];
                 Build.Set(trace, "place", Build.Child(Build.Child(go, "Place"), "PlaceText", typeof(Text)).GetComponent<Text>());
                 Build.Set(trace, "status", Build.Child(Build.Child(go, "Status"), "StatusText", typeof(Text)).GetComponent<Text>());
                 Build.Set(trace, "purchaseButton", Build.Button(go, "Buy" + id, trace, "onClick_purchase"));
-                Build.Button(go, "Track" + id, trace, "onClick");
+                Build.Button(card, "Track" + id, trace, "onClick");
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
@@ -145,6 +155,26 @@ namespace Host
             ui.goldPrice = Build.Child(ui.goldButton, "GoldPrice", typeof(Text)).GetComponent<Text>();
             ui.moneyButton = Build.Button(root, "BuyForSilver", ui, "onClick_purchase");
             ui.moneyPrice = Build.Child(ui.moneyButton, "SilverPrice", typeof(Text)).GetComponent<Text>();
+            return Build.Prefab(root);
+        }
+
+        // Upgrades: the detail panels (Motor first), the price on the upgrade button and the timer panel with its skip button (coin, price).
+        static GameObject Upgrade()
+        {
+            var root = Build.Root("Panel[Upgrade]", typeof(UpgradeUi));
+            var ui = root.GetComponent<UpgradeUi>();
+            ui.UpgradePanels.Content = Build.Child(root, "Content").transform;
+            ui.UpgradePanels.Motor = Build.Child(ui.UpgradePanels.Content, "Motor").transform;
+            ui.PanelPurchase = Build.Child(root, "PanelPurchase");
+            ui.UpgradeButton = Build.Button(ui.PanelPurchase, "UpgradeButton");
+            ui.PriceText = Build.Child(ui.UpgradeButton, "PriceText", typeof(Text)).GetComponent<Text>();
+            Build.Child(ui.UpgradeButton, "dummy");
+            ui.TimerPanel = Build.Child(root, "TimerPanel");
+            ui.TimerText = Build.Child(ui.TimerPanel, "TimerText", typeof(Text)).GetComponent<Text>();
+            ui.SkipButton = Build.Button(ui.TimerPanel, "Button_skip");
+            Build.Child(ui.SkipButton, "SkipCoin", typeof(Image));
+            ui.SkipPriceText = Build.Child(ui.SkipButton, "SkipPriceText", typeof(Text)).GetComponent<Text>();
+            Build.Child(ui.SkipButton, "dummy");
             return Build.Prefab(root);
         }
 

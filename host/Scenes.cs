@@ -104,7 +104,8 @@ namespace Host
             ui.fuelCounter = Build.Child(main, "FuelCount", typeof(Text)).GetComponent<Text>();
             var buttons = (Buttons)Build.Add(Build.Child(main, "CarButtons"), typeof(Buttons));
             var system = Build.Child(garage, "SystemPanel");
-            var top = Build.Child(garage, "TopPanel");
+            var top = Build.Child(garage, "Panel[Money]");
+            top.transform.SetSiblingIndex(1);
             ui.SystemPanel = (RectTransform)system.transform;
             ui.TopPanel = (RectTransform)top.transform;
             ui.PanelBars = (RectTransform)Build.Child(garage, "PanelBars").transform;

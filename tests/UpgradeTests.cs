@@ -52,7 +52,7 @@ public class UpgradeTests : IDisposable
         Assert.Equal(0, car.IndexLevelMotor);
         Assert.Contains("SkipPriceText: " + detail.SkipPrice.PriceCount, Host.Player.Screen());
 
-        Assert.True(Host.Player.Click("SkipButton"));
+        Assert.True(Host.Player.Click("Button_skip"));
         PurchasePanel.Instance.onClick_yes();
         Host.Player.Wait(0.5f);
         Assert.Equal(1, car.IndexLevelMotor);
