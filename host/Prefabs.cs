@@ -39,7 +39,14 @@ namespace Host
                 root.GetComponent<UITournament>().RewardPanel = new T_RewardPanel { PanelImage = Build.Button(root, "QuestReward").image };
                 return Build.Prefab(root);
             });
-            Panel("Campain/Panel[Campain]", "UICampainController");
+            Resources.AddPrefab("Campain/Panel[Campain]", Campaign);
+            Resources.AddPrefab("UI/CampainQuest[Button]", () =>
+            {
+                var root = Build.Root("CampainQuest[Button]", typeof(Image), typeof(Button), typeof(SlotName));
+                root.GetComponent<Button>().targetGraphic = root.GetComponent<Image>();
+                foreach (var t in new[] { typeof(Image), typeof(RawImage), typeof(Image) }) Build.Child(root, t.Name, t).SetActive(false);
+                return Build.Prefab(root);
+            });
             Panel("UI/Panel[Assessment]", "AssessmentPanel");
             Panel("UI/Canvas-prem popup", "PremPanel");
             Panel("UI/Quest[Farm]");
@@ -178,6 +185,43 @@ namespace Host
             return Build.Prefab(root);
         }
 
+        // The campaign map: chapter arrows, a slot per quest (Quest1..3) where the map puts its button, and the quest popup (Ok, Cancel).
+        static GameObject Campaign()
+        {
+            var root = Build.Root("Panel[Campain]", typeof(UICampainController));
+            var ui = root.GetComponent<UICampainController>();
+            var mask = (MenuMaskTransformer)Build.Add(Build.Child(root, "Mask", typeof(Image)), typeof(MenuMaskTransformer));
+            mask.MaskScript = (UnityEngine.UI.Extensions.SoftMaskScript)Build.Add(mask.gameObject, typeof(UnityEngine.UI.Extensions.SoftMaskScript));
+            mask.MaskScript.target = new Graphic[] { mask.GetComponent<Image>() };
+            ui.MaskTransformer = mask;
+            ui.moneys = new Sprite[2];
+            ui.Back = Build.Button(root, "CampaignBack");
+            ui.QuestPanel = new QuestPanel { Panel = Build.Child(root, "Quests", typeof(Image)) };
+            ui.QuestPanel.dummy = Enumerable.Range(1, 3).Select(i => (RectTransform)Build.Child(ui.QuestPanel.Panel, "Quest" + i).transform).ToArray();
+            ui.Scheme = new[] { new Scheme { dummy = new Vector2[3] }, new Scheme { dummy = new Vector2[3] } };
+            var pop = Build.Child(root, "QuestPopUp");
+            T Part<T>(string name) where T : Component => (T)Build.Add(Build.Child(pop, name), typeof(T));
+            ui.QuestPopUp = new QuestPopUp
+            {
+                Background = pop, NameQuest = Part<Text>("NameQuest"), TextTrace = Part<Text>("TextTrace"), Briefing = Part<Text>("QuestBriefing"),
+                ImageMap = Part<Image>("ImageMap"), ImageTrace = Part<Image>("ImageTrace"), RewardSlider = Part<Slider>("RewardSlider"),
+                Ok = Build.Button(pop, "Ok"), Back = Build.Button(pop, "Cancel"),
+            };
+            for (int i = 0; i < 3; i++)
+            {
+                ui.QuestPopUp.Cups[i] = new CupsPanel { cupsImage = Part<Image>("Cup" + i), cupsText = Part<Text>("CupScore" + i) };
+                ui.QuestPopUp.Takens[i] = Build.Child(pop, "Taken" + i);
+                ui.QuestPopUp.RewardImage[i] = Part<Image>("RewardImage" + i);
+                ui.QuestPopUp.RewardRawImage[i] = Part<RawImage>("RewardCar" + i);
+                ui.QuestPopUp.RewardText[i] = Part<Text>("Reward" + i);
+                ui.QuestPopUp.RewardExpText[i] = Part<Text>("RewardExp" + i);
+            }
+            pop.SetActive(false);
+            Build.Wire(false, root);
+            root.SetActive(true);
+            return root;
+        }
+
         // Mode buttons (drift, time), a button per track (ids 1..12 as the code counts them) and the close button.
         static GameObject Leaderboard()
         {
@@ -197,6 +241,15 @@ namespace Host
             root.GetComponent<Car>().NameId = nameId;
             root.tag = "Player";
             return Build.Prefab(root);
+        }
+    }
+
+    // A button that the code parents under a named slot takes the slot's name (what the player sees it as).
+    public class SlotName : MonoBehaviour
+    {
+        void Start()
+        {
+            if (transform.parent != null) gameObject.name = transform.parent.name;
         }
     }
 }
