@@ -222,6 +222,20 @@ namespace Host
             return root;
         }
 
+        // The campaign finish: Next (its label says Restart when the quest is replayed) and Map in the button group.
+        public static GameObject CampaignFinish()
+        {
+            var root = Build.Root("CampainFinish", typeof(CompainFinish));
+            var finish = root.GetComponent<CompainFinish>();
+            finish.ButtonGroups = (CanvasGroup)Build.Add(Build.Child(root, "Buttons"), typeof(CanvasGroup));
+            finish.Next = Build.Button(finish.ButtonGroups.gameObject, "Next");
+            finish.NextButtonText = Build.Child(finish.Next, "NextButtonText", typeof(Text)).GetComponent<Text>();
+            finish.ToMap = Build.Button(finish.ButtonGroups.gameObject, "Map");
+            Build.Wire(false, root);
+            root.SetActive(true);
+            return root;
+        }
+
         // Mode buttons (drift, time), a button per track (ids 1..12 as the code counts them) and the close button.
         static GameObject Leaderboard()
         {

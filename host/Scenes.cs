@@ -174,7 +174,7 @@ namespace Host
             Build.Set(race, "finishPrefabSingleMode", finish);
             Build.Set(race, "finishPrefabBetMode", finish);
             Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
-            Build.Set(race, "CampainFinishPrefab", Asset("CampainFinish", typeof(CompainFinish)));
+            Build.Set(race, "CampainFinishPrefab", Build.Asset("CampainFinish", Prefabs.CampaignFinish));
             Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
             Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));

@@ -433,7 +433,7 @@ public class CompainFinish : MonoBehaviour
             }
         }
 
-        if (trigger && CampainManager.Instance.CurrentChapter + 1 < GameData.Instance.GameDataBase.ChaptersCampain.Length - 1
+        if (trigger && CampainManager.Instance.CurrentChapter < GameData.Instance.GameDataBase.ChaptersCampain.Length - 1
             && !CampainManager.Instance.IsRestartCompleteQuest)
         {
             Next.interactable = true;
