@@ -15,10 +15,17 @@ namespace Host
 
         public static void Register()
         {
-            item = Build.Asset("ItemPanel", () => Build.Prefab(Build.Root("ItemPanel", typeof(ItemPanel))));
+            item = Build.Asset("ItemPanel", () =>
+            {
+                var root = Build.Root("ItemPanel", typeof(ItemPanel));
+                var panel = root.GetComponent<ItemPanel>();
+                panel.StarsPanel = Build.Child(root, "StarsPanel");
+                panel.Stars = Build.Child(panel.StarsPanel, "Stars", typeof(Text)).GetComponent<Text>();
+                return Build.Prefab(root);
+            });
             Resources.AddPrefab("UI/Panel[AutoStore]", AutoStore);
             Resources.AddPrefab("UI/Panel[Customization]", Customization);
-            Panel("UI/Panel[Upgrade]", "UpgradeUi");
+            Resources.AddPrefab("UI/Panel[Upgrade]", Upgrade);
             betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
             multiplayerView = Build.Asset("MultiplayerView", () => Build.Prefab(Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI))));
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
@@ -32,7 +39,14 @@ namespace Host
                 root.GetComponent<UITournament>().RewardPanel = new T_RewardPanel { PanelImage = Build.Button(root, "QuestReward").image };
                 return Build.Prefab(root);
             });
-            Panel("Campain/Panel[Campain]", "UICampainController");
+            Resources.AddPrefab("Campain/Panel[Campain]", Campaign);
+            Resources.AddPrefab("UI/CampainQuest[Button]", () =>
+            {
+                var root = Build.Root("CampainQuest[Button]", typeof(Image), typeof(Button), typeof(SlotName));
+                root.GetComponent<Button>().targetGraphic = root.GetComponent<Image>();
+                foreach (var t in new[] { typeof(Image), typeof(RawImage), typeof(Image) }) Build.Child(root, t.Name, t).SetActive(false);
+                return Build.Prefab(root);
+            });
             Panel("UI/Panel[Assessment]", "AssessmentPanel");
             Panel("UI/Canvas-prem popup", "PremPanel");
             Panel("UI/Quest[Farm]");
@@ -81,29 +95,32 @@ namespace Host
             Build.Button(type, "Campaign", "gamemode_campain", ui, "onClick_ChooseCampain");
             Build.Button(type, "Tournament", "tournament", ui, "onClick_ChooseTournament");
             var single = ui.ScrollViewSingle = Build.Child(root, "ScrollViewSingle");
+            var modesRect = Build.Child(single, "Modes");
             string[] modes = { "Drift", "gamemode_drift_menu", "Time", "gamemode_time_menu", "TrainingDrift", "gamemode_training_drift", "TrainingTime", "gamemode_training_time" };
             int[] ids = { (int)TypeGame.DRIFT, (int)TypeGame.TIME, (int)TypeGame.TRAINING_DRIFT, (int)TypeGame.TRAINING_TIME };
             for (int i = 0; i < ids.Length; i++)
-                Build.Button(single, modes[2 * i], modes[2 * i + 1], ui, "onClick_selectMode", ids[i]);
+                Build.Child(Build.Button(modesRect, modes[2 * i], modes[2 * i + 1], ui, "onClick_selectMode", ids[i]), "dummy");
             var level = ui.ScrollViewLevel = Build.Child(root, "ScrollViewLevel");
             Build.Set(ui, "left", Build.Button(level, "LeftTrack", ui, "onClick_leftTrack"));
             Build.Set(ui, "right", Build.Button(level, "RightTrack", ui, "onClick_rightTrack"));
             var scroll = (ScrollRect)Build.Add(Build.Child(level, "Tracks"), typeof(ScrollRect));
-            scroll.content = (RectTransform)Build.Child(scroll, "Content").transform;
+            scroll.content = (RectTransform)Build.Child(scroll, "Content", typeof(HorizontalLayoutGroup)).transform;
+            scroll.transform.SetAsFirstSibling();
             Build.Set(ui, "tracksScroll", scroll);
             var data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
             foreach (var t in data["Traces"])
             {
                 int id = (int)t["Id"];
                 var go = Build.Child(scroll.content, "Trace" + id, typeof(LayoutElement));
-                Build.Child(go, "Card");
+                var card = Build.Child(go, "Card");
+                Build.Child(Build.Child(card, "Button_play"), "dummy");
                 var trace = (TraceContainerUI)Build.Add(go, typeof(TraceContainerUI));
                 trace.traceId = id;
                 trace.TraceSceneName = TrackScenes[(id - 1) / 2];
                 Build.Set(trace, "place", Build.Child(Build.Child(go, "Place"), "PlaceText", typeof(Text)).GetComponent<Text>());
                 Build.Set(trace, "status", Build.Child(Build.Child(go, "Status"), "StatusText", typeof(Text)).GetComponent<Text>());
                 Build.Set(trace, "purchaseButton", Build.Button(go, "Buy" + id, trace, "onClick_purchase"));
-                Build.Button(go, "Track" + id, trace, "onClick");
+                Build.Button(card, "Track" + id, trace, "onClick");
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
@@ -148,6 +165,77 @@ namespace Host
             return Build.Prefab(root);
         }
 
+        // Upgrades: the detail panels (Motor first), the price on the upgrade button and the timer panel with its skip button (coin, price).
+        static GameObject Upgrade()
+        {
+            var root = Build.Root("Panel[Upgrade]", typeof(UpgradeUi));
+            var ui = root.GetComponent<UpgradeUi>();
+            ui.UpgradePanels.Content = Build.Child(root, "Content").transform;
+            ui.UpgradePanels.Motor = Build.Child(ui.UpgradePanels.Content, "Motor").transform;
+            ui.PanelPurchase = Build.Child(root, "PanelPurchase");
+            ui.UpgradeButton = Build.Button(ui.PanelPurchase, "UpgradeButton");
+            ui.PriceText = Build.Child(ui.UpgradeButton, "PriceText", typeof(Text)).GetComponent<Text>();
+            Build.Child(ui.UpgradeButton, "dummy");
+            ui.TimerPanel = Build.Child(root, "TimerPanel");
+            ui.TimerText = Build.Child(ui.TimerPanel, "TimerText", typeof(Text)).GetComponent<Text>();
+            ui.SkipButton = Build.Button(ui.TimerPanel, "Button_skip");
+            Build.Child(ui.SkipButton, "SkipCoin", typeof(Image));
+            ui.SkipPriceText = Build.Child(ui.SkipButton, "SkipPriceText", typeof(Text)).GetComponent<Text>();
+            Build.Child(ui.SkipButton, "dummy");
+            return Build.Prefab(root);
+        }
+
+        // The campaign map: chapter arrows, a slot per quest (Quest1..3) where the map puts its button, and the quest popup (Ok, Cancel).
+        static GameObject Campaign()
+        {
+            var root = Build.Root("Panel[Campain]", typeof(UICampainController));
+            var ui = root.GetComponent<UICampainController>();
+            var mask = (MenuMaskTransformer)Build.Add(Build.Child(root, "Mask", typeof(Image)), typeof(MenuMaskTransformer));
+            mask.MaskScript = (UnityEngine.UI.Extensions.SoftMaskScript)Build.Add(mask.gameObject, typeof(UnityEngine.UI.Extensions.SoftMaskScript));
+            mask.MaskScript.target = new Graphic[] { mask.GetComponent<Image>() };
+            ui.MaskTransformer = mask;
+            ui.moneys = new Sprite[2];
+            ui.Back = Build.Button(root, "CampaignBack");
+            ui.QuestPanel = new QuestPanel { Panel = Build.Child(root, "Quests", typeof(Image)) };
+            ui.QuestPanel.dummy = Enumerable.Range(1, 3).Select(i => (RectTransform)Build.Child(ui.QuestPanel.Panel, "Quest" + i).transform).ToArray();
+            ui.Scheme = new[] { new Scheme { dummy = new Vector2[3] }, new Scheme { dummy = new Vector2[3] } };
+            var pop = Build.Child(root, "QuestPopUp");
+            T Part<T>(string name) where T : Component => (T)Build.Add(Build.Child(pop, name), typeof(T));
+            ui.QuestPopUp = new QuestPopUp
+            {
+                Background = pop, NameQuest = Part<Text>("NameQuest"), TextTrace = Part<Text>("TextTrace"), Briefing = Part<Text>("QuestBriefing"),
+                ImageMap = Part<Image>("ImageMap"), ImageTrace = Part<Image>("ImageTrace"), RewardSlider = Part<Slider>("RewardSlider"),
+                Ok = Build.Button(pop, "Ok"), Back = Build.Button(pop, "Cancel"),
+            };
+            for (int i = 0; i < 3; i++)
+            {
+                ui.QuestPopUp.Cups[i] = new CupsPanel { cupsImage = Part<Image>("Cup" + i), cupsText = Part<Text>("CupScore" + i) };
+                ui.QuestPopUp.Takens[i] = Build.Child(pop, "Taken" + i);
+                ui.QuestPopUp.RewardImage[i] = Part<Image>("RewardImage" + i);
+                ui.QuestPopUp.RewardRawImage[i] = Part<RawImage>("RewardCar" + i);
+                ui.QuestPopUp.RewardText[i] = Part<Text>("Reward" + i);
+                ui.QuestPopUp.RewardExpText[i] = Part<Text>("RewardExp" + i);
+            }
+            pop.SetActive(false);
+            Build.Wire(false, root);
+            root.SetActive(true);
+            return root;
+        }
+
+        // The campaign finish: Next (its label says Restart when the quest is replayed) and Map in the button group.
+        public static GameObject CampaignFinish()
+        {
+            var root = Build.Root("CampainFinish", typeof(CompainFinish));
+            var finish = root.GetComponent<CompainFinish>();
+            finish.ButtonGroups = (CanvasGroup)Build.Add(Build.Child(root, "Buttons"), typeof(CanvasGroup));
+            finish.Next = Build.Button(finish.ButtonGroups.gameObject, "Next");
+            finish.NextButtonText = Build.Child(finish.Next, "NextButtonText", typeof(Text)).GetComponent<Text>();
+            finish.ToMap = Build.Button(finish.ButtonGroups.gameObject, "Map");
+            Build.Wire(false, root);
+            root.SetActive(true);
+            return root;
+        }
+
         // Mode buttons (drift, time), a button per track (ids 1..12 as the code counts them) and the close button.
         static GameObject Leaderboard()
         {
@@ -167,6 +255,15 @@ namespace Host
             root.GetComponent<Car>().NameId = nameId;
             root.tag = "Player";
             return Build.Prefab(root);
+        }
+    }
+
+    // A button that the code parents under a named slot takes the slot's name (what the player sees it as).
+    public class SlotName : MonoBehaviour
+    {
+        void Start()
+        {
+            if (transform.parent != null) gameObject.name = transform.parent.name;
         }
     }
 }

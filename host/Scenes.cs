@@ -105,7 +105,8 @@ namespace Host
             ui.fuelCounter = Build.Child(main, "FuelCount", typeof(Text)).GetComponent<Text>();
             var buttons = (Buttons)Build.Add(Build.Child(main, "CarButtons"), typeof(Buttons));
             var system = Build.Child(garage, "SystemPanel");
-            var top = Build.Child(garage, "TopPanel");
+            var top = Build.Child(garage, "Panel[Money]");
+            top.transform.SetSiblingIndex(1);
             ui.SystemPanel = (RectTransform)system.transform;
             ui.TopPanel = (RectTransform)top.transform;
             ui.PanelBars = (RectTransform)Build.Child(garage, "PanelBars").transform;
@@ -175,7 +176,7 @@ namespace Host
             Build.Set(race, "finishPrefabSingleMode", finish);
             Build.Set(race, "finishPrefabBetMode", finish);
             Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
-            Build.Set(race, "CampainFinishPrefab", Asset("CampainFinish", typeof(CompainFinish)));
+            Build.Set(race, "CampainFinishPrefab", Build.Asset("CampainFinish", Prefabs.CampaignFinish));
             Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
             Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
