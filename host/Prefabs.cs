@@ -30,6 +30,7 @@ namespace Host
             {
                 var root = Build.Root("Panel[Tournament]", typeof(UITournament));
                 root.GetComponent<UITournament>().RewardPanel = new T_RewardPanel { PanelImage = Build.Button(root, "QuestReward").image };
+                root.GetComponent<UITournament>().LeaderboardPanel = LeagueBoard(root);
                 return Build.Prefab(root);
             });
             Panel("Campain/Panel[Campain]", "UICampainController");
@@ -109,6 +110,39 @@ namespace Host
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
             return Build.Prefab(root);
         }
+
+        // The tournament leaderboard: a section per league (1..10, top 50, top 10, top 1) with its rows, its title opens its rewards.
+        static GameObject LeagueBoard(GameObject parent)
+        {
+            var go = Build.Child(parent, "TournamentLeaderboard");
+            var board = (TournamentLeaderboard.TournamentLeaderboardPanel)Build.Add(go, typeof(TournamentLeaderboard.TournamentLeaderboardPanel));
+            var container = Build.Child(go, "Leagues");
+            Build.Set(board, "leaderboardContainer", container);
+            Build.Set(board, "myRewardsViews", RewardViews(go, "MyReward"));
+            var views = new TournamentLeaderboard.LeagueTitle[13];
+            for (int id = 1; id <= 13; id++)
+            {
+                var section = Build.Child(container, "League" + id);
+                var title = views[id - 1] = (TournamentLeaderboard.LeagueTitle)Build.Add(section, typeof(TournamentLeaderboard.LeagueTitle));
+                title.leagueId = id;
+                var rows = Build.Child(section, "Rows" + id);
+                Build.Set(title, "rows", Enumerable.Range(0, 5).Select(i => Build.Add(Build.Child(rows, "Row" + i), typeof(LeaderboardTableRow))).Cast<LeaderboardTableRow>().ToArray());
+                var rewards = Build.Add(Build.Child(section, "Rewards" + id), typeof(TournamentLeaderboard.RewardsContainer));
+                Build.Set(rewards, "rewardViews", RewardViews(rewards.gameObject, "League" + id + "Reward"));
+                Build.Set(title, "rewardsContainer", rewards);
+                Build.Button(section, "LeagueTitle" + id, title, "onClick");
+            }
+            Build.Set(board, "leaguesViews", views);
+            go.SetActive(false);
+            return go;
+        }
+
+        // Gold, silver and detail, each a group of its value and icon.
+        static TournamentLeaderboard.RewardView[] RewardViews(GameObject parent, string name) => Enumerable.Range(0, 3).Select(i =>
+        {
+            var view = Build.Child(parent, name + i);
+            return new TournamentLeaderboard.RewardView { textField = Build.Child(view, name + "Value" + i, typeof(Text)).GetComponent<Text>(), icon = Build.Child(view, name + "Icon" + i, typeof(Image)).GetComponent<Image>() };
+        }).ToArray();
 
         // The car store: the car list (ItemPanel per car), the stats bar and the rent bar whose buttons show a price (child 0) and a coin (child 1).
         static GameObject AutoStore()
