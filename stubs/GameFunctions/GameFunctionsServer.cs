@@ -13,11 +13,12 @@ public static class GameFunctionsServer
     class TournamentPlayer
     {
         public string playerId, Username;
-        public int Score, CarId, league = 1;
+        public int Score, CarId, league = 1, season = -1;
         public float CarRating;
     }
 
     const int LeaguePoints = 100, WinPoints = 10;
+    const long FirstSeasonStart = 1767571200;
     static readonly List<JObject> records = new List<JObject>();
     static readonly Dictionary<string, TournamentPlayer> players = new Dictionary<string, TournamentPlayer>();
 
@@ -73,9 +74,9 @@ public static class GameFunctionsServer
                 JObject board = new JObject(), counters = new JObject(), rewards = new JObject();
                 for (int league = 1; league <= 10; league++)
                 {
-                    board["league" + league] = JArray.FromObject(players.Values.Where(p => p.league == league).OrderBy(p => p.Score)
+                    board["league" + league] = JArray.FromObject(players.Values.Where(p => p.league == league && p.season == Season()).OrderBy(p => p.Score)
                         .Select(p => new { p.Username, p.Score, p.CarId, p.CarRating, p.playerId }));
-                    counters["l" + league] = players.Values.Count(p => p.league >= league);
+                    counters["l" + league] = players.Values.Count(p => p.league >= league && p.season == Season());
                 }
                 string[] rewardKeys = { "league1", "league2", "league3", "league4", "league5", "league6", "league7", "league8", "league9", "league10", "top50", "top10", "top1" };
                 for (int i = 0; i < rewardKeys.Length; i++)
@@ -110,6 +111,12 @@ public static class GameFunctionsServer
     {
         if (!players.TryGetValue(playerId, out TournamentPlayer player))
             players[playerId] = player = new TournamentPlayer { playerId = playerId };
+        if (player.season != Season())
+        {
+            player.season = Season();
+            player.Score = 0;
+            player.league = 1;
+        }
         return player;
     }
 
@@ -117,6 +124,12 @@ public static class GameFunctionsServer
     {
         DateTimeOffset today = new DateTimeOffset(DateTimeOffset.UtcNow.UtcDateTime.Date, TimeSpan.Zero);
         return today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
+    }
+
+    // A season is a week from Monday 00:00 UTC, numbered from the first one; points start again each season.
+    static int Season()
+    {
+        return (int)((WeekStart().ToUnixTimeSeconds() - FirstSeasonStart) / 604800);
     }
 
     static string Data(TournamentPlayer player, int added)
@@ -129,7 +142,7 @@ public static class GameFunctionsServer
             topScoreBorder = player.league * LeaguePoints,
             player.league,
             startTournamentTime = WeekStart().ToUnixTimeSeconds(),
-            currentSeason = 0,
+            currentSeason = Season(),
             addedScore = added
         });
     }

@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class TournamentTests : GameTest
+{
+    static DataBase.PlayerData Player => ProfileData.Instance.PlayerData;
+    static TournamentQuestData Quests => Player.QuestData;
+    static List<string> Screen => Host.Player.Screen();
+
+    // A player at level 3 (as the profile stores it) opens the tournament: Go, Tournament.
+    static void OpenTournament(int level = 3)
+    {
+        Player.PlayerLevel = level;
+        Host.Player.Click("Back");
+        Host.Player.Click("Go");
+        Host.Player.Click("Tournament");
+        Engine.Run(2f);
+    }
+
+    // Another player's drift ghost on the server, as their game uploads it.
+    static void Ghost(int score)
+    {
+        var r = new TrackRecordComplete { trackId = 1, carId = 1, carStars = 1f, playerName = "Rival", diskAndColorIndex = new[] { 0, 0 } };
+        r.trackRecord = new TrackRecord
+        {
+            HorRotation = new Dictionary<int, float>(), GasInput = new Dictionary<int, bool>(), BrakeInput = new Dictionary<int, bool>(),
+            HandBrakeInput = new Dictionary<int, bool>(), driftScore = new Dictionary<int, int> { { 10, score } },
+            positions = new List<SerializableVector2> { Vector3.zero }, rotationsY = new List<float> { 0f }
+        };
+        r.OnBeforeSerialize();
+        var form = new Dictionary<string, string> { { "trackRecord", r.compressedTrackRecord }, { "playerId", "rival" } };
+        r.compressedTrackRecord = null;
+        form["mainJson"] = JsonConvert.SerializeObject(r);
+        GameFunctionsServer.Handle("https://game-functions.example/saveTrackRecord", form);
+    }
+
+    static void Race()
+    {
+        Host.Player.Do("drive 80 1", _ => { });
+        Host.Player.Wait(3f);
+        Host.Player.Drive(80, false);
+        for (int i = 0; i < 9; i++) Assert.True(Host.Player.Checkpoint("Checkpoint" + i % 4));
+        Host.Player.Wait(5f);
+    }
+
+    [Fact]
+    public void TournamentOpensAtLevelThreeWithTheServersLeagueAndNeedsSignIn()
+    {
+        StartInGarage();
+        OpenTournament(2);
+        Assert.Null(UITournament.Instance);
+
+        OpenTournament();
+        Assert.Contains("LeagueText: " + Localizator.Get("league_1"), Screen);
+        Assert.Contains("LeagueScore: 0", Screen);
+        Assert.Contains(Screen, l => l.StartsWith("SeasonTimer: ") && l.Length > 14);
+
+        FirebaseController.AuthToken("");
+        OpenTournament();
+        Assert.Null(UITournament.Instance);
+        Assert.Contains("messageText: " + Localizator.Get("login_is_required"), Screen);
+    }
+
+    [Fact]
+    public void LeagueRaceAgainstAGhostGivesPointsQuestAndSeasonRewardsAndReturnsToGarage()
+    {
+        StartInGarage();
+        OpenTournament();
+        Player.FuelCount = 0;
+        Assert.True(Host.Player.Click("GoButton"));
+        Assert.Equal(Loader.GARAGE_SCENE, SceneManager.GetActiveScene().name);
+        Assert.True(Object.FindObjectOfType<FuelPanel>() != null);
+
+        Player.FuelCount = 10;
+        Quests.currentQuest = 2;
+        Quests.subQuest = 4;
+        Quests.currentSeasonQuestCounter = 2;
+        int silver = Player.PlayerSilver, chests = Player.premiumChestsNumber;
+        Ghost(50);
+        Host.Player.Click("GoButton");
+        Until(() => SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE && Host.Player.Car() != null);
+        Assert.Equal(TypeGame.LEAGUE, Regulation.Instance.GetTypeGame());
+        Assert.Equal(9, Player.FuelCount);
+        Race();
+
+        Assert.Contains("TournamentScore: 10", Screen);
+        Assert.Equal(silver + 2500, Player.PlayerSilver);
+        Assert.Equal(3, Quests.currentSeasonQuestCounter);
+        Assert.Equal(chests + 1, Player.premiumChestsNumber);
+        Assert.Equal(QuestState.QUESTS_IS_REFRESH, Quests.currentState);
+        Assert.True(Host.Player.Click("Next"));
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && UITournament.Instance != null);
+        Engine.Run(2f);
+        Assert.Contains("LeagueScore: 10", Screen);
+    }
+}
