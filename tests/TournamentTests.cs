@@ -96,4 +96,55 @@ public class TournamentTests : GameTest
         Engine.Run(2f);
         Assert.Contains("LeagueScore: 10", Screen);
     }
+
+    [Fact]
+    public void QuestsOpenOnTheirTimersSkipAndRenewalCostTheirPricesAndANewSeasonResets()
+    {
+        StartInGarage();
+        OpenTournament();
+        Quests.subQuest = 2;
+        Quests.currentState = QuestState.QUEST_IN_DELAY;
+        Quests.NextQuestTime = NetworkTime.GetCurrent() - 1;
+        OpenTournament();
+        Assert.Equal(1, Quests.currentQuest);
+        Assert.Equal(QuestState.QUEST_IN_PROGRESS, Quests.currentState);
+
+        Quests.subQuest = 3;
+        Quests.currentState = QuestState.QUEST_IN_DELAY;
+        Quests.NextQuestTime = 0;
+        OpenTournament();
+        Assert.True(Quests.NextQuestTime > NetworkTime.GetCurrent());
+        int gold = Player.PlayerGold = 40;
+        Assert.True(Host.Player.Click("Parthnership"));
+        Assert.True(Host.Player.Click("SkipButton"));
+        Assert.True(Host.Player.Click("yes"));
+        Assert.Equal(2, Quests.currentQuest);
+        Assert.Equal(gold - 15, Player.PlayerGold);
+
+        Quests.subQuest = 5;
+        Quests.currentState = QuestState.QUESTS_IS_REFRESH;
+        Player.PlayerGold = 5;
+        Host.Player.Click("ParthnershipBack");
+        Host.Player.Click("Parthnership");
+        Assert.True(Host.Player.Click("ThisUpdateButton"));
+        Assert.True(Host.Player.Click("yes"));
+        Assert.Equal(2, Quests.currentQuest);
+        Assert.True(Object.FindObjectOfType<NotEnoughMoneyUI>() != null);
+        Player.PlayerGold = 30;
+        Assert.True(Host.Player.Click("ThisUpdateButton"));
+        Assert.True(Host.Player.Click("yes"));
+        Assert.Equal(0, Quests.currentQuest);
+        Assert.Equal(10, Player.PlayerGold);
+
+        Host.Player.Click("ParthnershipBack");
+        Quests.currentQuest = 2;
+        Quests.NextChainTime = NetworkTime.GetCurrent() - 1;
+        OpenTournament();
+        Assert.Equal(0, Quests.currentQuest);
+
+        Quests.currentSeasonQuestCounter = 5;
+        Quests.CurrentSeason--;
+        OpenTournament();
+        Assert.Equal(0, Quests.currentSeasonQuestCounter);
+    }
 }
