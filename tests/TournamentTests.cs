@@ -39,7 +39,7 @@ public class TournamentTests : GameTest
 
     static void Race()
     {
-        Host.Player.Do("drive 80 1", _ => { });
+        Host.Player.Drive(80, true);
         Host.Player.Wait(3f);
         Host.Player.Drive(80, false);
         for (int i = 0; i < 9; i++) Assert.True(Host.Player.Checkpoint("Checkpoint" + i % 4));
@@ -146,5 +146,33 @@ public class TournamentTests : GameTest
         Quests.CurrentSeason--;
         OpenTournament();
         Assert.Equal(0, Quests.currentSeasonQuestCounter);
+    }
+
+    [Fact]
+    public void LeaderboardShowsTheLeaguesWithMyRowAndOpensALeaguesRewards()
+    {
+        StartInGarage();
+        for (int i = 0; i < 12; i++)
+            GameFunctionsServer.Handle("https://game-functions.example/completeTournamentTrack?playerId=rival&winFlag=1&carId=1&carStars=1.5&playerName=Rival&opponentCarStars=1", null);
+        OpenTournament();
+        Assert.True(Host.Player.Click("leaderboard"));
+        Engine.Run(1f);
+        Assert.Contains("username: Rival", Screen);
+        Host.Player.Click("back");
+        FirebaseController.CompleteTournamentGame(true, 1, 1f, 1f, r => { });
+        Host.Player.Click("leaderboard");
+        Engine.Run(1f);
+        Assert.Contains("myLeaguePoints: 10", Screen);
+        Assert.Contains("leagueTitle: " + Localizator.Get("league_2"), Screen);
+        Assert.Contains("username: " + Player.PlayerName, Screen);
+        Assert.Contains("place: 2", Screen);
+        Assert.NotNull(LeaderboardTableRow.MineRow);
+
+        Assert.True(Host.Player.Click("LeagueTitle1"));
+        Assert.Contains("League1RewardValue1: 1000", Screen);
+        Assert.True(Host.Player.Click("LeagueTitle1"));
+        Assert.DoesNotContain("League1RewardValue1: 1000", Screen);
+        Assert.True(Host.Player.Click("back"));
+        Assert.DoesNotContain("myLeaguePoints: 10", Screen);
     }
 }

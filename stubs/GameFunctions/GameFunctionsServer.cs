@@ -69,7 +69,7 @@ public static class GameFunctionsServer
                 player.CarRating = float.Parse(q["carStars"], CultureInfo.InvariantCulture);
                 return Data(player, added);
             case "getTournamentData":
-                return Data(Player(q["playerId"]), 0);
+                return Data(players.ContainsKey(q["playerId"]) ? Player(q["playerId"]) : new TournamentPlayer(), 0);
             case "getTournamentLeaderboard":
                 JObject board = new JObject(), counters = new JObject(), rewards = new JObject();
                 for (int league = 1; league <= 10; league++)
