@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class TournamentTests : GameTest
+{
+    static DataBase.PlayerData Player => ProfileData.Instance.PlayerData;
+    static TournamentQuestData Quests => Player.QuestData;
+    static List<string> Screen => Host.Player.Screen();
+
+    // A player at level 3 (as the profile stores it) opens the tournament: Go, Tournament.
+    static void OpenTournament(int level = 3)
+    {
+        Player.PlayerLevel = level;
+        Host.Player.Click("Back");
+        Host.Player.Click("Go");
+        Host.Player.Click("Tournament");
+        Engine.Run(2f);
+    }
+
+    // Another player's drift ghost on the server, as their game uploads it.
+    static void Ghost(int score)
+    {
+        var r = JsonConvert.DeserializeObject<TrackRecordComplete>("{trackId:1,carId:1,carStars:1,playerName:'Rival',diskAndColorIndex:[0,0],trackRecord:{HorRotation:{},"
+            + "GasInput:{},BrakeInput:{},HandBrakeInput:{},driftScore:{10:" + score + "},positions:[{}],rotationsY:[0]}}");
+        r.OnBeforeSerialize();
+        var form = new Dictionary<string, string> { { "trackRecord", r.compressedTrackRecord }, { "playerId", "rival" } };
+        r.compressedTrackRecord = null;
+        form["mainJson"] = JsonConvert.SerializeObject(r);
+        GameFunctionsServer.Handle("https://game-functions.example/saveTrackRecord", form);
+    }
+
+    static void Race()
+    {
+        Host.Player.Drive(80, true);
+        Host.Player.Wait(3f);
+        Host.Player.Drive(80, false);
+        for (int i = 0; i < 9; i++) Assert.True(Host.Player.Checkpoint("Checkpoint" + i % 4));
+        Host.Player.Wait(5f);
+    }
+
+    [Fact]
+    public void TournamentOpensAtLevelThreeWithTheServersLeagueAndNeedsSignIn()
+    {
+        StartInGarage();
+        OpenTournament(2);
+        Assert.Null(UITournament.Instance);
+
+        OpenTournament();
+        Assert.Contains("LeagueText: " + Localizator.Get("league_1"), Screen);
+        Assert.Contains(Screen, l => l.StartsWith("SeasonTimer: ") && l.Length > 14);
+
+        FirebaseController.AuthToken("");
+        OpenTournament();
+        Assert.Null(UITournament.Instance);
+        Assert.Contains("messageText: " + Localizator.Get("login_is_required"), Screen);
+    }
+
+    [Fact]
+    public void LeagueRaceAgainstAGhostGivesPointsQuestAndSeasonRewardsAndReturnsToGarage()
+    {
+        StartInGarage();
+        OpenTournament();
+        Player.FuelCount = 0;
+        Host.Player.Click("GoButton");
+        Assert.True(Object.FindObjectOfType<FuelPanel>() != null);
+
+        Player.FuelCount = 10;
+        Quests.currentQuest = 2;
+        Quests.subQuest = 4;
+        Quests.currentSeasonQuestCounter = 2;
+        int silver = Player.PlayerSilver, chests = Player.premiumChestsNumber;
+        Ghost(50);
+        Host.Player.Click("GoButton");
+        Until(() => SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE && Host.Player.Car() != null);
+        Assert.Equal(TypeGame.LEAGUE, Regulation.Instance.GetTypeGame());
+        Assert.Equal(9, Player.FuelCount);
+        Race();
+
+        Assert.Contains("TournamentScore: 10", Screen);
+        Assert.Equal(silver + 2500, Player.PlayerSilver);
+        Assert.Equal(3, Quests.currentSeasonQuestCounter);
+        Assert.Equal(chests + 1, Player.premiumChestsNumber);
+        Assert.True(Host.Player.Click("Next"));
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && UITournament.Instance != null);
+        Engine.Run(2f);
+        Assert.Contains("LeagueScore: 10", Screen);
+    }
+
+    [Fact]
+    public void QuestsOpenOnTheirTimersSkipAndRenewalCostTheirPricesAndANewSeasonResets()
+    {
+        StartInGarage();
+        OpenTournament();
+        Quests.subQuest = 2;
+        Quests.currentState = QuestState.QUEST_IN_DELAY;
+        Quests.NextQuestTime = NetworkTime.GetCurrent() - 1;
+        OpenTournament();
+        Assert.Equal(1, Quests.currentQuest);
+
+        Quests.subQuest = 3;
+        Quests.currentState = QuestState.QUEST_IN_DELAY;
+        Quests.NextQuestTime = 0;
+        OpenTournament();
+        int gold = Player.PlayerGold = 40;
+        Assert.True(Host.Player.Click("Parthnership"));
+        Assert.True(Host.Player.Click("SkipButton"));
+        Assert.True(Host.Player.Click("yes"));
+        Assert.Equal(2, Quests.currentQuest);
+        Assert.Equal(gold - 15, Player.PlayerGold);
+
+        Quests.subQuest = 5;
+        Quests.currentState = QuestState.QUESTS_IS_REFRESH;
+        Player.PlayerGold = 5;
+        Host.Player.Click("ParthnershipBack");
+        Host.Player.Click("Parthnership");
+        Assert.True(Host.Player.Click("ThisUpdateButton"));
+        Assert.True(Host.Player.Click("yes"));
+        Assert.Equal(2, Quests.currentQuest);
+        Assert.True(Object.FindObjectOfType<NotEnoughMoneyUI>() != null);
+        Player.PlayerGold = 30;
+        Assert.True(Host.Player.Click("ThisUpdateButton"));
+        Assert.True(Host.Player.Click("yes"));
+        Assert.Equal(0, Quests.currentQuest);
+        Assert.Equal(10, Player.PlayerGold);
+
+        Host.Player.Click("ParthnershipBack");
+        Quests.currentQuest = 2;
+        Quests.NextChainTime = NetworkTime.GetCurrent() - 1;
+        OpenTournament();
+        Assert.Equal(0, Quests.currentQuest);
+
+        Quests.currentSeasonQuestCounter = 5;
+        Quests.CurrentSeason--;
+        OpenTournament();
+        Assert.Equal(0, Quests.currentSeasonQuestCounter);
+    }
+
+    [Fact]
+    public void LeaderboardShowsTheLeaguesWithMyRowAndOpensALeaguesRewards()
+    {
+        StartInGarage();
+        for (int i = 0; i < 12; i++)
+            GameFunctionsServer.Handle("https://game-functions.example/completeTournamentTrack?playerId=rival&winFlag=1&carId=1&carStars=1.5&playerName=Rival&opponentCarStars=1", null);
+        OpenTournament();
+        Assert.True(Host.Player.Click("leaderboard"));
+        Engine.Run(1f);
+        Assert.Contains("username: Rival", Screen);
+        Host.Player.Click("back");
+        FirebaseController.CompleteTournamentGame(true, 1, 1f, 1f, r => { });
+        Host.Player.Click("leaderboard");
+        Engine.Run(1f);
+        Assert.Contains("myLeaguePoints: 10", Screen);
+        Assert.Contains("username: " + Player.PlayerName, Screen);
+        Assert.Contains("place: 2", Screen);
+
+        Assert.True(Host.Player.Click("LeagueTitle1"));
+        Assert.Contains("League1RewardValue1: 1000", Screen);
+        Assert.True(Host.Player.Click("LeagueTitle1"));
+        Assert.DoesNotContain("League1RewardValue1: 1000", Screen);
+        Assert.True(Host.Player.Click("back"));
+        Assert.DoesNotContain("myLeaguePoints: 10", Screen);
+    }
+}
