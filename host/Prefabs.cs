@@ -22,7 +22,7 @@ namespace Host
             betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
             multiplayerView = Build.Asset("MultiplayerView", () => Build.Prefab(Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI))));
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
-            Panel("UI/Panel[RightMoneyBar]", "BankUI");
+            Resources.AddPrefab("UI/Panel[RightMoneyBar]", Bank);
             Panel("UI/Panel[Settings]");
             Resources.AddPrefab("UI/Panel[Leaderboard]", Leaderboard);
             Panel("UI/Panel[DailyGift]", "DailyGiftController");
@@ -34,7 +34,14 @@ namespace Host
             });
             Panel("Campain/Panel[Campain]", "UICampainController");
             Panel("UI/Panel[Assessment]", "AssessmentPanel");
-            Panel("UI/Canvas-prem popup", "PremPanel");
+            Resources.AddPrefab("UI/Canvas-prem popup", () =>
+            {
+                var root = Build.Root("Canvas-prem popup", typeof(PremPanel));
+                var prem = root.GetComponent<PremPanel>();
+                Build.Button(root, "BuyPremium", prem, "onClick_purchase");
+                Build.Set(prem, "closeButton", Build.Button(root, "ClosePremium", prem, "hide"));
+                return Build.Prefab(root);
+            });
             Panel("UI/Quest[Farm]");
             Resources.AddPrefab("Tutorial/CanvasTutorial", () =>
             {
@@ -69,6 +76,69 @@ namespace Host
                 return Build.Prefab(root);
             });
         }
+
+        // The bank: a tab per panel; gold (in-app, first purchase doubled) and silver (for gold) lots, special offers, premium items.
+        static GameObject Bank()
+        {
+            var root = Build.Root("Panel[RightMoneyBar]", typeof(BankUI));
+            var bank = root.GetComponent<BankUI>();
+            string[] tabs = { "Silver", "Gold", "Offer", "Premiums" }, panels = { "panelSilver", "panelGold", "panelOffers", "panelPremiums" };
+            string[] clicks = { "onClick_silver", "onClick_gold", "onClick_offers", "onClick_premiums" };
+            var panel = new GameObject[4];
+            for (int i = 0; i < 4; i++)
+            {
+                Build.Set(bank, tabs[i], Build.Button(root, tabs[i] + "Tab", bank, clicks[i]));
+                Build.Set(bank, panels[i], panel[i] = Build.Child(root, panels[i]));
+            }
+            var lots = new InitializeInAppPrice[3];
+            for (int id = 1; id <= 6; id++)
+            {
+                var lot = (InitializeInAppPrice)Build.Add(Build.Child(panel[id <= 3 ? 1 : 0], "Lot" + id), typeof(InitializeInAppPrice));
+                Build.Set(lot, "productId", id);
+                Build.Set(lot, "priceField", Build.Child(lot, "Price" + id, typeof(Text)).GetComponent<Text>());
+                Build.Set(lot, "countField", Build.Child(lot, "Count" + id, typeof(Text)).GetComponent<Text>());
+                Build.Button(lot.gameObject, "Buy" + id, lot, "onClick");
+                if (id <= 3) lots[id - 1] = lot;
+            }
+            Build.Set(Build.Add(panel[1], typeof(FirstPurchaseBonus)), "lots", lots);
+            var offerPopup = OfferPopup("OfferPopup", typeof(OfferPopUpManager)).GetComponent<OfferPopUpManager>();
+            var specialPopup = OfferPopup("SpecialOfferPopup", typeof(SpecialOfferBankPopup)).GetComponent<SpecialOfferBankPopup>();
+            for (int id = 1; id <= 4; id++)
+            {
+                var offer = (SpecialOfferInBank)Build.Add(Build.Child(panel[2], "SpecialOffer" + id), typeof(SpecialOfferInBank));
+                Build.Set(offer, "offerId", id);
+                Build.Set(offer, "offerPopupPrefab", offerPopup);
+                Build.Set(offer, "SpecialOfferPopupPrefab", specialPopup);
+                Build.Set(offer, "price", Build.Child(offer, "OfferPrice" + id, typeof(Text)).GetComponent<Text>());
+                Build.Button(offer.gameObject, "Special" + id, offer, "onClick");
+            }
+            foreach (var id in new[] { 7, 8 })
+            {
+                var item = (PremiumBankItem)Build.Add(Build.Child(panel[3], "PremiumItem" + id), typeof(PremiumBankItem));
+                item.productId = id;
+                item.daysField = Build.Child(item, "Days" + id, typeof(Text)).GetComponent<Text>();
+                item.priceField = Build.Child(item, "PremiumPrice" + id, typeof(Text)).GetComponent<Text>();
+                Build.Button(item.gameObject, "Premium" + id, item, "onClick_open");
+            }
+            Build.Wire(false, root);
+            root.SetActive(true);
+            return root;
+        }
+
+        // An offer's popup: its purchase button, and the close button that deletes it.
+        public static GameObject OfferPopup(string name, Type type) => Build.Asset(name, () =>
+        {
+            var root = Build.Root(name, type);
+            var popup = root.GetComponent(type);
+            Build.Set(popup, "details", new Text[3]);
+            Build.Button(root, "BuyOffer", popup, "onClick_purchase");
+            var close = Build.Button(root, "CloseOffer");
+            var del = (ClosePrefabPanel)Build.Add(close.gameObject, typeof(ClosePrefabPanel));
+            del.deleteThisPrefab = root.transform;
+            Build.OnClick(close, del, "ClosePrefabPanelDel");
+            Build.Set(popup, "closeButton", close);
+            return Build.Prefab(root);
+        });
 
         // Mode choice, then the track list: a TraceContainerUI per track of the data, each with its own buttons.
         static GameObject MapSelection()

@@ -124,10 +124,23 @@ namespace Host
             Build.Add(Build.Child(main, "StatsBar"), typeof(UI.StatsBar));
             Build.Add(Build.Child(main, "BestResults"), typeof(BestResultsUI));
             Build.Add(Build.Child(main, "Offers"), typeof(OffersButtonsController));
+            var offers = main.GetComponentsInChildren<OffersButtonsController>(true)[0];
+            var offerButton = (OfferButton)Build.Add(Build.Child(offers, "OfferButton"), typeof(OfferButton));
+            Build.Set(offerButton, "offerPopupPrefab", Prefabs.OfferPopup("OfferPopup", typeof(OfferPopUpManager)).GetComponent<OfferPopUpManager>());
+            Build.Set(offerButton, "SpecialOfferPopupPrefab", Prefabs.OfferPopup("SpecialOfferPopup", typeof(SpecialOfferBankPopup)).GetComponent<SpecialOfferBankPopup>());
+            Build.Button(offerButton.gameObject, "Offer", offerButton, "onClick");
+            Build.Set(offers, "offerButton", offerButton);
+            Build.Set(offers, "NoADS", Build.Button(offers.gameObject, "NoAds"));
+            Build.Set(Build.Add(Build.Child(top, "PremiumTimer"), typeof(PremiumTimer)), "timerText", Build.Child(top, "PremiumTime", typeof(Text)).GetComponent<Text>());
+            Build.Add(Build.Child(top, "Profile"), typeof(Profile_UI));
 
             foreach (var t in Types("RewardPanel", "NotEnoughMoneyUI", "FuelPanel", "ErrorPanel", "PurchasePanel", "ChestsPopup", "PurchaseUI"))
                 Build.Add(Build.Child(canvas, t.Name), t);
             Build.Add(Build.Child(canvas, "LoadingOverlay", typeof(CanvasGroup)), typeof(LoadingOverlay));
+            var notEnough = canvas.GetComponentsInChildren<NotEnoughMoneyUI>(true)[0];
+            Build.Set(notEnough, "closeButton", Build.Button(notEnough.gameObject, "CloseNotEnough", notEnough, "hide"));
+            var purchase = canvas.GetComponentsInChildren<PurchasePanel>(true)[0];
+            Build.Set(purchase, "closeButton", Build.Button(purchase.gameObject, "ClosePurchase", purchase, "hide"));
             Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
             var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
             Build.Set(adv, "btn", ui.FreeGold);
@@ -176,6 +189,7 @@ namespace Host
             Build.Set(race, "CampainFinishPrefab", Asset("CampainFinish", typeof(CompainFinish)));
             Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
             Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
+            Build.Set(Build.Get<InGameBank>(Resources.Load<GameObject>("host/InGameBank")), "bankPrefab", Resources.Load<GameObject>("UI/Panel[RightMoneyBar]"));
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
             Build.Add(Build.Child(canvas, "InputScaner"), typeof(InputScaner));
             if (SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE) Tutorial(Build.Child(canvas, "Tutorial"));

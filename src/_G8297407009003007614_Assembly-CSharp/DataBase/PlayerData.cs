@@ -235,6 +235,8 @@ namespace DataBase
 		/// <param name="type"></param>
 		public bool SpendMoney(int amount, MoneyType type, MoneySource source = MoneySource.Unknown)
 		{
+			if (!CheckMoney(amount, type))
+				return false;
 			AddMoney(-amount, type, source);
 			
 			if (SoundSystem.Instance != null)
@@ -293,7 +295,7 @@ namespace DataBase
 
 		public bool CheckMoney(int amount, MoneyType type)
 		{
-			return true;
+			return CheckMoney(new Price { PriceCount = amount, MoneyType = type });
 		}
 
 
