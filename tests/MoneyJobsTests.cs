@@ -29,6 +29,11 @@ public class MoneyJobsTests : GameTest
         Press("Buy1");
         Assert.Equal((15000, 10), (P.PlayerSilver, P.PlayerGold));
         Assert.Contains("[SilverTab]", Screen());
+
+        NotEnoughMoneyUI.Show(MoneyType.Detail);
+        Press("openBank");
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<ChestsPopup>());
+        Assert.DoesNotContain("[SilverTab]", Screen());
     }
 
     [Fact]
