@@ -143,7 +143,7 @@ public class UIParthnership : MonoBehaviour
         PurchasePanel.Show(() =>
         {
 
-            if (ProfileData.Instance.PlayerData.CheckMoney(product) && ProfileData.Instance.PlayerData.SpendMoney(product.PriceCount, product.MoneyType, MoneySource.Unknown))
+            if (ProfileData.Instance.PlayerData.SpendMoney(product.PriceCount, product.MoneyType, MoneySource.Unknown))
             {
                 if (routine != null)
                 {
@@ -171,7 +171,7 @@ public class UIParthnership : MonoBehaviour
         var product = TournamentManager.Instance.DB.Seasons[TournamentController.Instance.CurrentSeason].League[TournamentController.Instance.leagueIndex].PriceOfRefreshQuests;
         PurchasePanel.Show(() =>
         {
-            if (ProfileData.Instance.PlayerData.CheckMoney(product) && ProfileData.Instance.PlayerData.SpendMoney(product.PriceCount, product.MoneyType, MoneySource.Unknown))
+            if (ProfileData.Instance.PlayerData.SpendMoney(product.PriceCount, product.MoneyType, MoneySource.Unknown))
             {
                 TournamentQuestController.Instance.UpdateChainQuests();
                 OnEnable();
