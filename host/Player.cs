@@ -97,6 +97,11 @@ namespace Host
                     var v = arg.Split(' ');
                     if (!Drive(float.Parse(v[0], CultureInfo.InvariantCulture), v.Length > 1 && v[1] != "0" && v[1] != "false")) print("no car");
                     break;
+                case "back":
+                    Input.KeysDown.Add(KeyCode.Escape);
+                    Engine.Frame();
+                    Input.KeysDown.Remove(KeyCode.Escape);
+                    break;
                 case "checkpoint":
                     if (!Checkpoint(arg)) print("no trigger " + arg);
                     break;

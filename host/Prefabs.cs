@@ -20,7 +20,7 @@ namespace Host
             Resources.AddPrefab("UI/Panel[Customization]", Customization);
             Panel("UI/Panel[Upgrade]", "UpgradeUi");
             betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
-            multiplayerView = Build.Asset("MultiplayerView", () => Build.Prefab(Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI))));
+            multiplayerView = Build.Asset("MultiplayerView", MultiplayerView);
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
             Panel("UI/Panel[RightMoneyBar]", "BankUI");
             Panel("UI/Panel[Settings]");
@@ -107,6 +107,17 @@ namespace Host
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
+            return Build.Prefab(root);
+        }
+
+        // The bet modes: drift or time, for silver or gold.
+        static GameObject MultiplayerView()
+        {
+            var root = Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI));
+            var view = root.GetComponent<MapSelectionMultiplayerViewUI>();
+            string[] names = { "BetDrift", "BetTime", "BetDriftGold", "BetTimeGold" };
+            for (int i = 0; i < names.Length; i++)
+                Build.Button(root, names[i], view, "onClick_selectMode", (int)TypeGame.BET_DRIFT + i);
             return Build.Prefab(root);
         }
 

@@ -177,6 +177,12 @@ namespace Host
             Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
             Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
+            var pause = canvas.GetComponentsInChildren<RaceUIPauseButton>(true)[0];
+            Build.OnClick((Button)Build.Add(pause.gameObject, typeof(Button)), pause, "clickMyButton");
+            pause.pauseMenu = Build.Child(canvas, "PauseMenu", typeof(PauseM));
+            Build.Button(pause.pauseMenu, "Continue", pause, "ContinueButton");
+            Build.Button(pause.pauseMenu, "ToGarage", world.GetComponentsInChildren<TraceManager>(true)[0], "GoToGarage");
+            pause.pauseMenu.SetActive(false);
             Build.Add(Build.Child(canvas, "InputScaner"), typeof(InputScaner));
             if (SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE) Tutorial(Build.Child(canvas, "Tutorial"));
             Build.Scene(world, canvas);
