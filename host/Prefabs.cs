@@ -107,7 +107,9 @@ namespace Host
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
-            return Build.Prefab(root);
+            Build.Prefab(root);
+            ui.ScrollViewMultiplayer = ui.ViewBet = null;
+            return root;
         }
 
         // The bet modes: drift or time, for silver or gold.

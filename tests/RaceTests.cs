@@ -36,4 +36,32 @@ public class RaceTests : GameTest
         Play("click Garage");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
     }
+
+    [Fact]
+    public void BetAgainstAnotherPlayersGhostIsPaidAndAWinPaysTwiceTheBet()
+    {
+        StartInGarage();
+        var player = ProfileData.Instance.PlayerData;
+        player.PlayerLevel = MapSelectionUI.multiplayerLevelLock;
+        Play("click Go", "click Multiplayer", "click BetDrift", "click Track1", "wait 1");
+        Assert.Contains("messageText: " + Localizator.Get("opponent_not_found"), Host.Player.Screen());
+
+        Play("click closeButton", "click Single", "click Drift");
+        Race("Track1", 100, 10);
+        int ghost = ScoreCounter.Instance.GetTotalScore();
+        Play("click Garage");
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
+        FirebaseController.AuthToken("another-player");
+        Until(() => FirebaseController.PlayerID == "another-player");
+        Play("wait 1", "click Back", "click Go", "click Multiplayer", "click BetDrift", "click Track1", "wait 1");
+        Assert.Contains("betValue: " + BetView.ChosenBet, Host.Player.Screen());
+        int silver = player.PlayerSilver, bet = BetView.ChosenBet;
+        Race("goBet", 150, 10);
+
+        Assert.Contains("TextOpponentScore: " + string.Format(Localizator.Get("ingame_totalscore_numb"), ghost), Host.Player.Screen());
+        Assert.Contains("raceResultEnemy: " + ghost, Host.Player.Screen());
+        Assert.Equal(silver + bet, player.PlayerSilver);
+        Play("click lookForNewOpponent");
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && Host.Player.Screen().Any(l => l.StartsWith("betValue: ")));
+    }
 }
