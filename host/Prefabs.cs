@@ -171,6 +171,15 @@ namespace Host
             Build.Set(board, "modeButtons", modes);
             Build.Set(board, "trackButtons", tracks);
             Build.Button(root, "Close", board, "HideLeaderboard");
+            var table = Build.Child(root, "Table", typeof(ScrollRect), typeof(LeaderboardTable));
+            var scroll = table.GetComponent<ScrollRect>();
+            scroll.viewport = (RectTransform)table.transform;
+            scroll.content = (RectTransform)Build.Child(table, "Rows", typeof(CustomLayout)).transform;
+            Build.Set(table.GetComponent<LeaderboardTable>(), "scroll", scroll);
+            Build.Set(table.GetComponent<LeaderboardTable>(), "layout", scroll.content.GetComponent<CustomLayout>());
+            Build.Set(table.GetComponent<LeaderboardTable>(), "rowsPool", Enumerable.Range(0, 100)
+                .Select(i => Build.Child(scroll.content, "Row" + i, typeof(LeaderboardTableRow)).GetComponent<LeaderboardTableRow>()).ToArray());
+            Build.Set(board, "table", table.GetComponent<LeaderboardTable>());
             return Build.Prefab(root);
         }
 

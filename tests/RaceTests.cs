@@ -64,4 +64,51 @@ public class RaceTests : GameTest
         Play("click lookForNewOpponent");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && Host.Player.Screen().Any(l => l.StartsWith("betValue: ")));
     }
+
+    [Fact]
+    public void LockedTrackIsBoughtOnConfirmAndATimeRaceStartsThroughTheLoadingScreenForOneFuel()
+    {
+        StartInGarage();
+        var player = ProfileData.Instance.PlayerData;
+        Play("click Go", "click Single", "click Time", "click Buy11");
+        Assert.Contains("[openBank]", Host.Player.Screen());
+        Assert.DoesNotContain(11, player.purchasedTraces);
+        Play("click Buy2", "click yes");
+        Assert.Equal(3000, player.PlayerSilver);
+        Assert.Contains(2, player.purchasedTraces);
+
+        Play("click Track2");
+        Assert.Equal(Loader.LOADING_SCENE, SceneManager.GetActiveScene().name);
+        var screen = Host.Player.Screen();
+        Assert.Contains("GameMode: " + Localizator.Get("gamemode_time"), screen);
+        Assert.Contains("TrackDir: " + Localizator.Get("loading_reverse"), screen);
+        Assert.Equal(9, player.FuelCount);
+        Until(() => SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE);
+    }
+
+    [Fact]
+    public void LeaderboardShowsTheTopRowsAndMyPlaceByModeAndTrack()
+    {
+        StartInGarage();
+        var board = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child("leaderboard");
+        for (int i = 1; i <= 4; i++)
+            board.Child("p" + i).Child("_0_1").SetRawJsonValueAsync($"{{\"Username\":\"P{i}\",\"Score\":{(i < 4 ? 1400 + i * 200 : 500)},\"CarId\":1,\"CarRating\":1}}");
+        Play("click Go", "click Single", "click Drift");
+        Race("Track1", 100, 10);
+        int mine = ScoreCounter.Instance.GetTotalScore();
+        Assert.InRange(mine, 1001, 1499);
+        Assert.Equal(5000 + (int)System.Math.Ceiling(mine / 1500f * 150 * 0.5f), ProfileData.Instance.PlayerData.PlayerSilver);
+        Play("click Garage");
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
+
+        Play("wait 1", "click Back", "click Leaderboard", "wait 1");
+        Assert.Contains("score: " + mine, Host.Player.Screen());
+        Play("click TrackBoard1", "wait 1");
+        var row = UnityEngine.Object.FindObjectsOfType(typeof(LeaderboardTableRow)).Cast<LeaderboardTableRow>()
+            .Single(r => r.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.name == "place" && t.text == "4"));
+        Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.name == "score" && t.text == mine.ToString());
+        Assert.Contains("score: 2000", Host.Player.Screen());
+        Play("click TimeBoard", "wait 1");
+        Assert.DoesNotContain("score: 2000", Host.Player.Screen());
+    }
 }
