@@ -175,7 +175,9 @@ namespace Host
             Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
             Build.Set(race, "CampainFinishPrefab", Asset("CampainFinish", typeof(CompainFinish)));
             Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
-            Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
+            var bank = Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>();
+            Build.Set(bank, "bankPrefab", Resources.Load<GameObject>("UI/Panel[RightMoneyBar]"));
+            Build.Set(race, "inGameBankPrefab", bank);
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
             var pause = canvas.GetComponentsInChildren<RaceUIPauseButton>(true)[0];
             Build.OnClick((Button)Build.Add(pause.gameObject, typeof(Button)), pause, "clickMyButton");
