@@ -225,7 +225,9 @@ namespace Host
             Build.Set(finish, "finalScoreControllerBet", bet.GetComponent<FinalScoreControllerBet>());
             score.SetActive(false);
             bet.SetActive(false);
-            return Build.Prefab(root);
+            Build.Prefab(root);
+            Build.Set(bet.GetComponentsInChildren<BetView>(true)[0], "betSlider", null);
+            return root;
         }
 
         static GameObject Asset(string name, Type type) => Build.Asset(name, () => Build.Prefab(Build.Root(name, type)));

@@ -60,6 +60,7 @@ public class RaceTests : GameTest
 
         Assert.Contains("TextOpponentScore: " + string.Format(Localizator.Get("ingame_totalscore_numb"), ghost), Host.Player.Screen());
         Assert.Contains("raceResultEnemy: " + ghost, Host.Player.Screen());
+        Assert.Contains("moneyReward: " + bet * 2, Host.Player.Screen());
         Assert.Equal(silver + bet, player.PlayerSilver);
         Play("click lookForNewOpponent");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && Host.Player.Screen().Any(l => l.StartsWith("betValue: ")));
