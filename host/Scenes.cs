@@ -128,6 +128,8 @@ namespace Host
             foreach (var t in Types("RewardPanel", "NotEnoughMoneyUI", "FuelPanel", "ErrorPanel", "PurchasePanel", "ChestsPopup", "PurchaseUI"))
                 Build.Add(Build.Child(canvas, t.Name), t);
             Build.Add(Build.Child(canvas, "LoadingOverlay", typeof(CanvasGroup)), typeof(LoadingOverlay));
+            foreach (var popup in new Component[] { canvas.GetComponentsInChildren<NotEnoughMoneyUI>(true)[0], canvas.GetComponentsInChildren<PurchasePanel>(true)[0] })
+                Build.Set(popup, "closeButton", Build.Button(popup.gameObject, "closeButton", popup, "hide"));
             Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
             var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
             Build.Set(adv, "btn", ui.FreeGold);
