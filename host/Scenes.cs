@@ -82,6 +82,7 @@ namespace Host
             Build.Set(loader, "garageLoadingScreen", garage);
             var race = Build.Child(canvas, "RaceLoading");
             Build.Set(loader, "raceLoadingScreen", race);
+            Build.Child(race, "Tip", typeof(Text), typeof(TipsLoader));
             Build.Set(loader, "gameModeField", Build.Child(race, "GameMode", typeof(Text)).GetComponent<Text>());
             Build.Set(loader, "gameModeDescField", Build.Child(race, "GameModeDesc", typeof(Text)).GetComponent<Text>());
             Build.Set(loader, "trackName", Build.Child(race, "TrackName", typeof(Text)).GetComponent<Text>());

@@ -35,6 +35,10 @@ public class RaceTests : GameTest
         Assert.Contains("moneyField: 6750", screen);
         Play("click Garage");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
+
+        Play("wait 1", "click Back", "click Go", "click Single", "click Drift", "click Buy1");
+        Assert.Equal(1, player.getTrackLevel(1));
+        Assert.Equal(5000 + 6750 + 4000 - 5000, player.PlayerSilver);
     }
 
     [Fact]
@@ -83,6 +87,7 @@ public class RaceTests : GameTest
         var screen = Host.Player.Screen();
         Assert.Contains("GameMode: " + Localizator.Get("gamemode_time"), screen);
         Assert.Contains("TrackDir: " + Localizator.Get("loading_reverse"), screen);
+        Assert.Contains(screen, l => l.StartsWith("Tip: "));
         Assert.Equal(9, player.FuelCount);
         Until(() => SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE);
     }
