@@ -106,7 +106,7 @@ namespace Host
                     if (!Checkpoint(arg)) print("no trigger " + arg);
                     break;
                 default:
-                    print("commands: click NAME, screen, wait SECONDS, drive SPEED DRIFT, checkpoint NAME, quit");
+                    print("commands: click NAME, screen, wait SECONDS, drive SPEED DRIFT, checkpoint NAME, back, quit");
                     break;
             }
             Engine.Run(Step);
