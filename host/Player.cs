@@ -102,11 +102,16 @@ namespace Host
                     Engine.Frame();
                     Input.touches = new Touch[0];
                     break;
+                case "back":
+                    Input.KeysDown.Add(KeyCode.Escape);
+                    Engine.Frame();
+                    Input.KeysDown.Remove(KeyCode.Escape);
+                    break;
                 case "checkpoint":
                     if (!Checkpoint(arg)) print("no trigger " + arg);
                     break;
                 default:
-                    print("commands: click NAME, screen, wait SECONDS, drive SPEED DRIFT, checkpoint NAME, quit");
+                    print("commands: click NAME, screen, wait SECONDS, drive SPEED DRIFT, checkpoint NAME, back, touch FINGERS, quit");
                     break;
             }
             Engine.Run(Step);

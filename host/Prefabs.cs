@@ -27,7 +27,7 @@ namespace Host
             Resources.AddPrefab("UI/Panel[Customization]", Customization);
             Resources.AddPrefab("UI/Panel[Upgrade]", Upgrade);
             betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
-            multiplayerView = Build.Asset("MultiplayerView", () => Build.Prefab(Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI))));
+            multiplayerView = Build.Asset("MultiplayerView", MultiplayerView);
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
             Resources.AddPrefab("UI/Panel[RightMoneyBar]", Bank);
             Panel("UI/Panel[Settings]");
@@ -195,6 +195,19 @@ namespace Host
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
+            Build.Prefab(root);
+            ui.ScrollViewMultiplayer = ui.ViewBet = null;
+            return root;
+        }
+
+        // The bet modes: drift or time, for silver or gold.
+        static GameObject MultiplayerView()
+        {
+            var root = Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI));
+            var view = root.GetComponent<MapSelectionMultiplayerViewUI>();
+            string[] names = { "BetDrift", "BetTime", "BetDriftGold", "BetTimeGold" };
+            for (int i = 0; i < names.Length; i++)
+                Build.Button(root, names[i], view, "onClick_selectMode", (int)TypeGame.BET_DRIFT + i);
             return Build.Prefab(root);
         }
 
@@ -350,6 +363,15 @@ namespace Host
             Build.Set(board, "modeButtons", modes);
             Build.Set(board, "trackButtons", tracks);
             Build.Button(root, "Close", board, "HideLeaderboard");
+            var table = Build.Child(root, "Table", typeof(ScrollRect), typeof(LeaderboardTable));
+            var scroll = table.GetComponent<ScrollRect>();
+            scroll.viewport = (RectTransform)table.transform;
+            scroll.content = (RectTransform)Build.Child(table, "Rows", typeof(CustomLayout)).transform;
+            Build.Set(table.GetComponent<LeaderboardTable>(), "scroll", scroll);
+            Build.Set(table.GetComponent<LeaderboardTable>(), "layout", scroll.content.GetComponent<CustomLayout>());
+            Build.Set(table.GetComponent<LeaderboardTable>(), "rowsPool", Enumerable.Range(0, 100)
+                .Select(i => Build.Child(scroll.content, "Row" + i, typeof(LeaderboardTableRow)).GetComponent<LeaderboardTableRow>()).ToArray());
+            Build.Set(board, "table", table.GetComponent<LeaderboardTable>());
             return Build.Prefab(root);
         }
 

@@ -83,6 +83,7 @@ namespace Host
             Build.Set(loader, "garageLoadingScreen", garage);
             var race = Build.Child(canvas, "RaceLoading");
             Build.Set(loader, "raceLoadingScreen", race);
+            Build.Child(race, "Tip", typeof(Text), typeof(TipsLoader));
             Build.Set(loader, "gameModeField", Build.Child(race, "GameMode", typeof(Text)).GetComponent<Text>());
             Build.Set(loader, "gameModeDescField", Build.Child(race, "GameModeDesc", typeof(Text)).GetComponent<Text>());
             Build.Set(loader, "trackName", Build.Child(race, "TrackName", typeof(Text)).GetComponent<Text>());
@@ -191,9 +192,16 @@ namespace Host
             Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
             Build.Set(race, "CampainFinishPrefab", Build.Asset("CampainFinish", Prefabs.CampaignFinish));
             Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
-            Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
-            Build.Set(Build.Get<InGameBank>(Resources.Load<GameObject>("host/InGameBank")), "bankPrefab", Resources.Load<GameObject>("UI/Panel[RightMoneyBar]"));
+            var bank = Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>();
+            Build.Set(bank, "bankPrefab", Resources.Load<GameObject>("UI/Panel[RightMoneyBar]"));
+            Build.Set(race, "inGameBankPrefab", bank);
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
+            var pause = canvas.GetComponentsInChildren<RaceUIPauseButton>(true)[0];
+            Build.OnClick((Button)Build.Add(pause.gameObject, typeof(Button)), pause, "clickMyButton");
+            pause.pauseMenu = Build.Child(canvas, "PauseMenu", typeof(PauseM));
+            Build.Button(pause.pauseMenu, "Continue", pause, "ContinueButton");
+            Build.Button(pause.pauseMenu, "ToGarage", world.GetComponentsInChildren<TraceManager>(true)[0], "GoToGarage");
+            pause.pauseMenu.SetActive(false);
             Build.Add(Build.Child(canvas, "InputScaner"), typeof(InputScaner));
             RaceHelpers(canvas);
             if (SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE) Tutorial(Build.Child(canvas, "Tutorial"));
@@ -219,11 +227,25 @@ namespace Host
             Build.Set(table, "placeFields", places);
             Build.Set(score.GetComponent<FinalScoreController>(), "table", table);
             Build.Set(finish, "finalScoreController", score.GetComponent<FinalScoreController>());
+            var final = score.GetComponent<FinalScoreController>();
+            Build.Set(final, "premButton", Build.Button(score, "premium", final, "onClick_premium").gameObject.AddComponent<CanvasGroup>());
+            var adv = Build.Button(score, "doubleReward", final, "onClick_doubleReward");
+            adv.gameObject.AddComponent<CanvasGroup>();
+            Build.Set(final, "showAdvButton", adv);
+            var clip = score.AddComponent<Clip>();
+            clip.target = final;
+            Build.Set(final, "scoreAnimation", clip.animator = Build.Child(score, "ScoreAnimation", typeof(Animator)).GetComponent<Animator>());
+            clip.events = new[] { "timeAnimation", "firstScoreAnimation", "secondScoreAnimation", "cupScoreAnimation", "animationEnded" };
+            finish.ToRestart = new[] { Build.Button(root, "Restart", finish, "onClick_Restart") };
             var bet = Build.Child(root, "FinalScoreBet", typeof(FinalScoreControllerBet));
+            var betScore = bet.GetComponent<FinalScoreControllerBet>();
+            Build.Set(betScore, "premButtons", new[] { Build.Button(bet, "premium", betScore, "onClick_premium").gameObject.AddComponent<CanvasGroup>() });
             Build.Set(finish, "finalScoreControllerBet", bet.GetComponent<FinalScoreControllerBet>());
             score.SetActive(false);
             bet.SetActive(false);
-            return Build.Prefab(root);
+            Build.Prefab(root);
+            Build.Set(bet.GetComponentsInChildren<BetView>(true)[0], "betSlider", null);
+            return root;
         }
 
         // The race's map (the map turns with the car and moves under it, the opponent on the map), the speed bar and the combo letters.

@@ -1,0 +1,120 @@
+using System.Linq;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class RaceTests : GameTest
+{
+    static void Play(params string[] lines)
+    {
+        foreach (var l in lines) Host.Player.Do(l, s => { });
+    }
+
+    // Two laps of the track's checkpoints, drifting at that speed for that long first.
+    static void Race(string track, int speed, int seconds)
+    {
+        Play("click " + track);
+        Until(() => SceneManager.GetActiveScene().name != Loader.GARAGE_SCENE && Host.Player.Car() != null);
+        Play("wait 6", $"drive {speed} 1", $"wait {seconds}", "drive 50 0", "wait 3");
+        for (int i = 0; i < 9; i++) Play("checkpoint Checkpoint" + i % 4);
+        Play("wait 3");
+    }
+
+    [Fact]
+    public void DriftRaceWonPaysEveryOpponentBeatenAndKeepsTheBest()
+    {
+        StartInGarage();
+        var player = ProfileData.Instance.PlayerData;
+        Play("click Go", "click Single", "click Drift");
+        Race("Track1", 600, 30);
+
+        Assert.Equal(5000 + 6750 + 4000, player.PlayerSilver);
+        Assert.Equal(1, player.PlayerLevel);
+        Assert.Equal(18600, player.BestResults["car_1"].bestDrift);
+        var screen = Host.Player.Screen();
+        Assert.Contains("totalScoreField: 18600", screen);
+        Assert.Contains("moneyField: 6750", screen);
+        Play("click Garage");
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
+
+        Play("wait 1", "click Back", "click Go", "click Single", "click Drift", "click Buy1");
+        Assert.Equal(1, player.getTrackLevel(1));
+        Assert.Equal(5000 + 6750 + 4000 - 5000, player.PlayerSilver);
+    }
+
+    [Fact]
+    public void BetAgainstAnotherPlayersGhostIsPaidAndAWinPaysTwiceTheBet()
+    {
+        StartInGarage();
+        var player = ProfileData.Instance.PlayerData;
+        player.PlayerLevel = MapSelectionUI.multiplayerLevelLock;
+        Play("click Go", "click Multiplayer", "click BetDrift", "click Track1", "wait 1");
+        Assert.Contains("messageText: " + Localizator.Get("opponent_not_found"), Host.Player.Screen());
+
+        Play("click closeButton", "click Single", "click Drift");
+        Race("Track1", 100, 10);
+        int ghost = ScoreCounter.Instance.GetTotalScore();
+        Play("click Garage");
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
+        FirebaseController.AuthToken("another-player");
+        Until(() => FirebaseController.PlayerID == "another-player");
+        Play("wait 1", "click Back", "click Go", "click Multiplayer", "click BetDrift", "click Track1", "wait 1");
+        Assert.Contains("betValue: " + BetView.ChosenBet, Host.Player.Screen());
+        int silver = player.PlayerSilver, bet = BetView.ChosenBet;
+        Race("goBet", 150, 10);
+
+        Assert.Contains("TextOpponentScore: " + string.Format(Localizator.Get("ingame_totalscore_numb"), ghost), Host.Player.Screen());
+        Assert.Contains("raceResultEnemy: " + ghost, Host.Player.Screen());
+        Assert.Contains("moneyReward: " + bet * 2, Host.Player.Screen());
+        Assert.Equal(silver + bet, player.PlayerSilver);
+        Play("click lookForNewOpponent");
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && Host.Player.Screen().Any(l => l.StartsWith("betValue: ")));
+    }
+
+    [Fact]
+    public void LockedTrackIsBoughtOnConfirmAndATimeRaceStartsThroughTheLoadingScreenForOneFuel()
+    {
+        StartInGarage();
+        var player = ProfileData.Instance.PlayerData;
+        Play("click Go", "click Single", "click Time", "click Buy11");
+        Assert.Contains("[openBank]", Host.Player.Screen());
+        Assert.DoesNotContain(11, player.purchasedTraces);
+        Play("click Buy2", "click yes");
+        Assert.Equal(3000, player.PlayerSilver);
+        Assert.Contains(2, player.purchasedTraces);
+
+        Play("click Track2");
+        Assert.Equal(Loader.LOADING_SCENE, SceneManager.GetActiveScene().name);
+        var screen = Host.Player.Screen();
+        Assert.Contains("GameMode: " + Localizator.Get("gamemode_time"), screen);
+        Assert.Contains("TrackDir: " + Localizator.Get("loading_reverse"), screen);
+        Assert.Contains(screen, l => l.StartsWith("Tip: "));
+        Assert.Equal(9, player.FuelCount);
+        Until(() => SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE);
+    }
+
+    [Fact]
+    public void LeaderboardShowsTheTopRowsAndMyPlaceByModeAndTrack()
+    {
+        StartInGarage();
+        var board = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child("leaderboard");
+        for (int i = 1; i <= 4; i++)
+            board.Child("p" + i).Child("_0_1").SetRawJsonValueAsync($"{{\"Username\":\"P{i}\",\"Score\":{(i < 4 ? 1400 + i * 200 : 500)},\"CarId\":1,\"CarRating\":1}}");
+        Play("click Go", "click Single", "click Drift");
+        Race("Track1", 100, 10);
+        int mine = ScoreCounter.Instance.GetTotalScore();
+        Assert.InRange(mine, 1001, 1499);
+        Assert.Equal(5000 + (int)System.Math.Ceiling(mine / 1500f * 150 * 0.5f), ProfileData.Instance.PlayerData.PlayerSilver);
+        Play("click Garage");
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
+
+        Play("wait 1", "click Back", "click Leaderboard", "wait 1");
+        Assert.Contains("score: " + mine, Host.Player.Screen());
+        Play("click TrackBoard1", "wait 1");
+        var row = UnityEngine.Object.FindObjectsOfType(typeof(LeaderboardTableRow)).Cast<LeaderboardTableRow>()
+            .Single(r => r.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.name == "place" && t.text == "4"));
+        Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.name == "score" && t.text == mine.ToString());
+        Assert.Contains("score: 2000", Host.Player.Screen());
+        Play("click TimeBoard", "wait 1");
+        Assert.DoesNotContain("score: 2000", Host.Player.Screen());
+    }
+}
