@@ -26,7 +26,7 @@ namespace UnityEngine
 
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsResolver(), ReferenceLoopHandling = ReferenceLoopHandling.Ignore };
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
-        public static T FromJson<T>(string json) { var o = JsonConvert.DeserializeObject<T>(json, settings); Fill(o, 0); return o; }
+        public static T FromJson<T>(string json) { object o = JsonConvert.DeserializeObject<T>(json, settings); Fill(o, 0); return (T)o; }
 
         static List<FieldInfo> SerializedFields(Type type)
         {
