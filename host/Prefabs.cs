@@ -42,8 +42,8 @@ namespace Host
                 Scenes.Tutorial(root);
                 return Build.Prefab(root);
             });
-            Panel("Chests/Box01", "ChestModelController");
-            Panel("Chests/Box02", "ChestModelController");
+            Resources.AddPrefab("Chests/Box01", () => Chest("Box01"));
+            Resources.AddPrefab("Chests/Box02", () => Chest("Box02"));
             var data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
             foreach (var car in data["Automobile"])
             {
@@ -161,12 +161,50 @@ namespace Host
             return Build.Prefab(root);
         }
 
+        // A chest model: three card places whose animators play the opening up to "PushMe", the camera and the card model.
+        static GameObject Chest(string name)
+        {
+            var root = Build.Root(name, typeof(ChestModelController), typeof(Animator));
+            var chest = root.GetComponent<ChestModelController>();
+            var places = Enumerable.Range(0, 3).Select(i => Build.Child(root, "CardPlace" + i, typeof(Animator), typeof(AnimatorClip))).ToArray();
+            Build.Set(chest, "animator", root.GetComponent<Animator>());
+            Build.Set(chest, "cardsAnimators", places.Select(p => p.GetComponent<Animator>()).ToArray());
+            Build.Set(chest, "lastCardAnimator", places[2].GetComponent<Animator>());
+            Build.Set(chest, "CardsDummy", places.Select(p => p.transform).ToArray());
+            var card = Build.Asset("Card", () =>
+            {
+                var c = Build.Root("Card", typeof(CardModelController), typeof(MeshRenderer));
+                c.GetComponent<MeshRenderer>().materials = new[] { new Material(), new Material() };
+                Build.Set(c.GetComponent<CardModelController>(), "cardTitle", Build.Child(c, "CardTitle", typeof(Text)).GetComponent<Text>());
+                Build.Set(c.GetComponent<CardModelController>(), "cardValue", Build.Child(c, "CardValue", typeof(Text)).GetComponent<Text>());
+                Build.Set(c.GetComponent<CardModelController>(), "openPrice", Build.Child(Build.Child(c, "CardPrice"), "CardPriceText", typeof(Text)).GetComponent<Text>());
+                return Build.Prefab(c);
+            }).GetComponent<CardModelController>();
+            foreach (var f in new[] { "blueCard", "cyanCard", "greenCard", "orangeCard", "redCard", "violetCard" }) Build.Set(chest, f, card);
+            Build.Set(chest, "cam", Build.Child(root, "ChestCamera", typeof(Camera)).GetComponent<Camera>());
+            return Build.Prefab(root);
+        }
+
         static GameObject Car(string nameId)
         {
             var root = Build.Root(nameId, typeof(Rigidbody), typeof(BoxCollider), typeof(RCC_CarControllerV3), typeof(Car));
             root.GetComponent<Car>().NameId = nameId;
             root.tag = "Player";
             return Build.Prefab(root);
+        }
+    }
+
+    // What the animator controller does on its own: after the clip's length (at the animator's speed) it is in the clip's last state.
+    public class AnimatorClip : MonoBehaviour
+    {
+        public string state = "PushMe";
+        public float length = 3f;
+        float t;
+
+        void Update()
+        {
+            var animator = GetComponent<Animator>();
+            if ((t += Time.deltaTime * animator.speed) >= length) animator.Play(state);
         }
     }
 }

@@ -128,6 +128,9 @@ namespace Host
             foreach (var t in Types("RewardPanel", "NotEnoughMoneyUI", "FuelPanel", "ErrorPanel", "PurchasePanel", "ChestsPopup", "PurchaseUI"))
                 Build.Add(Build.Child(canvas, t.Name), t);
             Build.Add(Build.Child(canvas, "LoadingOverlay", typeof(CanvasGroup)), typeof(LoadingOverlay));
+            Chests(canvas.GetComponentsInChildren<ChestsPopup>(true)[0]);
+            var poor = canvas.GetComponentsInChildren<NotEnoughMoneyUI>(true)[0];
+            Build.Set(poor, "closeButton", Build.Button(poor.gameObject, "CloseNotEnoughMoney", poor, "hide"));
             Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
             var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
             Build.Set(adv, "btn", ui.FreeGold);
@@ -139,6 +142,44 @@ namespace Host
             var world = Build.Root("World", Types("Spawn", "reflectionCustom", "BuyManager"));
             Build.Child(world, "TournamentCamera", typeof(Camera)).tag = "TournamentCamera";
             Build.Scene(world, canvas);
+        }
+
+        // The chests popup: the choice of a chest, its rewards and price, then the three cards to take and the buttons to open more.
+        static void Chests(ChestsPopup popup)
+        {
+            T Text<T>(GameObject parent, string name) where T : Component => Build.Child(parent, name, typeof(T)).GetComponent<T>();
+            var choose = Build.Child(popup, "ChooseChest");
+            Build.Button(choose, "ClassicChest", "chest_classic", popup, "onClick_openChestSimple");
+            Build.Button(choose, "PremiumChest", "chest_premium", popup, "onClick_openChestGold");
+            var rewards = Build.Child(popup, "ChestRewards");
+            var layout = Build.Child(rewards, "ChestRewardsList");
+            var item = (ChestRewardItemUI)Build.Add(Build.Child(layout, "ChestReward"), typeof(ChestRewardItemUI));
+            Build.NoClick(item, "onClick");
+            Build.Set(item, "textField", Text<Text>(item.gameObject, "ChestRewardValue"));
+            var gold = Build.Button(rewards, "BuyPremiumChest", popup, "onClick_purchaseChest", true);
+            var silver = Build.Button(rewards, "BuyClassicChest", popup, "onClick_purchaseChest", true);
+            var cards = Build.Child(popup, "ChestCards");
+            var more = new[] { Build.Button(cards, "OpenMorePremium", popup, "onClick_openMore"), Build.Button(cards, "OpenMoreClassic", popup, "onClick_openMore") };
+            var mine = new ChestRewardItemUI[3];
+            var prices = new Text[3];
+            var chosen = new Text[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var card = Build.Button(cards, "Card" + i);
+                mine[i] = (ChestRewardItemUI)Build.Add(card.gameObject, typeof(ChestRewardItemUI));
+                Build.OnClick(card, mine[i], "onClick");
+                prices[i] = Text<Text>(Build.Child(cards, "CardPrice" + i), "CardPriceText" + i);
+                chosen[i] = Text<Text>(cards, "YourChoice" + i);
+            }
+            object[,] fields = { { "StepChoseChestType", choose }, { "StepShowRewards", rewards }, { "StepShowMyRewards", cards },
+                { "backButton", Build.Button(popup.gameObject, "CloseChests", popup, "hide") }, { "layout", layout.transform },
+                { "goldButton", gold }, { "silverButton", silver }, { "goldPrice", Text<Text>(gold.gameObject, "PremiumChestPrice") },
+                { "silverPrice", Text<Text>(silver.gameObject, "ClassicChestPrice") }, { "chestNameField", Text<Text>(rewards, "ChestName") },
+                { "itemTemplate", item }, { "myRewards", mine }, { "OpenCardButtons", mine.Select(c => c.GetComponent<Button>()).ToArray() }, { "CardsPrices", prices }, { "YourChose", chosen },
+                { "OpenMoreGold", more[0] }, { "OpenMoreSilver", more[1] }, { "OpenMoreGoldPrice", Text<Text>(more[0].gameObject, "OpenMorePremiumPrice") },
+                { "OpenMoreSilverPrice", Text<Text>(more[1].gameObject, "OpenMoreClassicPrice") },
+                { "skipAnimationButton", Build.Button(cards, "SkipAnimation", popup, "onClick_skipAnimation") }, { "chooseCard", Text<Text>(cards, "ChooseCard") } };
+            for (int i = 0; i < fields.GetLength(0); i++) Build.Set(popup, (string)fields[i, 0], fields[i, 1]);
         }
 
         static void Track()

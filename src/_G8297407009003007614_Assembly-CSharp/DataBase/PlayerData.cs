@@ -247,6 +247,8 @@ namespace DataBase
 
 		public bool SpendMoney(Price price, MoneySource source = MoneySource.Unknown)
 		{
+			if (!CheckMoney(price))
+				return false;
 			if(price.MoneyType == MoneyType.Detail)
 				SpendDetails(price.MoneySubIndex, price.PriceCount);
 			else 

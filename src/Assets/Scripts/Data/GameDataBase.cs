@@ -351,7 +351,7 @@ public class GameDataBase
                 previous = reward.Culmitive;
             }
             var randomWeight = UnityEngine.Random.Range(0f, 1f) * array[array.Length - 1].Culmitive;
-            chest.TakenRewards[i] = array.LastOrDefault(x => x.Culmitive <= randomWeight);
+            chest.TakenRewards[i] = array.FirstOrDefault(x => randomWeight < x.Culmitive);
             if (chest.TakenRewards[i] == null)
             {
                 chest.TakenRewards[i] = array[0];
