@@ -25,7 +25,7 @@ namespace Host
             Panel("UI/Panel[RightMoneyBar]", "BankUI");
             Panel("UI/Panel[Settings]");
             Resources.AddPrefab("UI/Panel[Leaderboard]", Leaderboard);
-            Panel("UI/Panel[DailyGift]", "DailyGiftController");
+            Resources.AddPrefab("UI/Panel[DailyGift]", DailyGift);
             Resources.AddPrefab("UI/Panel[Tournament]", () =>
             {
                 var root = Build.Root("Panel[Tournament]", typeof(UITournament));
@@ -182,6 +182,21 @@ namespace Host
             }).GetComponent<CardModelController>();
             foreach (var f in new[] { "blueCard", "cyanCard", "greenCard", "orangeCard", "redCard", "violetCard" }) Build.Set(chest, f, card);
             Build.Set(chest, "cam", Build.Child(root, "ChestCamera", typeof(Camera)).GetComponent<Camera>());
+            return Build.Prefab(root);
+        }
+
+        // The daily gift: a line per day made from its template, the take and take-double buttons (the panel adds their calls itself).
+        static GameObject DailyGift()
+        {
+            var root = Build.Root("Panel[DailyGift]", typeof(DailyGiftController));
+            var daily = root.GetComponent<DailyGiftController>();
+            var days = Build.Child(root, "Days");
+            Build.Set(daily, "content", days.transform);
+            Build.Set(daily, "dayTemplate", Build.Child(days, "Day", typeof(Text)).GetComponent<Text>());
+            Build.Set(daily, "takeButton", Build.Button(root, "Take"));
+            Build.Set(daily, "take2XButton", Build.Button(root, "TakeDouble"));
+            Build.NoClick(daily, "onClick_take");
+            Build.NoClick(daily, "onClick_take2X");
             return Build.Prefab(root);
         }
 

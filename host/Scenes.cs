@@ -131,6 +131,7 @@ namespace Host
             Chests(canvas.GetComponentsInChildren<ChestsPopup>(true)[0]);
             var poor = canvas.GetComponentsInChildren<NotEnoughMoneyUI>(true)[0];
             Build.Set(poor, "closeButton", Build.Button(poor.gameObject, "CloseNotEnoughMoney", poor, "hide"));
+            Fuel(canvas.GetComponentsInChildren<FuelPanel>(true)[0]);
             Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
             var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
             Build.Set(adv, "btn", ui.FreeGold);
@@ -180,6 +181,16 @@ namespace Host
                 { "OpenMoreSilverPrice", Text<Text>(more[1].gameObject, "OpenMoreClassicPrice") },
                 { "skipAnimationButton", Build.Button(cards, "SkipAnimation", popup, "onClick_skipAnimation") }, { "chooseCard", Text<Text>(cards, "ChooseCard") } };
             for (int i = 0; i < fields.GetLength(0); i++) Build.Set(popup, (string)fields[i, 0], fields[i, 1]);
+        }
+
+        // The fuel panel: count, timer, refill price and its buttons (the panel adds their calls itself).
+        static void Fuel(FuelPanel panel)
+        {
+            foreach (var (field, name) in new[] { ("fuelCountText", "FuelPanelCount"), ("timerText", "FuelTimer"), ("priceText", "RefillPrice") })
+                Build.Set(panel, field, Build.Child(panel, name, typeof(Text)).GetComponent<Text>());
+            Build.Set(panel, "refillButton", Build.Button(panel.gameObject, "Refill"));
+            Build.Set(panel, "closeButton", Build.Button(panel.gameObject, "CloseFuel"));
+            Build.NoClick(panel, "onClick_refill");
         }
 
         static void Track()

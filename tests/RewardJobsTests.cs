@@ -53,4 +53,49 @@ public class RewardJobsTests : GameTest
         float total = chest.Rewards.Sum(r => r.Weight);
         foreach (var r in chest.Rewards) Assert.InRange(counts[r] / 3000f, r.Weight / total - 0.04f, r.Weight / total + 0.04f);
     }
+
+    [Fact]
+    public void DailyGiftIsTakenDoubleAfterAnAdAndTheNextDaysGiftOpensByItselfAfterTheDaySwitch()
+    {
+        StartInGarage();
+        var daily = GameData.Instance.GameDataBase.DailyRewards;
+        Press("Daily");
+        Assert.Contains($"Day(Clone): Day 1: {daily[0].Value} {daily[0].GetTranslation()} {Localizator.Get("daily_pickup")}", Screen());
+        Assert.Contains($"Day(Clone): Day 3: {Localizator.Get("fuel_full_tank")}", Screen());
+        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        Press("TakeDouble", "Daily");
+        Assert.Equal(silver + 2 * daily[0].Value, Me.PlayerSilver);
+        Assert.False(Click("Take"));
+        Press("Back");
+
+        Me.PlayerNextUnixTime = NetworkTime.NowCached - 1;
+        Loader.Instance.LoadGarage();
+        Until(() => Screen().Contains($"Day(Clone): Day 2: {daily[1].Value} {daily[1].GetTranslation()} {Localizator.Get("daily_pickup")}"));
+        Press("Take");
+        Assert.Equal(gold + daily[1].Value, Me.PlayerGold);
+        Assert.Equal(2, Me.PlayerDayCounter);
+    }
+
+    [Fact]
+    public void RaceSpendsFuelWhichComesBackWithTheTimerAndWithNoneLeftTheFuelPanelOpens()
+    {
+        StartInGarage();
+        var fuel = GameData.Instance.GameDataBase.FuelData;
+        Press("Go", "Single", "Drift", "Track1");
+        Assert.Equal(fuel.MaxCount - 1, Me.FuelCount);
+        Loader.Instance.LoadGarage();
+        Until(() => Screen().Contains("[Fuel]"));
+        Press("Fuel");
+        Wait(1f);
+        Assert.Contains(Screen(), l => l.StartsWith("FuelTimer: " + Localizator.Get("fuel_next_fuel_after") + " 00:09:5"));
+        Me.LastFuelRestore -= TimeSpan.FromSeconds(fuel.SecondsToRestore1).Ticks;
+        Wait(1f);
+        Assert.Contains($"FuelPanelCount: {fuel.MaxCount}/{fuel.MaxCount}", Screen());
+
+        Press("CloseFuel");
+        Assert.True(Me.SpendFuel(fuel.MaxCount));
+        Press("Go", "Single", "Drift");
+        Assert.Contains("FuelPanelCount: 0/" + fuel.MaxCount, Screen());
+        Assert.Equal(Loader.GARAGE_SCENE, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
 }

@@ -42,10 +42,25 @@ public class DailyGiftController : MonoBehaviour
         {
             Text item = Instantiate(dayTemplate, content);
             item.gameObject.SetActive(true);
-            item.text = string.Format("{0} {1}: {2} {3}{4}", Localizator.Get("daily_day"), i + 1, rewards[i].Value, rewards[i].GetTranslation(),
+            item.text = string.Format("{0} {1}: {2}{3}", Localizator.Get("daily_day"), i + 1, describe(rewards[i]),
                 taken[i] ? " " + Localizator.Get("daily_pickuped") : i == day && reward != null ? " " + Localizator.Get("daily_pickup") : "");
         }
         takeButton.interactable = take2XButton.interactable = reward != null;
+    }
+
+    static string describe(Reward r)
+    {
+        switch (r.Type)
+        {
+            case GiftType.Fuel:
+                return Localizator.Get("fuel_full_tank");
+            case GiftType.Chest:
+                return r.Value + " " + Localizator.Get(r.SubIndex == (int)ChestType.Premium ? "chest_premium" : "chest_classic");
+            case GiftType.Premium:
+                return r.Value + " " + Localizator.Get("hours") + " " + r.GetTranslation();
+            default:
+                return r.Value + " " + r.GetTranslation();
+        }
     }
 
     public void onClick_take()
