@@ -132,9 +132,13 @@ namespace Host
             var poor = canvas.GetComponentsInChildren<NotEnoughMoneyUI>(true)[0];
             Build.Set(poor, "closeButton", Build.Button(poor.gameObject, "CloseNotEnoughMoney", poor, "hide"));
             Fuel(canvas.GetComponentsInChildren<FuelPanel>(true)[0]);
+            var reward = canvas.GetComponentsInChildren<RewardPanel>(true)[0];
+            Build.Set(reward, "textValueField", Build.Child(reward, "RewardValue", typeof(Text)).GetComponent<Text>());
+            reward.showAdvButton = Build.Button(reward.gameObject, "DoubleReward", reward, "onClick_doubleReward");
             Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
             var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
             Build.Set(adv, "btn", ui.FreeGold);
+            Build.Set(adv, "timer", Build.Child(ui.FreeGold, "FreeGoldTimer", typeof(Text)).GetComponent<Text>());
             Build.OnClick(ui.FreeGold, adv, "onClick");
             Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
 

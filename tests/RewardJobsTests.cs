@@ -84,8 +84,8 @@ public class RewardJobsTests : GameTest
         Press("Go", "Single", "Drift", "Track1");
         Assert.Equal(fuel.MaxCount - 1, Me.FuelCount);
         Loader.Instance.LoadGarage();
-        Until(() => Screen().Contains("[Fuel]"));
-        Press("Fuel");
+        Until(() => Screen().Contains("[Take]"));
+        Press("Back", "Fuel");
         Wait(1f);
         Assert.Contains(Screen(), l => l.StartsWith("FuelTimer: " + Localizator.Get("fuel_next_fuel_after") + " 00:09:5"));
         Me.LastFuelRestore -= TimeSpan.FromSeconds(fuel.SecondsToRestore1).Ticks;
@@ -97,5 +97,28 @@ public class RewardJobsTests : GameTest
         Press("Go", "Single", "Drift");
         Assert.Contains("FuelPanelCount: 0/" + fuel.MaxCount, Screen());
         Assert.Equal(Loader.GARAGE_SCENE, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void GoldForAnAdIsGivenAfterTheAdThenWaitsForTheIntervalAtMostFiveADay()
+    {
+        StartInGarage();
+        var db = GameData.Instance.GameDataBase;
+        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        for (int i = 0; i < 5; i++)
+        {
+            Press("FreeGold");
+            Assert.Contains("RewardValue: " + db.VideoRewards[i % db.VideoRewards.Count].Value, Screen());
+            Press("yes");
+            Assert.False(Click("FreeGold"));
+            if (i < 4) Assert.Contains(Screen(), l => l.StartsWith("FreeGoldTimer: 00:09:5"));
+            PlayerPrefs.SetString("lastFreeRewardTime", (NetworkTime.NowCached - db.AdvRewardInterval - 1).ToString());
+            Wait(1f);
+        }
+        Assert.False(Click("FreeGold"));
+        long left = 86400 - NetworkTime.NowCached % 86400;
+        Assert.Contains(Screen(), l => l.StartsWith($"FreeGoldTimer: {left / 3600:00}:{left / 60 % 60:00}"));
+        Assert.Equal(silver + 2 * db.VideoRewards[0].Value + db.VideoRewards[2].Value, Me.PlayerSilver);
+        Assert.Equal(gold + 2 * db.VideoRewards[1].Value, Me.PlayerGold);
     }
 }
