@@ -121,4 +121,22 @@ public class RewardJobsTests : GameTest
         Assert.Equal(silver + 2 * db.VideoRewards[0].Value + db.VideoRewards[2].Value, Me.PlayerSilver);
         Assert.Equal(gold + 2 * db.VideoRewards[1].Value, Me.PlayerGold);
     }
+
+    [Fact]
+    public void GarageSchedulesFuelDailyAndComebackNotificationsOutOfTheNight()
+    {
+        StartInGarage();
+        Press("Daily", "Take", "Go", "Single", "Drift", "Track1");
+        var sent = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.ToDictionary(n => n.Message, n => n.Delay);
+        Assert.Equal(new[] { "notification_full_fuel_tank", "notification_daily_bonus_is_ready", "notification_first_comeback", "notification_second_comeback" }
+            .Select(Localizator.Get), sent.Keys);
+        Assert.Equal(3, sent[Localizator.Get("notification_first_comeback")].TotalDays, 5);
+        Assert.Equal(7, sent[Localizator.Get("notification_second_comeback")].TotalDays, 5);
+        var fuel = sent[Localizator.Get("notification_full_fuel_tank")];
+        var daily = sent[Localizator.Get("notification_daily_bonus_is_ready")];
+        Assert.True(fuel.TotalSeconds >= GameData.Instance.GameDataBase.FuelData.SecondsToRestore1 + 9);
+        Assert.True(daily.TotalSeconds >= Me.PlayerNextUnixTime - NetworkTime.NowCached - 1);
+        foreach (var at in new[] { fuel, daily }.Select(d => (DateTime.Now + d).TimeOfDay))
+            Assert.InRange(at, TimeSpan.FromHours(9) - TimeSpan.FromSeconds(2), TimeSpan.FromHours(21) + TimeSpan.FromSeconds(2));
+    }
 }
