@@ -132,6 +132,7 @@ namespace Host
             var poor = canvas.GetComponentsInChildren<NotEnoughMoneyUI>(true)[0];
             Build.Set(poor, "closeButton", Build.Button(poor.gameObject, "CloseNotEnoughMoney", poor, "hide"));
             Fuel(canvas.GetComponentsInChildren<FuelPanel>(true)[0]);
+            ServerGift(Build.Add(Build.Child(canvas, "TournamentRewardsPanel"), typeof(TournamentRewardsPanel)));
             var reward = canvas.GetComponentsInChildren<RewardPanel>(true)[0];
             Build.Set(reward, "textValueField", Build.Child(reward, "RewardValue", typeof(Text)).GetComponent<Text>());
             reward.showAdvButton = Build.Button(reward.gameObject, "DoubleReward", reward, "onClick_doubleReward");
@@ -195,6 +196,15 @@ namespace Host
             Build.Set(panel, "refillButton", Build.Button(panel.gameObject, "Refill"));
             Build.Set(panel, "closeButton", Build.Button(panel.gameObject, "CloseFuel"));
             Build.NoClick(panel, "onClick_refill");
+        }
+
+        // The panel of a gift the server left for the player: a slot of value and icon per reward, and its ok button.
+        static void ServerGift(Component panel)
+        {
+            var slots = Enumerable.Range(0, 3).Select(i => Build.Child(panel, "ServerGift" + i)).ToArray();
+            Build.Set(panel, "textValueField", slots.Select((s, i) => Build.Child(s, "ServerGiftValue" + i, typeof(Text)).GetComponent<Text>()).ToArray());
+            Build.Set(panel, "imageValueField", slots.Select(s => (Image)Build.Add(s, typeof(Image))).ToArray());
+            Build.Button(panel.gameObject, "ServerGiftOk", panel, "onClick_yes");
         }
 
         static void Track()

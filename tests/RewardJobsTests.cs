@@ -139,4 +139,23 @@ public class RewardJobsTests : GameTest
         foreach (var at in new[] { fuel, daily }.Select(d => (DateTime.Now + d).TimeOfDay))
             Assert.InRange(at, TimeSpan.FromHours(9) - TimeSpan.FromSeconds(2), TimeSpan.FromHours(21) + TimeSpan.FromSeconds(2));
     }
+
+    [Fact]
+    public void ServerGiftShowsOnceGivesItsRewardsOnceAndIsRemoved()
+    {
+        StartInGarage();
+        var node = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child("usersDynamicData").Child(FirebaseController.PlayerID);
+        node.SetRawJsonValueAsync("{\"id\":5,\"Rewards\":[{\"Value\":1000},{\"SubIndex\":1,\"Value\":7}]}");
+        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        for (int launch = 0; launch < 2; launch++)
+        {
+            Engine.Reset();
+            StartInGarage();
+            Assert.Equal(launch == 0, Screen().Contains("ServerGiftValue1: 7"));
+            Assert.Equal(silver + 1000, Me.PlayerSilver);
+            Assert.Equal(gold + 7, Me.PlayerGold);
+            Assert.Null(node.GetValueAsync().Result.GetRawJsonValue());
+            node.SetRawJsonValueAsync("{\"id\":5,\"Rewards\":[{\"Value\":1000},{\"SubIndex\":1,\"Value\":7}]}");
+        }
+    }
 }
