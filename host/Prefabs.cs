@@ -33,7 +33,7 @@ namespace Host
                 return Build.Prefab(root);
             });
             Panel("Campain/Panel[Campain]", "UICampainController");
-            Panel("UI/Panel[Assessment]", "AssessmentPanel");
+            Resources.AddPrefab("UI/Panel[Assessment]", Assessment);
             Panel("UI/Canvas-prem popup", "PremPanel");
             Panel("UI/Quest[Farm]");
             Resources.AddPrefab("Tutorial/CanvasTutorial", () =>
@@ -197,6 +197,23 @@ namespace Host
             Build.Set(daily, "take2XButton", Build.Button(root, "TakeDouble"));
             Build.NoClick(daily, "onClick_take");
             Build.NoClick(daily, "onClick_take2X");
+            return Build.Prefab(root);
+        }
+
+        // The rate-us popup: the question with yes and no, then five stars, rate and close (the panel adds their calls itself).
+        static GameObject Assessment()
+        {
+            var root = Build.Root("Panel[Assessment]", typeof(AssessmentPanel));
+            var panel = root.GetComponent<AssessmentPanel>();
+            panel.HeaderText = Build.Child(root, "RateHeader", typeof(Text)).GetComponent<Text>();
+            panel.StarsPanel = Build.Child(root, "Stars");
+            panel.Star = Enumerable.Range(1, 5).Select(i => Build.Button(panel.StarsPanel, "Star" + i)).ToArray();
+            panel.Yes = Build.Button(root, "Yes");
+            panel.No = Build.Button(root, "No");
+            panel.Rate = Build.Button(root, "Rate");
+            panel.Close = Build.Button(root, "CloseRate");
+            panel.Mask = (UnityEngine.UI.Extensions.SoftMaskScript)Build.Add(root, typeof(UnityEngine.UI.Extensions.SoftMaskScript));
+            panel.Mask.target = new Graphic[] { panel.StarsPanel.AddComponent<Image>() };
             return Build.Prefab(root);
         }
 

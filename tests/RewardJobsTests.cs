@@ -158,4 +158,30 @@ public class RewardJobsTests : GameTest
             node.SetRawJsonValueAsync("{\"id\":5,\"Rewards\":[{\"Value\":1000},{\"SubIndex\":1,\"Value\":7}]}");
         }
     }
+
+    // As the finish of a won bet or campaign race does.
+    static void RateAfterAWin() =>
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Panel[Assessment]")).transform.SetParent(UnityEngine.Object.FindObjectOfType<Canvas>().transform, false);
+
+    [Fact]
+    public void RateUsFiveStarsOpensTheStoreAndDoesNotComeBackWhileNoPutsItOff()
+    {
+        StartInGarage();
+        RateAfterAWin();
+        Wait(0.5f);
+        Assert.Contains("RateHeader: " + Localizator.Get("rate_funthisgame"), Screen());
+        Press("No");
+        Assert.DoesNotContain("[Yes]", Screen());
+        Assert.Equal((0, 10), (PlayerPrefs.GetInt("Rated"), PlayerPrefs.GetInt("Delay")));
+
+        RateAfterAWin();
+        Press("Yes", "Star4");
+        Assert.Contains("RateHeader: " + Localizator.Get("rate_ratethisgame"), Screen());
+        Press("Star5", "Rate");
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.example.racinggame", Application.LastOpenedUrl);
+        Assert.Equal((1, 0), (PlayerPrefs.GetInt("Rated"), PlayerPrefs.GetInt("Delay")));
+        RateAfterAWin();
+        Wait(0.5f);
+        Assert.DoesNotContain("[Yes]", Screen());
+    }
 }

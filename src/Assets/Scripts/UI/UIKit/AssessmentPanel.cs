@@ -95,7 +95,7 @@ public class AssessmentPanel : MonoBehaviour
 
             PlayerPrefs.SetInt("Rated", 1);
             PlayerPrefs.SetInt("Delay", 0);
-            No.onClick.Invoke();
+            Destroy(gameObject);
         }
         else
         {
