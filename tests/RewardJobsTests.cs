@@ -184,4 +184,24 @@ public class RewardJobsTests : GameTest
         Wait(0.5f);
         Assert.DoesNotContain("[Yes]", Screen());
     }
+
+    [Fact]
+    public void ExperiencePastTheLevelsNeedRaisesTheLevelGivesItsRewardsAndShowsThem()
+    {
+        StartInGarage();
+        var level = GameData.Instance.GameDataBase.Levels[1];
+        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        Press("Go", "Single", "Drift", "Track1");
+        Until(() => RaceCanvasManager.FindObjectOfType<RaceCanvasManager>() != null);
+        Me.AddExp(level.ExpToLevel + 30);
+        RaceCanvasManager.CheckLevelReward();
+        Wait(0.5f);
+        Assert.Equal((1, 30), (Me.PlayerLevel, Me.PlayerExp));
+        Assert.Equal(silver + level.Reward[0].Value, Me.PlayerSilver);
+        Assert.Equal(gold + level.Reward[1].Value, Me.PlayerGold);
+        Assert.Equal(GameData.Instance.GameDataBase.FuelData.MaxCount, Me.FuelCount);
+        Assert.Contains("levelNumberField: 2", Screen());
+        Assert.Contains("silverValue: " + level.Reward[0].Value, Screen());
+        Assert.Contains("fuelValue: " + Localizator.Get("fuel_full_tank"), Screen());
+    }
 }
