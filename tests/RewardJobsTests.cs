@@ -15,7 +15,7 @@ public class RewardJobsTests : GameTest
     }
 
     [Fact]
-    public void ChestIsBoughtForItsPriceAndItsCardsAreTakenFirstFreeThenForTheirPrice()
+    public void ChestsBoughtOrOwnedOpenAndTheirCardsAreTakenFirstFreeThenForTheirPrice()
     {
         StartInGarage();
         var chest = Db.GetChestByType(ChestType.General);
@@ -29,6 +29,12 @@ public class RewardJobsTests : GameTest
         var cards = new[] { 1, 0 }.Select(i => chest.TakenRewards[ChestModelController.cardsIndexes[i]]).Where(r => r.Type == GiftType.Money);
         Assert.Equal(silver - chest.Price.PriceCount + cards.Where(r => r.SubIndex == 0).Sum(r => r.Value), Me.PlayerSilver);
         Assert.Equal(gold + cards.Where(r => r.SubIndex == 1).Sum(r => r.Value) - chest.CardsPrices[0].PriceCount, Me.PlayerGold);
+
+        Me.AddChests(ChestType.Premium, 1);
+        Loader.Instance.LoadGarage();
+        Until(() => Screen().Contains("[Take]"));
+        Press("Back");
+        Until(() => Screen().Contains("[Card0]") && Me.GetChestsNumber(ChestType.Premium) == 0);
     }
 
     [Fact]
