@@ -20,7 +20,7 @@ public class RewardJobsTests : GameTest
         StartInGarage();
         var chest = Db.GetChestByType(ChestType.General);
         int silver = Me.PlayerSilver, gold = Me.PlayerGold;
-        Press("OpenChest", "PremiumChest", "BuyPremiumChest", "CloseNotEnoughMoney", "CloseChests", "OpenChest", "ClassicChest", "BuyClassicChest");
+        Press("OpenChest", "PremiumChest", "BuyPremiumChest", "CloseNotEnough", "CloseChests", "OpenChest", "ClassicChest", "BuyClassicChest");
         Wait(4f);
         Press("Card1");
         Wait(1.5f);
