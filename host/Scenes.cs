@@ -254,7 +254,7 @@ namespace Host
             Build.Set(race, "finishPrefabBetMode", finish);
             Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
             Build.Set(race, "CampainFinishPrefab", Build.Asset("CampainFinish", Prefabs.CampaignFinish));
-            Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
+            Build.Set(race, "levelRewardPrefab", Build.Asset("LevelReward", LevelReward).GetComponent<LevelRewardsChecker>());
             Build.Set(race, "inGameBankPrefab", Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>());
             Build.Set(Build.Get<InGameBank>(Resources.Load<GameObject>("host/InGameBank")), "bankPrefab", Resources.Load<GameObject>("UI/Panel[RightMoneyBar]"));
             Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
@@ -313,6 +313,22 @@ namespace Host
             tour.Texts = Enumerable.Range(0, 4).Select(i => Build.Child(tour, "DebugTour" + i, typeof(Text)).GetComponent<Text>()).ToArray();
             fps.SetActive(false);
             Build.Get<GameManager>(managers).FPSCounter = fps;
+        }
+
+        // The level-up popup: the new level, a box with its value per reward kind, and its ok button.
+        static GameObject LevelReward()
+        {
+            var root = Build.Root("LevelReward", typeof(LevelRewardsChecker), typeof(Animator));
+            var level = root.GetComponent<LevelRewardsChecker>();
+            Build.Set(level, "levelNumberField", Build.Child(root, "NewLevel", typeof(Text)).GetComponent<Text>());
+            foreach (var kind in new[] { "Gold", "Silver", "Fuel" })
+            {
+                var box = Build.Child(root, kind + "Reward");
+                Build.Set(level, kind.ToLower() + "Container", box);
+                Build.Set(level, kind.ToLower() + "Value", Build.Child(box, kind + "RewardValue", typeof(Text)).GetComponent<Text>());
+            }
+            Build.Button(root, "CloseLevelReward", level, "hide");
+            return Build.Prefab(root);
         }
 
         static GameObject Asset(string name, Type type) => Build.Asset(name, () => Build.Prefab(Build.Root(name, type)));

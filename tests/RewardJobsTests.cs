@@ -181,7 +181,9 @@ public class RewardJobsTests : GameTest
         Wait(0.5f);
         Assert.Equal((1, 30), (Me.PlayerLevel, Me.PlayerExp));
         Assert.Equal(silver + level.Reward[0].Value, Me.PlayerSilver);
-        Assert.Contains("levelNumberField: 2", Screen());
-        Assert.Contains("silverValue: " + level.Reward[0].Value, Screen());
+        Assert.Contains("NewLevel: 2", Screen());
+        Assert.Contains("SilverRewardValue: " + level.Reward[0].Value, Screen());
+        Press("CloseLevelReward");
+        Assert.DoesNotContain("NewLevel: 2", Screen());
     }
 }
