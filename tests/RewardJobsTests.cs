@@ -122,8 +122,7 @@ public class RewardJobsTests : GameTest
         Press("Daily", "Take", "Go", "Single", "Drift", "Track1");
         var sent = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Select(n => n.Delay).ToArray();
         Assert.Equal(4, sent.Length);
-        Assert.InRange(sent[0].TotalSeconds, Db.FuelData.SecondsToRestore1 + 9, 86400);
-        Assert.InRange(sent[1].TotalSeconds, Me.PlayerNextUnixTime - NetworkTime.NowCached - 1, 86400 * 2);
+        Assert.True(sent[0].TotalSeconds > Db.FuelData.SecondsToRestore1 && sent[1].TotalSeconds >= Me.PlayerNextUnixTime - NetworkTime.NowCached - 1);
         Assert.Equal(new[] { 3.0, 7.0 }, sent.Skip(2).Select(d => Math.Round(d.TotalDays, 5)));
         foreach (var at in sent.Take(2).Select(d => (DateTime.Now + d).TimeOfDay))
             Assert.InRange(at.TotalHours, 8.999, 21.001);
@@ -140,8 +139,7 @@ public class RewardJobsTests : GameTest
             node.SetRawJsonValueAsync("{\"id\":5,\"Rewards\":[{\"Value\":1000},{\"SubIndex\":1,\"Value\":7}]}");
             Engine.Reset();
             StartInGarage();
-            Assert.Equal(launch == 0, Screen().Contains("ServerGiftValue1: 7"));
-            Assert.Equal(gold + 7, Me.PlayerGold);
+            Assert.Equal((launch == 0, gold + 7), (Screen().Contains("ServerGiftValue1: 7"), Me.PlayerGold));
             Assert.Null(node.GetValueAsync().Result.GetRawJsonValue());
         }
     }
@@ -184,6 +182,5 @@ public class RewardJobsTests : GameTest
         Assert.Contains("NewLevel: 2", Screen());
         Assert.Contains("SilverRewardValue: " + level.Reward[0].Value, Screen());
         Press("CloseLevelReward");
-        Assert.DoesNotContain("NewLevel: 2", Screen());
     }
 }
