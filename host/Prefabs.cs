@@ -32,7 +32,7 @@ namespace Host
             Resources.AddPrefab("UI/Panel[RightMoneyBar]", Bank);
             Panel("UI/Panel[Settings]");
             Resources.AddPrefab("UI/Panel[Leaderboard]", Leaderboard);
-            Panel("UI/Panel[DailyGift]", "DailyGiftController");
+            Resources.AddPrefab("UI/Panel[DailyGift]", DailyGift);
             Resources.AddPrefab("UI/Panel[Tournament]", () =>
             {
                 var root = Build.Root("Panel[Tournament]", typeof(UITournament));
@@ -48,7 +48,7 @@ namespace Host
                 foreach (var t in new[] { typeof(Image), typeof(RawImage), typeof(Image) }) Build.Child(root, t.Name, t).SetActive(false);
                 return Build.Prefab(root);
             });
-            Panel("UI/Panel[Assessment]", "AssessmentPanel");
+            Resources.AddPrefab("UI/Panel[Assessment]", Assessment);
             Resources.AddPrefab("UI/Canvas-prem popup", () =>
             {
                 var root = Build.Root("Canvas-prem popup", typeof(PremPanel));
@@ -64,8 +64,8 @@ namespace Host
                 Scenes.Tutorial(root);
                 return Build.Prefab(root);
             });
-            Panel("Chests/Box01", "ChestModelController");
-            Panel("Chests/Box02", "ChestModelController");
+            Resources.AddPrefab("Chests/Box01", () => Chest("Box01"));
+            Resources.AddPrefab("Chests/Box02", () => Chest("Box02"));
             var data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
             foreach (var car in data["Automobile"])
             {
@@ -375,6 +375,62 @@ namespace Host
             return Build.Prefab(root);
         }
 
+        // A chest model: three card places whose animators play the opening up to "PushMe", the camera and the card model.
+        static GameObject Chest(string name)
+        {
+            var root = Build.Root(name, typeof(ChestModelController), typeof(Animator));
+            var chest = root.GetComponent<ChestModelController>();
+            var places = Enumerable.Range(0, 3).Select(i => Build.Child(root, "CardPlace" + i, typeof(Animator), typeof(AnimatorClip))).ToArray();
+            Build.Set(chest, "animator", root.GetComponent<Animator>());
+            Build.Set(chest, "cardsAnimators", places.Select(p => p.GetComponent<Animator>()).ToArray());
+            Build.Set(chest, "lastCardAnimator", places[2].GetComponent<Animator>());
+            Build.Set(chest, "CardsDummy", places.Select(p => p.transform).ToArray());
+            var card = Build.Asset("Card", () =>
+            {
+                var c = Build.Root("Card", typeof(CardModelController), typeof(MeshRenderer));
+                c.GetComponent<MeshRenderer>().materials = new[] { new Material(), new Material() };
+                Build.Set(c.GetComponent<CardModelController>(), "cardTitle", Build.Child(c, "CardTitle", typeof(Text)).GetComponent<Text>());
+                Build.Set(c.GetComponent<CardModelController>(), "cardValue", Build.Child(c, "CardValue", typeof(Text)).GetComponent<Text>());
+                Build.Set(c.GetComponent<CardModelController>(), "openPrice", Build.Child(Build.Child(c, "CardPrice"), "CardPriceText", typeof(Text)).GetComponent<Text>());
+                return Build.Prefab(c);
+            }).GetComponent<CardModelController>();
+            foreach (var f in new[] { "blueCard", "cyanCard", "greenCard", "orangeCard", "redCard", "violetCard" }) Build.Set(chest, f, card);
+            Build.Set(chest, "cam", Build.Child(root, "ChestCamera", typeof(Camera)).GetComponent<Camera>());
+            return Build.Prefab(root);
+        }
+
+        // The daily gift: a line per day made from its template, the take and take-double buttons (the panel adds their calls itself).
+        static GameObject DailyGift()
+        {
+            var root = Build.Root("Panel[DailyGift]", typeof(DailyGiftController));
+            var daily = root.GetComponent<DailyGiftController>();
+            var days = Build.Child(root, "Days");
+            Build.Set(daily, "content", days.transform);
+            Build.Set(daily, "dayTemplate", Build.Child(days, "Day", typeof(Text)).GetComponent<Text>());
+            Build.Set(daily, "takeButton", Build.Button(root, "Take"));
+            Build.Set(daily, "take2XButton", Build.Button(root, "TakeDouble"));
+            Build.NoClick(daily, "onClick_take");
+            Build.NoClick(daily, "onClick_take2X");
+            return Build.Prefab(root);
+        }
+
+        // The rate-us popup: the question with yes and no, then five stars, rate and close (the panel adds their calls itself).
+        static GameObject Assessment()
+        {
+            var root = Build.Root("Panel[Assessment]", typeof(AssessmentPanel));
+            var panel = root.GetComponent<AssessmentPanel>();
+            panel.HeaderText = Build.Child(root, "RateHeader", typeof(Text)).GetComponent<Text>();
+            panel.StarsPanel = Build.Child(root, "Stars");
+            panel.Star = Enumerable.Range(1, 5).Select(i => Build.Button(panel.StarsPanel, "Star" + i)).ToArray();
+            panel.Yes = Build.Button(root, "Yes");
+            panel.No = Build.Button(root, "No");
+            panel.Rate = Build.Button(root, "Rate");
+            panel.Close = Build.Button(root, "CloseRate");
+            panel.Mask = (UnityEngine.UI.Extensions.SoftMaskScript)Build.Add(root, typeof(UnityEngine.UI.Extensions.SoftMaskScript));
+            panel.Mask.target = new Graphic[] { panel.StarsPanel.AddComponent<Image>() };
+            return Build.Prefab(root);
+        }
+
         static GameObject Car(string nameId)
         {
             var root = Build.Root(nameId, typeof(Rigidbody), typeof(BoxCollider), typeof(RCC_CarControllerV3), typeof(Car));
@@ -390,6 +446,20 @@ namespace Host
         void Start()
         {
             if (transform.parent != null) gameObject.name = transform.parent.name;
+        }
+    }
+
+    // What the animator controller does on its own: after the clip's length (at the animator's speed) it is in the clip's last state.
+    public class AnimatorClip : MonoBehaviour
+    {
+        public string state = "PushMe";
+        public float length = 3f;
+        float t;
+
+        void Update()
+        {
+            var animator = GetComponent<Animator>();
+            if ((t += Time.deltaTime * animator.speed) >= length) animator.Play(state);
         }
     }
 }

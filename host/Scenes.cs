@@ -144,9 +144,16 @@ namespace Host
             Build.Set(notEnough, "closeButton", Build.Button(notEnough.gameObject, "CloseNotEnough", notEnough, "hide"));
             var purchase = canvas.GetComponentsInChildren<PurchasePanel>(true)[0];
             Build.Set(purchase, "closeButton", Build.Button(purchase.gameObject, "ClosePurchase", purchase, "hide"));
+            Chests(canvas.GetComponentsInChildren<ChestsPopup>(true)[0]);
+            Fuel(canvas.GetComponentsInChildren<FuelPanel>(true)[0]);
+            ServerGift(Build.Add(Build.Child(canvas, "TournamentRewardsPanel"), typeof(TournamentRewardsPanel)));
+            var reward = canvas.GetComponentsInChildren<RewardPanel>(true)[0];
+            Build.Set(reward, "textValueField", Build.Child(reward, "RewardValue", typeof(Text)).GetComponent<Text>());
+            reward.showAdvButton = Build.Button(reward.gameObject, "DoubleReward", reward, "onClick_doubleReward");
             Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
             var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
             Build.Set(adv, "btn", ui.FreeGold);
+            Build.Set(adv, "timer", Build.Child(ui.FreeGold, "FreeGoldTimer", typeof(Text)).GetComponent<Text>());
             Build.OnClick(ui.FreeGold, adv, "onClick");
             Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
 
@@ -155,6 +162,63 @@ namespace Host
             var world = Build.Root("World", Types("Spawn", "reflectionCustom", "BuyManager"));
             Build.Child(world, "TournamentCamera", typeof(Camera)).tag = "TournamentCamera";
             Build.Scene(world, canvas);
+        }
+
+        // The chests popup: the choice of a chest, its rewards and price, then the three cards to take and the buttons to open more.
+        static void Chests(ChestsPopup popup)
+        {
+            T Text<T>(GameObject parent, string name) where T : Component => Build.Child(parent, name, typeof(T)).GetComponent<T>();
+            var choose = Build.Child(popup, "ChooseChest");
+            Build.Button(choose, "ClassicChest", "chest_classic", popup, "onClick_openChestSimple");
+            Build.Button(choose, "PremiumChest", "chest_premium", popup, "onClick_openChestGold");
+            var rewards = Build.Child(popup, "ChestRewards");
+            var layout = Build.Child(rewards, "ChestRewardsList");
+            var item = (ChestRewardItemUI)Build.Add(Build.Child(layout, "ChestReward"), typeof(ChestRewardItemUI));
+            Build.NoClick(item, "onClick");
+            Build.Set(item, "textField", Text<Text>(item.gameObject, "ChestRewardValue"));
+            var gold = Build.Button(rewards, "BuyPremiumChest", popup, "onClick_purchaseChest", true);
+            var silver = Build.Button(rewards, "BuyClassicChest", popup, "onClick_purchaseChest", true);
+            var cards = Build.Child(popup, "ChestCards");
+            var more = new[] { Build.Button(cards, "OpenMorePremium", popup, "onClick_openMore"), Build.Button(cards, "OpenMoreClassic", popup, "onClick_openMore") };
+            var mine = new ChestRewardItemUI[3];
+            var prices = new Text[3];
+            var chosen = new Text[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var card = Build.Button(cards, "Card" + i);
+                mine[i] = (ChestRewardItemUI)Build.Add(card.gameObject, typeof(ChestRewardItemUI));
+                Build.OnClick(card, mine[i], "onClick");
+                prices[i] = Text<Text>(Build.Child(cards, "CardPrice" + i), "CardPriceText" + i);
+                chosen[i] = Text<Text>(cards, "YourChoice" + i);
+            }
+            object[,] fields = { { "StepChoseChestType", choose }, { "StepShowRewards", rewards }, { "StepShowMyRewards", cards },
+                { "backButton", Build.Button(popup.gameObject, "CloseChests", popup, "hide") }, { "layout", layout.transform },
+                { "goldButton", gold }, { "silverButton", silver }, { "goldPrice", Text<Text>(gold.gameObject, "PremiumChestPrice") },
+                { "silverPrice", Text<Text>(silver.gameObject, "ClassicChestPrice") }, { "chestNameField", Text<Text>(rewards, "ChestName") },
+                { "itemTemplate", item }, { "myRewards", mine }, { "OpenCardButtons", mine.Select(c => c.GetComponent<Button>()).ToArray() }, { "CardsPrices", prices }, { "YourChose", chosen },
+                { "OpenMoreGold", more[0] }, { "OpenMoreSilver", more[1] }, { "OpenMoreGoldPrice", Text<Text>(more[0].gameObject, "OpenMorePremiumPrice") },
+                { "OpenMoreSilverPrice", Text<Text>(more[1].gameObject, "OpenMoreClassicPrice") },
+                { "skipAnimationButton", Build.Button(cards, "SkipAnimation", popup, "onClick_skipAnimation") }, { "chooseCard", Text<Text>(cards, "ChooseCard") } };
+            for (int i = 0; i < fields.GetLength(0); i++) Build.Set(popup, (string)fields[i, 0], fields[i, 1]);
+        }
+
+        // The fuel panel: count, timer, refill price and its buttons (the panel adds their calls itself).
+        static void Fuel(FuelPanel panel)
+        {
+            foreach (var (field, name) in new[] { ("fuelCountText", "FuelPanelCount"), ("timerText", "FuelTimer"), ("priceText", "RefillPrice") })
+                Build.Set(panel, field, Build.Child(panel, name, typeof(Text)).GetComponent<Text>());
+            Build.Set(panel, "refillButton", Build.Button(panel.gameObject, "Refill"));
+            Build.Set(panel, "closeButton", Build.Button(panel.gameObject, "CloseFuel"));
+            Build.NoClick(panel, "onClick_refill");
+        }
+
+        // The panel of a gift the server left for the player: a slot of value and icon per reward, and its ok button.
+        static void ServerGift(Component panel)
+        {
+            var slots = Enumerable.Range(0, 3).Select(i => Build.Child(panel, "ServerGift" + i)).ToArray();
+            Build.Set(panel, "textValueField", slots.Select((s, i) => Build.Child(s, "ServerGiftValue" + i, typeof(Text)).GetComponent<Text>()).ToArray());
+            Build.Set(panel, "imageValueField", slots.Select(s => (Image)Build.Add(s, typeof(Image))).ToArray());
+            Build.Button(panel.gameObject, "ServerGiftOk", panel, "onClick_yes");
         }
 
         static void Track()
@@ -191,7 +255,7 @@ namespace Host
             Build.Set(race, "finishPrefabBetMode", finish);
             Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
             Build.Set(race, "CampainFinishPrefab", Build.Asset("CampainFinish", Prefabs.CampaignFinish));
-            Build.Set(race, "levelRewardPrefab", Asset("LevelReward", typeof(LevelRewardsChecker)).GetComponent<LevelRewardsChecker>());
+            Build.Set(race, "levelRewardPrefab", Build.Asset("LevelReward", LevelReward).GetComponent<LevelRewardsChecker>());
             var bank = Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>();
             Build.Set(bank, "bankPrefab", Resources.Load<GameObject>("UI/Panel[RightMoneyBar]"));
             Build.Set(race, "inGameBankPrefab", bank);
@@ -271,6 +335,22 @@ namespace Host
             tour.Texts = Enumerable.Range(0, 4).Select(i => Build.Child(tour, "DebugTour" + i, typeof(Text)).GetComponent<Text>()).ToArray();
             fps.SetActive(false);
             Build.Get<GameManager>(managers).FPSCounter = fps;
+        }
+
+        // The level-up popup: the new level, a box with its value per reward kind, and its ok button.
+        static GameObject LevelReward()
+        {
+            var root = Build.Root("LevelReward", typeof(LevelRewardsChecker), typeof(Animator));
+            var level = root.GetComponent<LevelRewardsChecker>();
+            Build.Set(level, "levelNumberField", Build.Child(root, "NewLevel", typeof(Text)).GetComponent<Text>());
+            foreach (var kind in new[] { "Gold", "Silver", "Fuel" })
+            {
+                var box = Build.Child(root, kind + "Reward");
+                Build.Set(level, kind.ToLower() + "Container", box);
+                Build.Set(level, kind.ToLower() + "Value", Build.Child(box, kind + "RewardValue", typeof(Text)).GetComponent<Text>());
+            }
+            Build.Button(root, "CloseLevelReward", level, "hide");
+            return Build.Prefab(root);
         }
 
         static GameObject Asset(string name, Type type) => Build.Asset(name, () => Build.Prefab(Build.Root(name, type)));

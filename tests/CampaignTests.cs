@@ -36,7 +36,7 @@ public class CampaignTests : GameTest
         Assert.False(Host.Player.Click("Quest2"));
         ProfileData.Instance.PlayerData.FuelCount = 0;
         Play("click Quest1", "click Ok");
-        Assert.Contains("[refillButton]", Screen);
+        Assert.Contains("[Refill]", Screen);
         Assert.Equal(Loader.GARAGE_SCENE, SceneManager.GetActiveScene().name);
     }
 

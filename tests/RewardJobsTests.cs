@@ -1,0 +1,186 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Host.Player;
+
+public class RewardJobsTests : GameTest
+{
+    static DataBase.PlayerData Me => ProfileData.Instance.PlayerData;
+    static GameDataBase Db => GameData.Instance.GameDataBase;
+
+    static void Press(params string[] buttons)
+    {
+        foreach (var b in buttons) { Assert.True(Click(b), b); Wait(0.5f); }
+    }
+
+    [Fact]
+    public void ChestsBoughtOrOwnedOpenAndTheirCardsAreTakenFirstFreeThenForTheirPrice()
+    {
+        StartInGarage();
+        var chest = Db.GetChestByType(ChestType.General);
+        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        Press("OpenChest", "PremiumChest", "BuyPremiumChest", "CloseNotEnough", "CloseChests", "OpenChest", "ClassicChest", "BuyClassicChest");
+        Wait(4f);
+        Press("Card1");
+        Wait(1.5f);
+        Assert.Contains("CardPriceText0: " + chest.CardsPrices[0].PriceCount, Screen());
+        Press("Card0", "yes");
+        var cards = new[] { 1, 0 }.Select(i => chest.TakenRewards[ChestModelController.cardsIndexes[i]]).Where(r => r.Type == GiftType.Money);
+        Assert.Equal(silver - chest.Price.PriceCount + cards.Where(r => r.SubIndex == 0).Sum(r => r.Value), Me.PlayerSilver);
+        Assert.Equal(gold + cards.Where(r => r.SubIndex == 1).Sum(r => r.Value) - chest.CardsPrices[0].PriceCount, Me.PlayerGold);
+
+        Me.AddChests(ChestType.Premium, 1);
+        Loader.Instance.LoadGarage();
+        Until(() => Screen().Contains("[Take]"));
+        Press("Back");
+        Until(() => Screen().Contains("[Card0]") && Me.GetChestsNumber(ChestType.Premium) == 0);
+    }
+
+    [Fact]
+    public void ChestCardsAreRolledByWeight()
+    {
+        StartInGarage();
+        var chest = Db.GetChestByType(ChestType.General);
+        var counts = chest.Rewards.ToDictionary(r => r, r => 0);
+        for (int i = 0; i < 1000; i++)
+        {
+            Db.GenerateChest(chest, 3);
+            foreach (var r in chest.TakenRewards) counts[r]++;
+        }
+        float total = chest.Rewards.Sum(r => r.Weight);
+        foreach (var r in chest.Rewards) Assert.InRange(counts[r] / 3000f - r.Weight / total, -0.04f, 0.04f);
+    }
+
+    [Fact]
+    public void DailyGiftIsTakenDoubleAfterAnAdAndTheNextOpensByItselfAfterTheDaySwitch()
+    {
+        StartInGarage();
+        var daily = Db.DailyRewards;
+        string Day(int i) => $"Day(Clone): Day {i + 1}: {daily[i].Value} {daily[i].GetTranslation()} {Localizator.Get("daily_pickup")}";
+        Press("Daily");
+        Assert.Contains(Day(0), Screen());
+        Assert.Contains("Day(Clone): Day 3: " + Localizator.Get("fuel_full_tank"), Screen());
+        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        Press("TakeDouble", "Daily");
+        Assert.Equal(silver + 2 * daily[0].Value, Me.PlayerSilver);
+        Assert.False(Click("Take"));
+
+        Me.PlayerNextUnixTime = NetworkTime.NowCached - 1;
+        Loader.Instance.LoadGarage();
+        Until(() => Screen().Contains(Day(1)));
+        Press("Take");
+        Assert.Equal(gold + daily[1].Value, Me.PlayerGold);
+    }
+
+    [Fact]
+    public void RaceSpendsFuelWhichComesBackWithTheTimerAndWithNoneLeftTheFuelPanelOpens()
+    {
+        StartInGarage();
+        var fuel = Db.FuelData;
+        Press("Go", "Single", "Drift", "Track1");
+        Loader.Instance.LoadGarage();
+        Until(() => Screen().Contains("[Take]"));
+        Press("Back", "Fuel");
+        Assert.Contains($"FuelPanelCount: {fuel.MaxCount - 1}/{fuel.MaxCount}", Screen());
+        Assert.Contains(Screen(), l => l.StartsWith("FuelTimer: " + Localizator.Get("fuel_next_fuel_after") + " 00:09:5"));
+        Me.LastFuelRestore -= TimeSpan.FromSeconds(fuel.SecondsToRestore1).Ticks;
+        Wait(1f);
+        Assert.Contains($"FuelPanelCount: {fuel.MaxCount}/{fuel.MaxCount}", Screen());
+
+        Press("CloseFuel");
+        Me.SpendFuel(fuel.MaxCount);
+        Press("Go", "Single", "Drift");
+        Assert.Contains("FuelPanelCount: 0/" + fuel.MaxCount, Screen());
+    }
+
+    [Fact]
+    public void GoldForAnAdIsGivenAfterTheAdThenWaitsForTheIntervalAtMostFiveADay()
+    {
+        StartInGarage();
+        int gold = Me.PlayerGold;
+        for (int i = 0; i < 5; i++)
+        {
+            Press("FreeGold");
+            Assert.Contains("RewardValue: " + Db.VideoRewards[i % 3].Value, Screen());
+            Press("yes");
+            Assert.False(Click("FreeGold"));
+            if (i < 4) Assert.Contains(Screen(), l => l.StartsWith("FreeGoldTimer: 00:09:5"));
+            PlayerPrefs.SetString("lastFreeRewardTime", (NetworkTime.NowCached - Db.AdvRewardInterval - 1).ToString());
+            Wait(1f);
+        }
+        Assert.False(Click("FreeGold"));
+        long left = 86400 - NetworkTime.NowCached % 86400;
+        Assert.Contains(Screen(), l => l.StartsWith($"FreeGoldTimer: {left / 3600:00}:{left / 60 % 60:00}"));
+        Assert.Equal(gold + 2 * Db.VideoRewards[1].Value, Me.PlayerGold);
+    }
+
+    [Fact]
+    public void GarageSchedulesFuelDailyAndComebackNotificationsOutOfTheNight()
+    {
+        StartInGarage();
+        Press("Daily", "Take", "Go", "Single", "Drift", "Track1");
+        var sent = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Select(n => n.Delay).ToArray();
+        Assert.Equal(4, sent.Length);
+        Assert.True(sent[0].TotalSeconds > Db.FuelData.SecondsToRestore1 && sent[1].TotalSeconds >= Me.PlayerNextUnixTime - NetworkTime.NowCached - 1);
+        Assert.Equal(new[] { 3.0, 7.0 }, sent.Skip(2).Select(d => Math.Round(d.TotalDays, 5)));
+        foreach (var at in sent.Take(2).Select(d => (DateTime.Now + d).TimeOfDay))
+            Assert.InRange(at.TotalHours, 8.999, 21.001);
+    }
+
+    [Fact]
+    public void ServerGiftShowsOnceGivesItsRewardsOnceAndIsRemoved()
+    {
+        StartInGarage();
+        var node = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child("usersDynamicData").Child(FirebaseController.PlayerID);
+        int gold = Me.PlayerGold;
+        for (int launch = 0; launch < 2; launch++)
+        {
+            node.SetRawJsonValueAsync("{\"id\":5,\"Rewards\":[{\"Value\":1000},{\"SubIndex\":1,\"Value\":7}]}");
+            Engine.Reset();
+            StartInGarage();
+            Assert.Equal((launch == 0, gold + 7), (Screen().Contains("ServerGiftValue1: 7"), Me.PlayerGold));
+            Assert.Null(node.GetValueAsync().Result.GetRawJsonValue());
+        }
+    }
+
+    // As the finish of a won bet or campaign race does.
+    static void RateAfterAWin()
+    {
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UI/Panel[Assessment]")).transform.SetParent(UnityEngine.Object.FindObjectOfType<Canvas>().transform, false);
+        Wait(0.5f);
+    }
+
+    [Fact]
+    public void RateUsFiveStarsOpensTheStoreAndDoesNotComeBackWhileNoPutsItOff()
+    {
+        StartInGarage();
+        RateAfterAWin();
+        Assert.Contains("RateHeader: " + Localizator.Get("rate_funthisgame"), Screen());
+        Press("No");
+        Assert.Equal((0, 10), (PlayerPrefs.GetInt("Rated"), PlayerPrefs.GetInt("Delay")));
+        RateAfterAWin();
+        Press("Yes", "Star4", "Star5", "Rate");
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.example.racinggame", Application.LastOpenedUrl);
+        RateAfterAWin();
+        Assert.DoesNotContain("[Yes]", Screen());
+    }
+
+    [Fact]
+    public void ExperiencePastTheLevelsNeedRaisesTheLevelGivesItsRewardsAndShowsThem()
+    {
+        StartInGarage();
+        var level = Db.Levels[1];
+        int silver = Me.PlayerSilver;
+        Press("Go", "Single", "Drift", "Track1");
+        Until(() => UnityEngine.Object.FindObjectOfType<RaceCanvasManager>() != null);
+        Me.AddExp(level.ExpToLevel + 30);
+        RaceCanvasManager.CheckLevelReward();
+        Wait(0.5f);
+        Assert.Equal((1, 30), (Me.PlayerLevel, Me.PlayerExp));
+        Assert.Equal(silver + level.Reward[0].Value, Me.PlayerSilver);
+        Assert.Contains("NewLevel: 2", Screen());
+        Assert.Contains("SilverRewardValue: " + level.Reward[0].Value, Screen());
+        Press("CloseLevelReward");
+    }
+}
