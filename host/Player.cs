@@ -18,7 +18,10 @@ namespace Host
 
         public static bool Click(string name)
         {
-            var button = Active<Button>().FirstOrDefault(b => b.gameObject.name == name && b.interactable);
+            // NAME#N: the N-th active button of that name, in screen order
+            int at = name.LastIndexOf('#'), nth = at > 0 && int.TryParse(name.Substring(at + 1), out var k) ? k : 0;
+            if (nth > 0) name = name.Substring(0, at);
+            var button = Active<Button>().Where(b => b.gameObject.name == name && b.interactable).Skip(Math.Max(nth - 1, 0)).FirstOrDefault();
             if (button == null) return false;
             try { button.onClick.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }

@@ -15,7 +15,14 @@ namespace Host
 
         public static void Register()
         {
-            item = Build.Asset("ItemPanel", () => Build.Prefab(Build.Root("ItemPanel", typeof(ItemPanel))));
+            item = Build.Asset("ItemPanel", () =>
+            {
+                var root = Build.Root("ItemPanel", typeof(ItemPanel));
+                var panel = root.GetComponent<ItemPanel>();
+                panel.StarsPanel = Build.Child(root, "StarsPanel");
+                panel.Stars = Build.Child(panel.StarsPanel, "Stars", typeof(Text)).GetComponent<Text>();
+                return Build.Prefab(root);
+            });
             Resources.AddPrefab("UI/Panel[AutoStore]", AutoStore);
             Resources.AddPrefab("UI/Panel[Customization]", Customization);
             Panel("UI/Panel[Upgrade]", "UpgradeUi");
@@ -120,7 +127,7 @@ namespace Host
             var rent = store.PanelPricesAndRent = (RentBar)Build.Add(Build.Child(root, "RentBar"), typeof(RentBar));
             RentButton Rent(string name)
             {
-                var b = Build.Button(rent.gameObject, name);
+                var b = Build.Button(Build.Child(rent, name + "Group"), name);
                 Build.Child(b, name + "Price", typeof(Text));
                 Build.Child(b, name + "Coin", typeof(Image));
                 return new RentButton { btn = b };
@@ -141,9 +148,10 @@ namespace Host
             ui.PrefabItem = item;
             ui.defaultViewButton = Build.Button(root, "Colors", "Car_colors", ui, "OnInitialized", "Color");
             ui.DisksButton = Build.Button(root, "Disks", "Disks", ui, "OnInitialized", "Disk");
-            ui.goldButton = Build.Button(root, "BuyForGold", ui, "onClick_purchase");
+            ui.PanelPrice = Build.Child(root, "PanelPrice");
+            ui.goldButton = Build.Button(ui.PanelPrice, "BuyForGold", ui, "onClick_purchase");
             ui.goldPrice = Build.Child(ui.goldButton, "GoldPrice", typeof(Text)).GetComponent<Text>();
-            ui.moneyButton = Build.Button(root, "BuyForSilver", ui, "onClick_purchase");
+            ui.moneyButton = Build.Button(ui.PanelPrice, "BuyForSilver", ui, "onClick_purchase");
             ui.moneyPrice = Build.Child(ui.moneyButton, "SilverPrice", typeof(Text)).GetComponent<Text>();
             return Build.Prefab(root);
         }

@@ -293,7 +293,7 @@ namespace DataBase
 
 		public bool CheckMoney(int amount, MoneyType type)
 		{
-			return true;
+			return CheckMoney(new Price { MoneyType = type, PriceCount = amount });
 		}
 
 

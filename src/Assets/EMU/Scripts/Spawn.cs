@@ -19,5 +19,7 @@ public class Spawn : MonoBehaviour
         GameManager.Instance.CurrentCar = currentCar.GetComponent<Car>();
         if (InputScaner.Instance != null)
             InputScaner.Instance.Initialize(currentCar.transform);
+        UI.StatsBar.UpdateCar(GameManager.Instance.CurrentCar.CarId);
+        BestResultsUI.UpdateUI();
     }
 }
