@@ -25,7 +25,7 @@ namespace Host
             });
             Resources.AddPrefab("UI/Panel[AutoStore]", AutoStore);
             Resources.AddPrefab("UI/Panel[Customization]", Customization);
-            Panel("UI/Panel[Upgrade]", "UpgradeUi");
+            Resources.AddPrefab("UI/Panel[Upgrade]", Upgrade);
             betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
             multiplayerView = Build.Asset("MultiplayerView", () => Build.Prefab(Build.Root("MultiplayerView", typeof(MapSelectionMultiplayerViewUI))));
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
@@ -153,6 +153,21 @@ namespace Host
             ui.goldPrice = Build.Child(ui.goldButton, "GoldPrice", typeof(Text)).GetComponent<Text>();
             ui.moneyButton = Build.Button(ui.PanelPrice, "BuyForSilver", ui, "onClick_purchase");
             ui.moneyPrice = Build.Child(ui.moneyButton, "SilverPrice", typeof(Text)).GetComponent<Text>();
+            return Build.Prefab(root);
+        }
+
+        // The upgrade panel: price and upgrade button in one view, timer and skip button in the other (UpgradeUi shows one of them).
+        static GameObject Upgrade()
+        {
+            var root = Build.Root("Panel[Upgrade]", typeof(UpgradeUi));
+            var ui = root.GetComponent<UpgradeUi>();
+            ui.PanelPurchase = Build.Child(root, "PanelPurchase");
+            ui.UpgradeButton = Build.Button(ui.PanelPurchase, "UpgradeButton");
+            ui.PriceText = Build.Child(ui.PanelPurchase, "PriceText", typeof(Text)).GetComponent<Text>();
+            ui.TimerPanel = Build.Child(root, "TimerPanel");
+            ui.SkipButton = Build.Button(ui.TimerPanel, "SkipButton");
+            ui.SkipPriceText = Build.Child(ui.TimerPanel, "SkipPriceText", typeof(Text)).GetComponent<Text>();
+            ui.TimerText = Build.Child(ui.TimerPanel, "TimerText", typeof(Text)).GetComponent<Text>();
             return Build.Prefab(root);
         }
 

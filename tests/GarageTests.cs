@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using UnityEngine;
+using Xunit;
+
+// A player past the tutorial in the garage: the hub, browsing cars, the car store, paint and rims, timed upgrades.
+public class GarageTests : GameTest
+{
+    static DataBase.PlayerData P => ProfileData.Instance.PlayerData;
+
+    // Typed lines as the player types them; each must find its button.
+    static void Play(string lines)
+    {
+        foreach (var line in lines.Split('\n'))
+            Host.Player.Do(line, s => Assert.False(s.StartsWith("no "), s));
+    }
+
+    static bool Shows(string line) => Host.Player.Screen().Contains(line);
+
+    static bool Open(Type panel) => panel == null || UnityEngine.Object.FindObjectOfType(panel) != null;
+
+    [Fact]
+    public void HubButtonsOpenTheirPanelsAndBackClosesThem()
+    {
+        StartInGarage();
+        foreach (var counter in new[] { "StoreCounter: 1/5", "UpgradeCounter: 0/25", "TuningCounter: 2/5", "FuelCounter: 10/10" })
+            Assert.True(Shows(counter), counter);
+        var panels = new Dictionary<string, Type> { { "AutoStore", typeof(AutoStoreUIController) }, { "Custom", typeof(CustomizationUI) },
+            { "Upgrade", typeof(UpgradeUi) }, { "Go", typeof(MapSelectionUI) }, { "Settings", null }, { "Daily", typeof(DailyGiftController) },
+            { "Silver", typeof(BankUI) }, { "Gold", typeof(BankUI) }, { "BankPlus", typeof(BankUI) }, { "FakeButtonTournament", typeof(UITournament) } };
+        foreach (var p in panels)
+        {
+            Play("click " + p.Key);
+            Assert.True(Open(p.Value) && !Shows("[AutoStore]"), p.Key);
+            Play("click Back");
+            Assert.True(Shows("[AutoStore]") && (p.Value == null || !Open(p.Value)), p.Key);
+        }
+        Play("click Leaderboard\nclick Close\nclick Fuel");
+        Assert.True(Shows("fuelCountText: 10/10") && Shows("[AutoStore]"));
+    }
+
+    // Rent the BMW for 5 races, browse to it and back; its races count down and then it is gone.
+    [Fact]
+    public void BrowseOwnedAndRentedCarsUntilTheRentRunsOut()
+    {
+        StartInGarage();
+        Play("click AutoStore\nclick Next\nclick Rent5\nclick Back\nclick NextCar");
+        Assert.True(Shows("TextStatus: Purchased") && Shows("StarsText: 1.00") && P.IdCurrentCar == 1);
+        Play("click PrevCar");
+        Assert.Equal(34, GameManager.Instance.CurrentCar.CarId);
+        Assert.True(Shows("TextStatus: Rented: 5 races left") && Shows("StarsText: 1.50") && Shows("bestDriftValue: -"));
+        var race = "click Go\nclick Single\nclick Drift\nclick Track1\nwait 15\ndrive 30 1";
+        for (int i = 0; i < 9; i++) race += $"\ncheckpoint Checkpoint{i % 4}\nwait 2";
+        for (int n = 1; n <= 5; n++)
+        {
+            Play(race + "\nwait 10\nclick Garage\nwait 15");
+            if (!Shows("[Go]")) Play("click Back");
+            Assert.Equal(n < 5 ? n : 0, P.GetCarById(34).CurrentIndexRent);
+        }
+        Assert.Equal(RentType.NONE, P.GetCarById(34).RentType);
+        Assert.Equal(1, GameManager.Instance.CurrentCar.CarId);
+        Assert.False(Shows("[NextCar]"));
+    }
+
+    [Fact]
+    public void CarStoreBuysForSilverRentsForGoldAndKeepsAnUnpaidInAppCarLocked()
+    {
+        StartInGarage();
+        Play("click AutoStore\nclick Next\nclick Buy");
+        Assert.True(Shows("[openBank]") && !Shows("[BuyForDetails]") && P.PlayerSilver == 5000 && P.GetCarById(34).RentType == RentType.NONE);
+        P.PlayerSilver = 15000;
+        Play("click Buy");
+        Assert.True(P.PlayerSilver == 0 && P.GetCarById(34).RentType == RentType.FULL);
+        Play("click Next\nclick Next\nclick Next\nclick Buy");
+        Assert.Equal(RentType.NONE, P.GetCarById(4).RentType);
+        Play("click Rent5\nclick yes");
+        Assert.True(P.PlayerGold == 0 && P.GetCarById(4).MaxIndexRent == 5);
+        Play("click Prev\nclick Back");
+        Assert.True(GameManager.Instance.CurrentCar.CarId == 1 && Shows("StoreCounter: 2/5"));
+    }
+
+    [Fact]
+    public void PaintAndRimsAreBoughtAppliedAndSaved()
+    {
+        StartInGarage();
+        Play("click Custom\nclick Panel#2\nclick BuyForSilver\nclick yes\nclick Panel#3\nclick BuyForGold\nclick Disks\nclick Panel#2\nclick BuyForGold");
+        Assert.True(Shows("[openBank]") && P.PlayerSilver == 4000 && P.PlayerGold == 10);
+        Play("click Colors\nclick Panel#2");
+        Assert.False(Shows("[BuyForSilver]"));
+        Play("click Back");
+        var car = JsonConvert.DeserializeObject<DataBase.PlayerData>(PlayerPrefs.GetString("ProfileDataV2")).GetCarById(1);
+        Assert.Equal(new[] { true, true, true }, car.IsColorPurchased);
+        Assert.Equal(new[] { true, false }, car.IsDiskPurchased);
+        Assert.True(car.ColorBodyIndex == 1 && car.DiskAndColorIndex[0] == 0 && Shows("TuningCounter: 4/5"));
+    }
+
+    [Fact]
+    public void UpgradeRisesWhenItsTimeHasPassedOrWhenSkipped()
+    {
+        StartInGarage();
+        GameData.Instance.GameDataBase.GetCarById(1).Motor[0].SecondsBeforeUpgrade = 1;
+        Play("click Upgrade\nclick UpgradeButton\nclick yes");
+        Assert.True(ProfileData.CurrentCar.UpgradeIsRunning(TypeDetail.Motor) && P.PlayerSilver == 4000 && Shows("SkipPriceText: 2"));
+        System.Threading.Thread.Sleep(1100);
+        Play("wait 1\nclick DetailButtons1\nclick UpgradeButton\nclick yes\nclick SkipButton\nclick yes");
+        Assert.True(Shows("LevelTexts0: 1/5") && Shows("LevelTexts1: 1/5") && P.PlayerGold == 18 && !Host.Player.Screen().Exists(l => l.StartsWith("TimerText")));
+        Assert.Equal(93f, ProfileData.CurrentCar.Acseleration);
+        Play("click DetailButtons0\nclick UpgradeButton\nclick yes\nclick DetailButtons2\nclick UpgradeButton");
+        Assert.True(Shows("[openBank]") && P.PlayerSilver == 0 && !ProfileData.CurrentCar.UpgradeIsRunning(TypeDetail.Wheels));
+    }
+}
