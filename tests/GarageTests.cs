@@ -37,7 +37,7 @@ public class GarageTests : GameTest
             Assert.True(Shows("[AutoStore]") && (p.Value == null || !Open(p.Value)), p.Key);
         }
         Play("click Leaderboard\nclick Close\nclick Fuel");
-        Assert.True(Shows("fuelCountText: 10/10") && Shows("[AutoStore]"));
+        Assert.True(Shows("FuelPanelCount: 10/10") && Shows("[AutoStore]"));
     }
 
     // Rent the BMW for 5 races, browse to it and back; its races count down and then it is gone.
