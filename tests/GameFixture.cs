@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
         GameFunctionsServer.Reset();
         UnityEngine.Purchasing.StoreStandIn.Reset();
         UniRx.UniRxStandIn.Reset();
+        Application.LastOpenedUrl = null;
         FirebaseDatabase.DefaultInstance.RootReference.Child("currentVersion3").SetValueAsync(Application.version);
     }
 

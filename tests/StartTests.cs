@@ -1,32 +1,11 @@
-using System;
-using System.IO;
-using Firebase;
 using Firebase.Database;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class StartTests : IDisposable
+public class StartTests : GameTest
 {
-    readonly string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-
-    public StartTests()
-    {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        Engine.Reset();
-        FirebaseStandIn.Reset();
-        GameFunctionsServer.Reset();
-        Application.version = "1.0";
-        Application.LastOpenedUrl = null;
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        Directory.Delete(dir, true);
-    }
-
     static void StartUntil(string scene)
     {
         Host.Game.Start();
