@@ -23,8 +23,7 @@ namespace Host
             if (nth > 0) name = name.Substring(0, at);
             var button = Active<Button>().Where(b => b.gameObject.name == name && b.interactable).Skip(Math.Max(nth - 1, 0)).FirstOrDefault();
             if (button == null) return false;
-            try { button.onClick.Invoke(); }
-            catch (Exception e) { Debug.LogException(e); }
+            Engine.Send(button.onClick.Invoke);
             return true;
         }
 

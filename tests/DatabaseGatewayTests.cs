@@ -12,15 +12,12 @@ public class DatabaseGatewayTests : GameTest
         DatabaseGateway.GetRef("servers/eu/data/rooms/3").SetRawJsonValueAsync("{\"state\":1,\"users\":{\"p1\":true}}");
         DataSnapshot all = null, filtered = null;
         Dictionary<string, object> servers = null;
-        System.Action load = () =>
+        UnityEngine.Engine.Send(() =>
         {
             DatabaseGateway.Load("players", s => all = s);
             DatabaseGateway.Load("players", new KeyValuePair<string, double>("p2", 5), s => filtered = s);
             DatabaseGateway.LoadServers(s => servers = s);
-        };
-        UnityEngine.Engine.FrameUpdated += load;
-        UnityEngine.Engine.Frame();
-        UnityEngine.Engine.FrameUpdated -= load;
+        });
         Until(() => all != null && filtered != null && servers != null);
         Assert.Equal(2, all.ChildrenCount);
         Assert.Null(filtered.Value);

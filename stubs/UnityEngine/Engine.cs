@@ -36,16 +36,19 @@ namespace UnityEngine
 
         public static void Run(float seconds) { for (int i = (int)Math.Ceiling(seconds / FrameStep - 1e-4); i > 0; i--) Frame(); }
 
-        public static void Frame()
+        public static void Frame() { Send(FrameBody); }
+
+        // Runs work on the loop, as the frame and the event system's input do, so the continuations it starts come back to the loop.
+        public static void Send(Action work)
         {
             scheduler.thread = Thread.CurrentThread;
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(scheduler.context);
-            var t = new Task(FrameBody);
+            var t = new Task(work);
             t.RunSynchronously(scheduler);
             if (t.Exception != null) Debug.LogException(t.Exception.InnerException);
-            while (scheduler.queue.TryDequeue(out var work))
-                try { work(); } catch (Exception e) { Debug.LogException(e); }
+            while (scheduler.queue.TryDequeue(out var queued))
+                try { queued(); } catch (Exception e) { Debug.LogException(e); }
             SynchronizationContext.SetSynchronizationContext(previous);
         }
 
