@@ -3,13 +3,6 @@ using Xunit;
 
 public class CampaignTests : GameTest
 {
-    static void Play(params string[] lines)
-    {
-        foreach (var l in lines) Host.Player.Do(l, m => throw new Xunit.Sdk.XunitException(m));
-    }
-
-    static System.Collections.Generic.List<string> Screen => Host.Player.Screen();
-
     // From the map: OK on the quest, then one lap drifting that many seconds, up to the finish screen's buttons.
     static void RaceQuest(string quest, int driftSeconds)
     {

@@ -9,11 +9,11 @@ public class DebugOverlayTests : GameTest
         StartInGarage();
         Assert.DoesNotContain(Host.Player.Screen(), l => l.StartsWith("DebugTour"));
 
-        Host.Player.Do("touch 5", _ => { });
+        Play("touch 5");
         Assert.Contains("DebugTour0: currentQuest: " + ProfileData.Instance.PlayerData.QuestData.currentQuest, Host.Player.Screen());
-        Host.Player.Do("touch 4", _ => { });
+        Play("touch 4");
         Assert.True(GameManager.Instance.FPSCounter.activeSelf);
-        Host.Player.Do("touch 5", _ => { });
+        Play("touch 5");
         Assert.False(GameManager.Instance.FPSCounter.activeSelf);
     }
 }

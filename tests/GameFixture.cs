@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Firebase;
 using Firebase.Database;
 using UnityEngine;
@@ -29,6 +31,18 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
         if (Directory.Exists(dir)) Directory.Delete(dir, true);
     }
+
+    protected static DataBase.PlayerData P => ProfileData.Instance.PlayerData;
+
+    protected static List<string> Screen => Host.Player.Screen();
+
+    // Typed lines as the player types them; each must reach its button, car or trigger.
+    protected static void Play(params string[] lines)
+    {
+        foreach (var l in lines) Host.Player.Do(l, m => throw new Xunit.Sdk.XunitException(m));
+    }
+
+    protected static void Press(params string[] buttons) => Play(buttons.Select(b => "click " + b).ToArray());
 
     protected static void Until(Func<bool> done)
     {

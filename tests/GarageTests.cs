@@ -7,16 +7,7 @@ using Xunit;
 // A player past the tutorial in the garage: the hub, browsing cars, the car store, paint and rims, timed upgrades.
 public class GarageTests : GameTest
 {
-    static DataBase.PlayerData P => ProfileData.Instance.PlayerData;
-
-    // Typed lines as the player types them; each must find its button.
-    static void Play(string lines)
-    {
-        foreach (var line in lines.Split('\n'))
-            Host.Player.Do(line, s => Assert.False(s.StartsWith("no "), s));
-    }
-
-    static bool Shows(string line) => Host.Player.Screen().Contains(line);
+    static bool Shows(string line) => Screen.Contains(line);
 
     static bool Open(Type panel) => panel == null || UnityEngine.Object.FindObjectOfType(panel) != null;
 
@@ -36,7 +27,7 @@ public class GarageTests : GameTest
             Play("click Back");
             Assert.True(Shows("[AutoStore]") && (p.Value == null || !Open(p.Value)), p.Key);
         }
-        Play("click Leaderboard\nclick Close\nclick Fuel");
+        Play("click Leaderboard", "click Close", "click Fuel");
         Assert.True(Shows("FuelPanelCount: 10/10") && Shows("[AutoStore]"));
     }
 
@@ -45,7 +36,7 @@ public class GarageTests : GameTest
     public void BrowseOwnedAndRentedCarsUntilTheRentRunsOut()
     {
         StartInGarage();
-        Play("click AutoStore\nclick Next\nclick Rent5\nclick Back\nclick NextCar");
+        Play("click AutoStore", "click Next", "click Rent5", "click Back", "click NextCar");
         Assert.True(Shows("TextStatus: Purchased") && Shows("StarsText: 1.00") && P.IdCurrentCar == 1);
         Play("click PrevCar");
         Assert.Equal(34, GameManager.Instance.CurrentCar.CarId);
@@ -54,7 +45,7 @@ public class GarageTests : GameTest
         for (int i = 0; i < 9; i++) race += $"\ncheckpoint Checkpoint{i % 4}\nwait 2";
         for (int n = 1; n <= 5; n++)
         {
-            Play(race + "\nwait 10\nclick Garage\nwait 15");
+            Play((race + "\nwait 10\nclick Garage\nwait 15").Split('\n'));
             if (!Shows("[Go]")) Play("click Back");
             Assert.Equal(n < 5 ? n : 0, P.GetCarById(34).CurrentIndexRent);
         }
@@ -67,16 +58,16 @@ public class GarageTests : GameTest
     public void CarStoreBuysForSilverRentsForGoldAndKeepsAnUnpaidInAppCarLocked()
     {
         StartInGarage();
-        Play("click AutoStore\nclick Next\nclick Buy");
+        Play("click AutoStore", "click Next", "click Buy");
         Assert.True(Shows("[openBank]") && !Shows("[BuyForDetails]") && P.PlayerSilver == 5000 && P.GetCarById(34).RentType == RentType.NONE);
         P.PlayerSilver = 15000;
         Play("click Buy");
         Assert.True(P.PlayerSilver == 0 && P.GetCarById(34).RentType == RentType.FULL);
-        Play("click Next\nclick Next\nclick Next\nclick Buy");
+        Play("click Next", "click Next", "click Next", "click Buy");
         Assert.Equal(RentType.NONE, P.GetCarById(4).RentType);
-        Play("click Rent5\nclick yes");
+        Play("click Rent5", "click yes");
         Assert.True(P.PlayerGold == 0 && P.GetCarById(4).MaxIndexRent == 5);
-        Play("click Prev\nclick Back");
+        Play("click Prev", "click Back");
         Assert.True(GameManager.Instance.CurrentCar.CarId == 1 && Shows("StoreCounter: 2/5"));
     }
 
@@ -84,9 +75,9 @@ public class GarageTests : GameTest
     public void PaintAndRimsAreBoughtAppliedAndSaved()
     {
         StartInGarage();
-        Play("click Custom\nclick Panel#2\nclick BuyForSilver\nclick yes\nclick Panel#3\nclick BuyForGold\nclick Disks\nclick Panel#2\nclick BuyForGold");
+        Play("click Custom", "click Panel#2", "click BuyForSilver", "click yes", "click Panel#3", "click BuyForGold", "click Disks", "click Panel#2", "click BuyForGold");
         Assert.True(Shows("[openBank]") && P.PlayerSilver == 4000 && P.PlayerGold == 10);
-        Play("click Colors\nclick Panel#2");
+        Play("click Colors", "click Panel#2");
         Assert.False(Shows("[BuyForSilver]"));
         Play("click Back");
         var car = JsonConvert.DeserializeObject<DataBase.PlayerData>(PlayerPrefs.GetString("ProfileDataV2")).GetCarById(1);
@@ -100,13 +91,13 @@ public class GarageTests : GameTest
     {
         StartInGarage();
         GameData.Instance.GameDataBase.GetCarById(1).Motor[0].SecondsBeforeUpgrade = 1;
-        Play("click Upgrade\nclick UpgradeButton\nclick yes");
+        Play("click Upgrade", "click UpgradeButton", "click yes");
         Assert.True(ProfileData.CurrentCar.UpgradeIsRunning(TypeDetail.Motor) && P.PlayerSilver == 4000 && Shows("SkipPriceText: 2"));
         System.Threading.Thread.Sleep(1100);
-        Play("wait 1\nclick DetailButtons1\nclick UpgradeButton\nclick yes\nclick Button_skip\nclick yes");
-        Assert.True(Shows("LevelTexts0: 1/5") && Shows("LevelTexts1: 1/5") && P.PlayerGold == 18 && !Host.Player.Screen().Exists(l => l.StartsWith("TimerText")));
+        Play("wait 1", "click DetailButtons1", "click UpgradeButton", "click yes", "click Button_skip", "click yes");
+        Assert.True(Shows("LevelTexts0: 1/5") && Shows("LevelTexts1: 1/5") && P.PlayerGold == 18 && !Screen.Exists(l => l.StartsWith("TimerText")));
         Assert.Equal(93f, ProfileData.CurrentCar.Acseleration);
-        Play("click DetailButtons0\nclick UpgradeButton\nclick yes\nclick DetailButtons2\nclick UpgradeButton");
+        Play("click DetailButtons0", "click UpgradeButton", "click yes", "click DetailButtons2", "click UpgradeButton");
         Assert.True(Shows("[openBank]") && P.PlayerSilver == 0 && !ProfileData.CurrentCar.UpgradeIsRunning(TypeDetail.Wheels));
     }
 }

@@ -7,33 +7,26 @@ using static Host.Player;
 
 public class MoneyJobsTests : GameTest
 {
-    static DataBase.PlayerData P => ProfileData.Instance.PlayerData;
-
-    static void Press(params string[] names)
-    {
-        foreach (var n in names) { Assert.True(Click(n), n); Wait(0.5f); }
-    }
-
     [Fact]
     public void BankSellsSilverForGoldAndSendsAShortPlayerToTheGoldTab()
     {
         StartInGarage();
         Press("Silver", "Buy4", "yes");
         Assert.Equal((5000 + 10000, 20 - 10), (P.PlayerSilver, P.PlayerGold));
-        Assert.Contains("PlayerSilver:  15 000", Screen());
+        Assert.Contains("PlayerSilver:  15 000", Screen);
 
         Press("Buy6", "yes");
         Assert.Equal(10, P.PlayerGold);
         Press("openBank");
-        Assert.Contains("[Buy1]", Screen());
+        Assert.Contains("[Buy1]", Screen);
         Press("Buy1");
         Assert.Equal((15000, 10), (P.PlayerSilver, P.PlayerGold));
-        Assert.Contains("[SilverTab]", Screen());
+        Assert.Contains("[SilverTab]", Screen);
 
         NotEnoughMoneyUI.Show(MoneyType.Detail);
         Press("openBank");
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<ChestsPopup>());
-        Assert.DoesNotContain("[SilverTab]", Screen());
+        Assert.DoesNotContain("[SilverTab]", Screen);
     }
 
     [Fact]
@@ -43,7 +36,7 @@ public class MoneyJobsTests : GameTest
         Assert.Equal("$0.00", GameData.Instance.GameDataBase.GetGooglePlayProduct(1).Price);
         Assert.False(GameData.Instance.GameDataBase.GetSpecialOffer(1).Purchased);
         Press("Gold");
-        Assert.Contains("Count1: 200", Screen());
+        Assert.Contains("Count1: 200", Screen);
 
         StoreStandIn.Pay("gold_100");
         Assert.Equal(20 + 200 + 100, P.PlayerGold);
@@ -57,13 +50,13 @@ public class MoneyJobsTests : GameTest
         StartInGarage();
         Press("Gold", "PremiumsTab", "Premium8", "BuyPremium", "yes");
         Assert.False(PremiumController.IsActive);
-        Assert.Contains("[openBank]", Screen());
+        Assert.Contains("[openBank]", Screen);
 
         float stars = ProfileData.CurrentCar.Stars;
         P.AddMoney(10, MoneyType.Gold);
         Press("CloseNotEnough", "Premium8", "BuyPremium", "yes");
         Assert.Equal(0, P.PlayerGold);
-        Assert.Contains("PremiumTime: Premium: 00:23:59", Screen());
+        Assert.Contains("PremiumTime: Premium: 00:23:59", Screen);
         Assert.Equal(stars + GameData.Instance.GameDataBase.PremiumCarRatingBonus, ProfileData.CurrentCar.Stars);
 
         P.LastActionTime = DateTime.UtcNow.AddHours(13).Ticks;
@@ -76,7 +69,7 @@ public class MoneyJobsTests : GameTest
     public void OfferButtonCyclesTheOffersAndAnUnpaidOfferIsNotTaken()
     {
         StartInGarage();
-        bool offerFirst = Screen().Contains("[Offer]");
+        bool offerFirst = Screen.Contains("[Offer]");
         void Reload()
         {
             SceneManager.LoadScene(Loader.GARAGE_SCENE);
@@ -85,15 +78,15 @@ public class MoneyJobsTests : GameTest
             Wait(0.5f);
         }
         Reload();
-        Assert.NotEqual(offerFirst, Screen().Contains("[Offer]"));
+        Assert.NotEqual(offerFirst, Screen.Contains("[Offer]"));
         if (offerFirst) Reload();
 
         Press("Offer");
-        Assert.Contains("timerField: 47:59:5", string.Join("\n", Screen()));
+        Assert.Contains("timerField: 47:59:5", string.Join("\n", Screen));
         Press("BuyOffer");
         Assert.False(P.GetOfferData(1).taken);
         Assert.Equal(20, P.PlayerGold);
         Press("CloseOffer");
-        Assert.DoesNotContain("[BuyOffer]", Screen());
+        Assert.DoesNotContain("[BuyOffer]", Screen);
     }
 }

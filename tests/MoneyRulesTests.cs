@@ -4,13 +4,11 @@ using Xunit;
 
 public class MoneyRulesTests : GameTest
 {
-    static DataBase.PlayerData Player => ProfileData.Instance.PlayerData;
-
     [Fact]
     public void MoneyIsAddedSpentAndCheckedByType()
     {
         StartInGarage();
-        var p = Player;
+        var p = P;
         int silver = p.PlayerSilver, gold = p.PlayerGold;
         p.AddMoney(500, MoneyType.InGame);
         p.AddMoney(20, MoneyType.Gold);
@@ -35,7 +33,7 @@ public class MoneyRulesTests : GameTest
     public void EachGiftTypeGivesWhatItNames()
     {
         StartInGarage();
-        var p = Player;
+        var p = P;
         var db = GameData.Instance.GameDataBase;
         int silver = p.PlayerSilver, gold = p.PlayerGold, exp = p.PlayerExp, chests = p.GetChestsNumber(ChestType.Premium);
         p.SpendFuel(4);
@@ -76,7 +74,7 @@ public class MoneyRulesTests : GameTest
     public void SpentFuelComesBackOnePerRestorePeriodKeepingTheRest()
     {
         StartInGarage();
-        var p = Player;
+        var p = P;
         var fuel = GameData.Instance.GameDataBase.FuelData;
         p.AddFuel(fuel.MaxCount, DateTime.UtcNow);
         Assert.False(p.SpendFuel(fuel.MaxCount + 1));
@@ -94,7 +92,7 @@ public class MoneyRulesTests : GameTest
     public void DailyRewardMovesToTheNextDayOnlyAfterTheDayHasPassed()
     {
         StartInGarage();
-        var p = Player;
+        var p = P;
         var daily = GameData.Instance.GameDataBase.DailyRewards;
         int silver = p.PlayerSilver;
 

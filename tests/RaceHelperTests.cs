@@ -8,11 +8,7 @@ public class RaceHelperTests : GameTest
     public void MapSpeedBarAndComboFollowThePlayersCarInADriftRace()
     {
         StartInGarage();
-        foreach (var b in new[] { "Go", "Single", "Drift", "Track1" })
-        {
-            Assert.True(Host.Player.Click(b));
-            Engine.Run(0.5f);
-        }
+        Press("Go", "Single", "Drift", "Track1");
         Until(() => Host.Player.Car() != null);
         Engine.Run(1f);
         Assert.Contains("Letter3: e", Host.Player.Screen());

@@ -4,11 +4,6 @@ using Xunit;
 
 public class RaceTests : GameTest
 {
-    static void Play(params string[] lines)
-    {
-        foreach (var l in lines) Host.Player.Do(l, s => { });
-    }
-
     // Two laps of the track's checkpoints, drifting at that speed for that long first.
     static void Race(string track, int speed, int seconds)
     {

@@ -6,35 +6,29 @@ using static Host.Player;
 
 public class RewardJobsTests : GameTest
 {
-    static DataBase.PlayerData Me => ProfileData.Instance.PlayerData;
     static GameDataBase Db => GameData.Instance.GameDataBase;
-
-    static void Press(params string[] buttons)
-    {
-        foreach (var b in buttons) { Assert.True(Click(b), b); Wait(0.5f); }
-    }
 
     [Fact]
     public void ChestsBoughtOrOwnedOpenAndTheirCardsAreTakenFirstFreeThenForTheirPrice()
     {
         StartInGarage();
         var chest = Db.GetChestByType(ChestType.General);
-        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        int silver = P.PlayerSilver, gold = P.PlayerGold;
         Press("OpenChest", "PremiumChest", "BuyPremiumChest", "CloseNotEnough", "CloseChests", "OpenChest", "ClassicChest", "BuyClassicChest");
         Wait(4f);
         Press("Card1");
         Wait(1.5f);
-        Assert.Contains("CardPriceText0: " + chest.CardsPrices[0].PriceCount, Screen());
+        Assert.Contains("CardPriceText0: " + chest.CardsPrices[0].PriceCount, Screen);
         Press("Card0", "yes");
         var cards = new[] { 1, 0 }.Select(i => chest.TakenRewards[ChestModelController.cardsIndexes[i]]).Where(r => r.Type == GiftType.Money);
-        Assert.Equal(silver - chest.Price.PriceCount + cards.Where(r => r.SubIndex == 0).Sum(r => r.Value), Me.PlayerSilver);
-        Assert.Equal(gold + cards.Where(r => r.SubIndex == 1).Sum(r => r.Value) - chest.CardsPrices[0].PriceCount, Me.PlayerGold);
+        Assert.Equal(silver - chest.Price.PriceCount + cards.Where(r => r.SubIndex == 0).Sum(r => r.Value), P.PlayerSilver);
+        Assert.Equal(gold + cards.Where(r => r.SubIndex == 1).Sum(r => r.Value) - chest.CardsPrices[0].PriceCount, P.PlayerGold);
 
-        Me.AddChests(ChestType.Premium, 1);
+        P.AddChests(ChestType.Premium, 1);
         Loader.Instance.LoadGarage();
-        Until(() => Screen().Contains("[Take]"));
+        Until(() => Screen.Contains("[Take]"));
         Press("Back");
-        Until(() => Screen().Contains("[Card0]") && Me.GetChestsNumber(ChestType.Premium) == 0);
+        Until(() => Screen.Contains("[Card0]") && P.GetChestsNumber(ChestType.Premium) == 0);
     }
 
     [Fact]
@@ -59,18 +53,18 @@ public class RewardJobsTests : GameTest
         var daily = Db.DailyRewards;
         string Day(int i) => $"Day(Clone): Day {i + 1}: {daily[i].Value} {daily[i].GetTranslation()} {Localizator.Get("daily_pickup")}";
         Press("Daily");
-        Assert.Contains(Day(0), Screen());
-        Assert.Contains("Day(Clone): Day 3: " + Localizator.Get("fuel_full_tank"), Screen());
-        int silver = Me.PlayerSilver, gold = Me.PlayerGold;
+        Assert.Contains(Day(0), Screen);
+        Assert.Contains("Day(Clone): Day 3: " + Localizator.Get("fuel_full_tank"), Screen);
+        int silver = P.PlayerSilver, gold = P.PlayerGold;
         Press("TakeDouble", "Daily");
-        Assert.Equal(silver + 2 * daily[0].Value, Me.PlayerSilver);
+        Assert.Equal(silver + 2 * daily[0].Value, P.PlayerSilver);
         Assert.False(Click("Take"));
 
-        Me.PlayerNextUnixTime = NetworkTime.NowCached - 1;
+        P.PlayerNextUnixTime = NetworkTime.NowCached - 1;
         Loader.Instance.LoadGarage();
-        Until(() => Screen().Contains(Day(1)));
+        Until(() => Screen.Contains(Day(1)));
         Press("Take");
-        Assert.Equal(gold + daily[1].Value, Me.PlayerGold);
+        Assert.Equal(gold + daily[1].Value, P.PlayerGold);
     }
 
     [Fact]
@@ -80,39 +74,39 @@ public class RewardJobsTests : GameTest
         var fuel = Db.FuelData;
         Press("Go", "Single", "Drift", "Track1");
         Loader.Instance.LoadGarage();
-        Until(() => Screen().Contains("[Take]"));
+        Until(() => Screen.Contains("[Take]"));
         Press("Back", "Fuel");
-        Assert.Contains($"FuelPanelCount: {fuel.MaxCount - 1}/{fuel.MaxCount}", Screen());
-        Assert.Contains(Screen(), l => l.StartsWith("FuelTimer: " + Localizator.Get("fuel_next_fuel_after") + " 00:09:5"));
-        Me.LastFuelRestore -= TimeSpan.FromSeconds(fuel.SecondsToRestore1).Ticks;
+        Assert.Contains($"FuelPanelCount: {fuel.MaxCount - 1}/{fuel.MaxCount}", Screen);
+        Assert.Contains(Screen, l => l.StartsWith("FuelTimer: " + Localizator.Get("fuel_next_fuel_after") + " 00:09:5"));
+        P.LastFuelRestore -= TimeSpan.FromSeconds(fuel.SecondsToRestore1).Ticks;
         Wait(1f);
-        Assert.Contains($"FuelPanelCount: {fuel.MaxCount}/{fuel.MaxCount}", Screen());
+        Assert.Contains($"FuelPanelCount: {fuel.MaxCount}/{fuel.MaxCount}", Screen);
 
         Press("CloseFuel");
-        Me.SpendFuel(fuel.MaxCount);
+        P.SpendFuel(fuel.MaxCount);
         Press("Go", "Single", "Drift");
-        Assert.Contains("FuelPanelCount: 0/" + fuel.MaxCount, Screen());
+        Assert.Contains("FuelPanelCount: 0/" + fuel.MaxCount, Screen);
     }
 
     [Fact]
     public void GoldForAnAdIsGivenAfterTheAdThenWaitsForTheIntervalAtMostFiveADay()
     {
         StartInGarage();
-        int gold = Me.PlayerGold;
+        int gold = P.PlayerGold;
         for (int i = 0; i < 5; i++)
         {
             Press("FreeGold");
-            Assert.Contains("RewardValue: " + Db.VideoRewards[i % 3].Value, Screen());
+            Assert.Contains("RewardValue: " + Db.VideoRewards[i % 3].Value, Screen);
             Press("yes");
             Assert.False(Click("FreeGold"));
-            if (i < 4) Assert.Contains(Screen(), l => l.StartsWith("FreeGoldTimer: 00:09:5"));
+            if (i < 4) Assert.Contains(Screen, l => l.StartsWith("FreeGoldTimer: 00:09:5"));
             PlayerPrefs.SetString("lastFreeRewardTime", (NetworkTime.NowCached - Db.AdvRewardInterval - 1).ToString());
             Wait(1f);
         }
         Assert.False(Click("FreeGold"));
         long left = 86400 - NetworkTime.NowCached % 86400;
-        Assert.Contains(Screen(), l => l.StartsWith($"FreeGoldTimer: {left / 3600:00}:{left / 60 % 60:00}"));
-        Assert.Equal(gold + 2 * Db.VideoRewards[1].Value, Me.PlayerGold);
+        Assert.Contains(Screen, l => l.StartsWith($"FreeGoldTimer: {left / 3600:00}:{left / 60 % 60:00}"));
+        Assert.Equal(gold + 2 * Db.VideoRewards[1].Value, P.PlayerGold);
     }
 
     [Fact]
@@ -122,7 +116,7 @@ public class RewardJobsTests : GameTest
         Press("Daily", "Take", "Go", "Single", "Drift", "Track1");
         var sent = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Select(n => n.Delay).ToArray();
         Assert.Equal(4, sent.Length);
-        Assert.True(sent[0].TotalSeconds > Db.FuelData.SecondsToRestore1 && sent[1].TotalSeconds >= Me.PlayerNextUnixTime - NetworkTime.NowCached - 1);
+        Assert.True(sent[0].TotalSeconds > Db.FuelData.SecondsToRestore1 && sent[1].TotalSeconds >= P.PlayerNextUnixTime - NetworkTime.NowCached - 1);
         Assert.Equal(new[] { 3.0, 7.0 }, sent.Skip(2).Select(d => Math.Round(d.TotalDays, 5)));
         foreach (var at in sent.Take(2).Select(d => (DateTime.Now + d).TimeOfDay))
             Assert.InRange(at.TotalHours, 8.999, 21.001);
@@ -133,13 +127,13 @@ public class RewardJobsTests : GameTest
     {
         StartInGarage();
         var node = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child("usersDynamicData").Child(FirebaseController.PlayerID);
-        int gold = Me.PlayerGold;
+        int gold = P.PlayerGold;
         for (int launch = 0; launch < 2; launch++)
         {
             node.SetRawJsonValueAsync("{\"id\":5,\"Rewards\":[{\"Value\":1000},{\"SubIndex\":1,\"Value\":7}]}");
             Engine.Reset();
             StartInGarage();
-            Assert.Equal((launch == 0, gold + 7), (Screen().Contains("ServerGiftValue1: 7"), Me.PlayerGold));
+            Assert.Equal((launch == 0, gold + 7), (Screen.Contains("ServerGiftValue1: 7"), P.PlayerGold));
             Assert.Null(node.GetValueAsync().Result.GetRawJsonValue());
         }
     }
@@ -156,14 +150,14 @@ public class RewardJobsTests : GameTest
     {
         StartInGarage();
         RateAfterAWin();
-        Assert.Contains("RateHeader: " + Localizator.Get("rate_funthisgame"), Screen());
+        Assert.Contains("RateHeader: " + Localizator.Get("rate_funthisgame"), Screen);
         Press("No");
         Assert.Equal((0, 10), (PlayerPrefs.GetInt("Rated"), PlayerPrefs.GetInt("Delay")));
         RateAfterAWin();
         Press("Yes", "Star4", "Star5", "Rate");
         Assert.Equal("https://play.google.com/store/apps/details?id=com.example.racinggame", Application.LastOpenedUrl);
         RateAfterAWin();
-        Assert.DoesNotContain("[Yes]", Screen());
+        Assert.DoesNotContain("[Yes]", Screen);
     }
 
     [Fact]
@@ -171,16 +165,16 @@ public class RewardJobsTests : GameTest
     {
         StartInGarage();
         var level = Db.Levels[1];
-        int silver = Me.PlayerSilver;
+        int silver = P.PlayerSilver;
         Press("Go", "Single", "Drift", "Track1");
         Until(() => UnityEngine.Object.FindObjectOfType<RaceCanvasManager>() != null);
-        Me.AddExp(level.ExpToLevel + 30);
+        P.AddExp(level.ExpToLevel + 30);
         RaceCanvasManager.CheckLevelReward();
         Wait(0.5f);
-        Assert.Equal((1, 30), (Me.PlayerLevel, Me.PlayerExp));
-        Assert.Equal(silver + level.Reward[0].Value, Me.PlayerSilver);
-        Assert.Contains("NewLevel: 2", Screen());
-        Assert.Contains("SilverRewardValue: " + level.Reward[0].Value, Screen());
+        Assert.Equal((1, 30), (P.PlayerLevel, P.PlayerExp));
+        Assert.Equal(silver + level.Reward[0].Value, P.PlayerSilver);
+        Assert.Contains("NewLevel: 2", Screen);
+        Assert.Contains("SilverRewardValue: " + level.Reward[0].Value, Screen);
         Press("CloseLevelReward");
     }
 }

@@ -6,14 +6,12 @@ using Xunit;
 
 public class TournamentTests : GameTest
 {
-    static DataBase.PlayerData Player => ProfileData.Instance.PlayerData;
-    static TournamentQuestData Quests => Player.QuestData;
-    static List<string> Screen => Host.Player.Screen();
+    static TournamentQuestData Quests => P.QuestData;
 
     // A player at level 3 (as the profile stores it) opens the tournament: Go, Tournament.
     static void OpenTournament(int level = 3)
     {
-        Player.PlayerLevel = level;
+        P.PlayerLevel = level;
         Host.Player.Click("Back");
         Host.Player.Click("Go");
         Host.Player.Click("Tournament");
@@ -63,26 +61,26 @@ public class TournamentTests : GameTest
     {
         StartInGarage();
         OpenTournament();
-        Player.FuelCount = 0;
+        P.FuelCount = 0;
         Host.Player.Click("GoButton");
         Assert.True(Object.FindObjectOfType<FuelPanel>() != null);
 
-        Player.FuelCount = 10;
+        P.FuelCount = 10;
         Quests.currentQuest = 2;
         Quests.subQuest = 4;
         Quests.currentSeasonQuestCounter = 2;
-        int silver = Player.PlayerSilver, chests = Player.premiumChestsNumber;
+        int silver = P.PlayerSilver, chests = P.premiumChestsNumber;
         Ghost(50);
         Host.Player.Click("GoButton");
         Until(() => SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE && Host.Player.Car() != null);
         Assert.Equal(TypeGame.LEAGUE, Regulation.Instance.GetTypeGame());
-        Assert.Equal(9, Player.FuelCount);
+        Assert.Equal(9, P.FuelCount);
         Race();
 
         Assert.Contains("TournamentScore: 10", Screen);
-        Assert.Equal(silver + 2500, Player.PlayerSilver);
+        Assert.Equal(silver + 2500, P.PlayerSilver);
         Assert.Equal(3, Quests.currentSeasonQuestCounter);
-        Assert.Equal(chests + 1, Player.premiumChestsNumber);
+        Assert.Equal(chests + 1, P.premiumChestsNumber);
         Assert.True(Host.Player.Click("Next"));
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && UITournament.Instance != null);
         Engine.Run(2f);
@@ -104,27 +102,27 @@ public class TournamentTests : GameTest
         Quests.currentState = QuestState.QUEST_IN_DELAY;
         Quests.NextQuestTime = 0;
         OpenTournament();
-        int gold = Player.PlayerGold = 40;
+        int gold = P.PlayerGold = 40;
         Assert.True(Host.Player.Click("Parthnership"));
         Assert.True(Host.Player.Click("SkipButton"));
         Assert.True(Host.Player.Click("yes"));
         Assert.Equal(2, Quests.currentQuest);
-        Assert.Equal(gold - 15, Player.PlayerGold);
+        Assert.Equal(gold - 15, P.PlayerGold);
 
         Quests.subQuest = 5;
         Quests.currentState = QuestState.QUESTS_IS_REFRESH;
-        Player.PlayerGold = 5;
+        P.PlayerGold = 5;
         Host.Player.Click("ParthnershipBack");
         Host.Player.Click("Parthnership");
         Assert.True(Host.Player.Click("ThisUpdateButton"));
         Assert.True(Host.Player.Click("yes"));
         Assert.Equal(2, Quests.currentQuest);
         Assert.True(Object.FindObjectOfType<NotEnoughMoneyUI>() != null);
-        Player.PlayerGold = 30;
+        P.PlayerGold = 30;
         Assert.True(Host.Player.Click("ThisUpdateButton"));
         Assert.True(Host.Player.Click("yes"));
         Assert.Equal(0, Quests.currentQuest);
-        Assert.Equal(10, Player.PlayerGold);
+        Assert.Equal(10, P.PlayerGold);
 
         Host.Player.Click("ParthnershipBack");
         Quests.currentQuest = 2;
@@ -153,7 +151,7 @@ public class TournamentTests : GameTest
         Host.Player.Click("leaderboard");
         Engine.Run(1f);
         Assert.Contains("myLeaguePoints: 10", Screen);
-        Assert.Contains("username: " + Player.PlayerName, Screen);
+        Assert.Contains("username: " + P.PlayerName, Screen);
         Assert.Contains("place: 2", Screen);
 
         Assert.True(Host.Player.Click("LeagueTitle1"));

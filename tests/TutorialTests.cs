@@ -1,15 +1,9 @@
 using QuestSystem;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class TutorialTests : GameTest
 {
-    static void Play(params string[] lines)
-    {
-        foreach (var l in lines) Host.Player.Do(l, m => throw new Xunit.Sdk.XunitException(m));
-    }
-
     static string Brief => QuestManager.Instance.QuestBriefPanel.Briefing.text;
 
     [Fact]
@@ -26,10 +20,7 @@ public class TutorialTests : GameTest
         Play("click Next");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && QuestManager.Instance.QuestBriefPanel.Panel.activeInHierarchy);
 
-        Play("click AutoStore", "wait 2");
-        Input.KeysDown.Add(KeyCode.Escape);
-        Engine.Frame();
-        Input.KeysDown.Clear();
+        Play("click AutoStore", "wait 2", "back");
         Assert.True(AutoStoreUIController.Instance.gameObject.activeInHierarchy);
         Play("click Buy", "click Back", "click Custom", "wait 2");
         CustomizationUI.Instance.ScrollViewColor.content.GetChild(1).GetComponent<ItemPanel>().Panel.onClick.Invoke();
