@@ -11,7 +11,7 @@ namespace Host
     public static class Prefabs
     {
         static GameObject item, betView, multiplayerView;
-        static readonly string[] TrackScenes = { Loader.TRACK1_SCENE, Loader.TRACK2_SCENE, Loader.TRACK3_SCENE, Loader.TRACK4_SCENE, Loader.TRACK5_SCENE, Loader.TRACK6_SCENE };
+        static JObject data;
 
         public static void Register()
         {
@@ -20,13 +20,13 @@ namespace Host
                 var root = Build.Root("ItemPanel", typeof(ItemPanel));
                 var panel = root.GetComponent<ItemPanel>();
                 panel.StarsPanel = Build.Child(root, "StarsPanel");
-                panel.Stars = Build.Child(panel.StarsPanel, "Stars", typeof(Text)).GetComponent<Text>();
+                panel.Stars = Build.Child<Text>(panel.StarsPanel, "Stars");
                 return Build.Prefab(root);
             });
             Resources.AddPrefab("UI/Panel[AutoStore]", AutoStore);
             Resources.AddPrefab("UI/Panel[Customization]", Customization);
             Resources.AddPrefab("UI/Panel[Upgrade]", Upgrade);
-            betView = Build.Asset("BetView", () => Build.Prefab(Build.Root("BetView", typeof(BetView))));
+            betView = Build.Asset("BetView", typeof(BetView));
             multiplayerView = Build.Asset("MultiplayerView", MultiplayerView);
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
             Resources.AddPrefab("UI/Panel[RightMoneyBar]", Bank);
@@ -66,7 +66,7 @@ namespace Host
             });
             Resources.AddPrefab("Chests/Box01", () => Chest("Box01"));
             Resources.AddPrefab("Chests/Box02", () => Chest("Box02"));
-            var data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
+            data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
             foreach (var car in data["Automobile"])
             {
                 var nameId = (string)car["NameId"];
@@ -76,21 +76,7 @@ namespace Host
             }
         }
 
-        static void Panel(string path, params string[] types)
-        {
-            Resources.AddPrefab(path, () =>
-            {
-                var comps = Scenes.Types(types);
-                var root = Build.Root(path.Substring(path.LastIndexOf('/') + 1), comps.Take(1).ToArray());
-                foreach (var t in comps.Skip(1)) Build.Child(root, t.Name, t);
-                foreach (var c in root.transform.GetComponentsInChildren<MonoBehaviour>(true))
-                {
-                    var f = c.GetType().GetField("PrefabItem");
-                    if (f != null && f.FieldType == typeof(GameObject)) f.SetValue(c, item);
-                }
-                return Build.Prefab(root);
-            });
-        }
+        static void Panel(string path) => Resources.AddPrefab(path, () => Build.Prefab(Build.Root(path.Substring(path.LastIndexOf('/') + 1))));
 
         // The bank: a tab per panel; gold (in-app, first purchase doubled) and silver (for gold) lots, special offers, premium items.
         static GameObject Bank()
@@ -108,10 +94,10 @@ namespace Host
             var lots = new InitializeInAppPrice[3];
             for (int id = 1; id <= 6; id++)
             {
-                var lot = (InitializeInAppPrice)Build.Add(Build.Child(panel[id <= 3 ? 1 : 0], "Lot" + id), typeof(InitializeInAppPrice));
+                var lot = Build.Child<InitializeInAppPrice>(panel[id <= 3 ? 1 : 0], "Lot" + id);
                 Build.Set(lot, "productId", id);
-                Build.Set(lot, "priceField", Build.Child(lot, "Price" + id, typeof(Text)).GetComponent<Text>());
-                Build.Set(lot, "countField", Build.Child(lot, "Count" + id, typeof(Text)).GetComponent<Text>());
+                Build.Set(lot, "priceField", Build.Child<Text>(lot, "Price" + id));
+                Build.Set(lot, "countField", Build.Child<Text>(lot, "Count" + id));
                 Build.Button(lot.gameObject, "Buy" + id, lot, "onClick");
                 if (id <= 3) lots[id - 1] = lot;
             }
@@ -120,24 +106,22 @@ namespace Host
             var specialPopup = OfferPopup("SpecialOfferPopup", typeof(SpecialOfferBankPopup)).GetComponent<SpecialOfferBankPopup>();
             for (int id = 1; id <= 4; id++)
             {
-                var offer = (SpecialOfferInBank)Build.Add(Build.Child(panel[2], "SpecialOffer" + id), typeof(SpecialOfferInBank));
+                var offer = Build.Child<SpecialOfferInBank>(panel[2], "SpecialOffer" + id);
                 Build.Set(offer, "offerId", id);
                 Build.Set(offer, "offerPopupPrefab", offerPopup);
                 Build.Set(offer, "SpecialOfferPopupPrefab", specialPopup);
-                Build.Set(offer, "price", Build.Child(offer, "OfferPrice" + id, typeof(Text)).GetComponent<Text>());
+                Build.Set(offer, "price", Build.Child<Text>(offer, "OfferPrice" + id));
                 Build.Button(offer.gameObject, "Special" + id, offer, "onClick");
             }
             foreach (var id in new[] { 7, 8 })
             {
-                var item = (PremiumBankItem)Build.Add(Build.Child(panel[3], "PremiumItem" + id), typeof(PremiumBankItem));
+                var item = Build.Child<PremiumBankItem>(panel[3], "PremiumItem" + id);
                 item.productId = id;
-                item.daysField = Build.Child(item, "Days" + id, typeof(Text)).GetComponent<Text>();
-                item.priceField = Build.Child(item, "PremiumPrice" + id, typeof(Text)).GetComponent<Text>();
+                item.daysField = Build.Child<Text>(item, "Days" + id);
+                item.priceField = Build.Child<Text>(item, "PremiumPrice" + id);
                 Build.Button(item.gameObject, "Premium" + id, item, "onClick_open");
             }
-            Build.Wire(false, root);
-            root.SetActive(true);
-            return root;
+            return Build.Prefab(root, false);
         }
 
         // An offer's popup: its purchase button, and the close button that deletes it.
@@ -174,11 +158,10 @@ namespace Host
             var level = ui.ScrollViewLevel = Build.Child(root, "ScrollViewLevel");
             Build.Set(ui, "left", Build.Button(level, "LeftTrack", ui, "onClick_leftTrack"));
             Build.Set(ui, "right", Build.Button(level, "RightTrack", ui, "onClick_rightTrack"));
-            var scroll = (ScrollRect)Build.Add(Build.Child(level, "Tracks"), typeof(ScrollRect));
+            var scroll = Build.Child<ScrollRect>(level, "Tracks");
             scroll.content = (RectTransform)Build.Child(scroll, "Content", typeof(HorizontalLayoutGroup)).transform;
             scroll.transform.SetAsFirstSibling();
             Build.Set(ui, "tracksScroll", scroll);
-            var data = JObject.Parse((Resources.Load("DB/GameData") as TextAsset).text);
             foreach (var t in data["Traces"])
             {
                 int id = (int)t["Id"];
@@ -187,9 +170,9 @@ namespace Host
                 Build.Child(Build.Child(card, "Button_play"), "dummy");
                 var trace = (TraceContainerUI)Build.Add(go, typeof(TraceContainerUI));
                 trace.traceId = id;
-                trace.TraceSceneName = TrackScenes[(id - 1) / 2];
-                Build.Set(trace, "place", Build.Child(Build.Child(go, "Place"), "PlaceText", typeof(Text)).GetComponent<Text>());
-                Build.Set(trace, "status", Build.Child(Build.Child(go, "Status"), "StatusText", typeof(Text)).GetComponent<Text>());
+                trace.TraceSceneName = Scenes.Tracks[(id - 1) / 2];
+                Build.Set(trace, "place", Build.Child<Text>(Build.Child(go, "Place"), "PlaceText"));
+                Build.Set(trace, "status", Build.Child<Text>(Build.Child(go, "Status"), "StatusText"));
                 Build.Set(trace, "purchaseButton", Build.Button(go, "Buy" + id, trace, "onClick_purchase"));
                 Build.Button(card, "Track" + id, trace, "onClick");
             }
@@ -226,8 +209,8 @@ namespace Host
                 var title = views[id - 1] = (TournamentLeaderboard.LeagueTitle)Build.Add(section, typeof(TournamentLeaderboard.LeagueTitle));
                 title.leagueId = id;
                 var rows = Build.Child(section, "Rows" + id);
-                Build.Set(title, "rows", Enumerable.Range(0, 5).Select(i => Build.Add(Build.Child(rows, "Row" + i), typeof(LeaderboardTableRow))).Cast<LeaderboardTableRow>().ToArray());
-                var rewards = Build.Add(Build.Child(section, "Rewards" + id), typeof(TournamentLeaderboard.RewardsContainer));
+                Build.Set(title, "rows", Enumerable.Range(0, 5).Select(i => Build.Child<LeaderboardTableRow>(rows, "Row" + i)).Cast<LeaderboardTableRow>().ToArray());
+                var rewards = Build.Child<TournamentLeaderboard.RewardsContainer>(section, "Rewards" + id);
                 Build.Set(rewards, "rewardViews", RewardViews(rewards.gameObject, "League" + id + "Reward"));
                 Build.Set(title, "rewardsContainer", rewards);
                 Build.Button(section, "LeagueTitle" + id, title, "onClick");
@@ -241,7 +224,7 @@ namespace Host
         static TournamentLeaderboard.RewardView[] RewardViews(GameObject parent, string name) => Enumerable.Range(0, 3).Select(i =>
         {
             var view = Build.Child(parent, name + i);
-            return new TournamentLeaderboard.RewardView { textField = Build.Child(view, name + "Value" + i, typeof(Text)).GetComponent<Text>(), icon = Build.Child(view, name + "Icon" + i, typeof(Image)).GetComponent<Image>() };
+            return new TournamentLeaderboard.RewardView { textField = Build.Child<Text>(view, name + "Value" + i), icon = Build.Child<Image>(view, name + "Icon" + i) };
         }).ToArray();
 
         // The car store: the car list (ItemPanel per car), the stats bar and the rent bar whose buttons show a price (child 0) and a coin (child 1).
@@ -250,8 +233,8 @@ namespace Host
             var root = Build.Root("Panel[AutoStore]", typeof(AutoStoreUIController));
             var store = root.GetComponent<AutoStoreUIController>();
             store.PrefabItem = item;
-            store.PanelStatistic = (UI.StatsBar)Build.Add(Build.Child(root, "Stats"), typeof(UI.StatsBar));
-            var rent = store.PanelPricesAndRent = (RentBar)Build.Add(Build.Child(root, "RentBar"), typeof(RentBar));
+            store.PanelStatistic = Build.Child<UI.StatsBar>(root, "Stats");
+            var rent = store.PanelPricesAndRent = Build.Child<RentBar>(root, "RentBar");
             RentButton Rent(string name)
             {
                 var b = Build.Button(Build.Child(rent, name + "Group"), name);
@@ -277,9 +260,9 @@ namespace Host
             ui.DisksButton = Build.Button(root, "Disks", "Disks", ui, "OnInitialized", "Disk");
             ui.PanelPrice = Build.Child(root, "PanelPrice");
             ui.goldButton = Build.Button(ui.PanelPrice, "BuyForGold", ui, "onClick_purchase");
-            ui.goldPrice = Build.Child(ui.goldButton, "GoldPrice", typeof(Text)).GetComponent<Text>();
+            ui.goldPrice = Build.Child<Text>(ui.goldButton, "GoldPrice");
             ui.moneyButton = Build.Button(ui.PanelPrice, "BuyForSilver", ui, "onClick_purchase");
-            ui.moneyPrice = Build.Child(ui.moneyButton, "SilverPrice", typeof(Text)).GetComponent<Text>();
+            ui.moneyPrice = Build.Child<Text>(ui.moneyButton, "SilverPrice");
             return Build.Prefab(root);
         }
 
@@ -292,13 +275,13 @@ namespace Host
             ui.UpgradePanels.Motor = Build.Child(ui.UpgradePanels.Content, "Motor").transform;
             ui.PanelPurchase = Build.Child(root, "PanelPurchase");
             ui.UpgradeButton = Build.Button(ui.PanelPurchase, "UpgradeButton");
-            ui.PriceText = Build.Child(ui.UpgradeButton, "PriceText", typeof(Text)).GetComponent<Text>();
+            ui.PriceText = Build.Child<Text>(ui.UpgradeButton, "PriceText");
             Build.Child(ui.UpgradeButton, "dummy");
             ui.TimerPanel = Build.Child(root, "TimerPanel");
-            ui.TimerText = Build.Child(ui.TimerPanel, "TimerText", typeof(Text)).GetComponent<Text>();
+            ui.TimerText = Build.Child<Text>(ui.TimerPanel, "TimerText");
             ui.SkipButton = Build.Button(ui.TimerPanel, "Button_skip");
             Build.Child(ui.SkipButton, "SkipCoin", typeof(Image));
-            ui.SkipPriceText = Build.Child(ui.SkipButton, "SkipPriceText", typeof(Text)).GetComponent<Text>();
+            ui.SkipPriceText = Build.Child<Text>(ui.SkipButton, "SkipPriceText");
             Build.Child(ui.SkipButton, "dummy");
             return Build.Prefab(root);
         }
@@ -318,26 +301,23 @@ namespace Host
             ui.QuestPanel.dummy = Enumerable.Range(1, 3).Select(i => (RectTransform)Build.Child(ui.QuestPanel.Panel, "Quest" + i).transform).ToArray();
             ui.Scheme = new[] { new Scheme { dummy = new Vector2[3] }, new Scheme { dummy = new Vector2[3] } };
             var pop = Build.Child(root, "QuestPopUp");
-            T Part<T>(string name) where T : Component => (T)Build.Add(Build.Child(pop, name), typeof(T));
             ui.QuestPopUp = new QuestPopUp
             {
-                Background = pop, NameQuest = Part<Text>("NameQuest"), TextTrace = Part<Text>("TextTrace"), Briefing = Part<Text>("QuestBriefing"),
-                ImageMap = Part<Image>("ImageMap"), ImageTrace = Part<Image>("ImageTrace"), RewardSlider = Part<Slider>("RewardSlider"),
+                Background = pop, NameQuest = Build.Child<Text>(pop, "NameQuest"), TextTrace = Build.Child<Text>(pop, "TextTrace"), Briefing = Build.Child<Text>(pop, "QuestBriefing"),
+                ImageMap = Build.Child<Image>(pop, "ImageMap"), ImageTrace = Build.Child<Image>(pop, "ImageTrace"), RewardSlider = Build.Child<Slider>(pop, "RewardSlider"),
                 Ok = Build.Button(pop, "Ok"), Back = Build.Button(pop, "Cancel"),
             };
             for (int i = 0; i < 3; i++)
             {
-                ui.QuestPopUp.Cups[i] = new CupsPanel { cupsImage = Part<Image>("Cup" + i), cupsText = Part<Text>("CupScore" + i) };
+                ui.QuestPopUp.Cups[i] = new CupsPanel { cupsImage = Build.Child<Image>(pop, "Cup" + i), cupsText = Build.Child<Text>(pop, "CupScore" + i) };
                 ui.QuestPopUp.Takens[i] = Build.Child(pop, "Taken" + i);
-                ui.QuestPopUp.RewardImage[i] = Part<Image>("RewardImage" + i);
-                ui.QuestPopUp.RewardRawImage[i] = Part<RawImage>("RewardCar" + i);
-                ui.QuestPopUp.RewardText[i] = Part<Text>("Reward" + i);
-                ui.QuestPopUp.RewardExpText[i] = Part<Text>("RewardExp" + i);
+                ui.QuestPopUp.RewardImage[i] = Build.Child<Image>(pop, "RewardImage" + i);
+                ui.QuestPopUp.RewardRawImage[i] = Build.Child<RawImage>(pop, "RewardCar" + i);
+                ui.QuestPopUp.RewardText[i] = Build.Child<Text>(pop, "Reward" + i);
+                ui.QuestPopUp.RewardExpText[i] = Build.Child<Text>(pop, "RewardExp" + i);
             }
             pop.SetActive(false);
-            Build.Wire(false, root);
-            root.SetActive(true);
-            return root;
+            return Build.Prefab(root, false);
         }
 
         // The campaign finish: Next (its label says Restart when the quest is replayed) and Map in the button group.
@@ -345,13 +325,11 @@ namespace Host
         {
             var root = Build.Root("CampainFinish", typeof(CompainFinish));
             var finish = root.GetComponent<CompainFinish>();
-            finish.ButtonGroups = (CanvasGroup)Build.Add(Build.Child(root, "Buttons"), typeof(CanvasGroup));
+            finish.ButtonGroups = Build.Child<CanvasGroup>(root, "Buttons");
             finish.Next = Build.Button(finish.ButtonGroups.gameObject, "Next");
-            finish.NextButtonText = Build.Child(finish.Next, "NextButtonText", typeof(Text)).GetComponent<Text>();
+            finish.NextButtonText = Build.Child<Text>(finish.Next, "NextButtonText");
             finish.ToMap = Build.Button(finish.ButtonGroups.gameObject, "Map");
-            Build.Wire(false, root);
-            root.SetActive(true);
-            return root;
+            return Build.Prefab(root, false);
         }
 
         // Mode buttons (drift, time), a button per track (ids 1..12 as the code counts them) and the close button.
@@ -371,7 +349,7 @@ namespace Host
             Build.Set(table.GetComponent<LeaderboardTable>(), "scroll", scroll);
             Build.Set(table.GetComponent<LeaderboardTable>(), "layout", scroll.content.GetComponent<CustomLayout>());
             Build.Set(table.GetComponent<LeaderboardTable>(), "rowsPool", Enumerable.Range(0, 100)
-                .Select(i => Build.Child(scroll.content, "Row" + i, typeof(LeaderboardTableRow)).GetComponent<LeaderboardTableRow>()).ToArray());
+                .Select(i => Build.Child<LeaderboardTableRow>(scroll.content, "Row" + i)).ToArray());
             Build.Set(board, "table", table.GetComponent<LeaderboardTable>());
             return Build.Prefab(root);
         }
@@ -390,13 +368,13 @@ namespace Host
             {
                 var c = Build.Root("Card", typeof(CardModelController), typeof(MeshRenderer));
                 c.GetComponent<MeshRenderer>().materials = new[] { new Material(), new Material() };
-                Build.Set(c.GetComponent<CardModelController>(), "cardTitle", Build.Child(c, "CardTitle", typeof(Text)).GetComponent<Text>());
-                Build.Set(c.GetComponent<CardModelController>(), "cardValue", Build.Child(c, "CardValue", typeof(Text)).GetComponent<Text>());
-                Build.Set(c.GetComponent<CardModelController>(), "openPrice", Build.Child(Build.Child(c, "CardPrice"), "CardPriceText", typeof(Text)).GetComponent<Text>());
+                Build.Set(c.GetComponent<CardModelController>(), "cardTitle", Build.Child<Text>(c, "CardTitle"));
+                Build.Set(c.GetComponent<CardModelController>(), "cardValue", Build.Child<Text>(c, "CardValue"));
+                Build.Set(c.GetComponent<CardModelController>(), "openPrice", Build.Child<Text>(Build.Child(c, "CardPrice"), "CardPriceText"));
                 return Build.Prefab(c);
             }).GetComponent<CardModelController>();
             foreach (var f in new[] { "blueCard", "cyanCard", "greenCard", "orangeCard", "redCard", "violetCard" }) Build.Set(chest, f, card);
-            Build.Set(chest, "cam", Build.Child(root, "ChestCamera", typeof(Camera)).GetComponent<Camera>());
+            Build.Set(chest, "cam", Build.Child<Camera>(root, "ChestCamera"));
             return Build.Prefab(root);
         }
 
@@ -407,7 +385,7 @@ namespace Host
             var daily = root.GetComponent<DailyGiftController>();
             var days = Build.Child(root, "Days");
             Build.Set(daily, "content", days.transform);
-            Build.Set(daily, "dayTemplate", Build.Child(days, "Day", typeof(Text)).GetComponent<Text>());
+            Build.Set(daily, "dayTemplate", Build.Child<Text>(days, "Day"));
             Build.Set(daily, "takeButton", Build.Button(root, "Take"));
             Build.Set(daily, "take2XButton", Build.Button(root, "TakeDouble"));
             Build.NoClick(daily, "onClick_take");
@@ -420,7 +398,7 @@ namespace Host
         {
             var root = Build.Root("Panel[Assessment]", typeof(AssessmentPanel));
             var panel = root.GetComponent<AssessmentPanel>();
-            panel.HeaderText = Build.Child(root, "RateHeader", typeof(Text)).GetComponent<Text>();
+            panel.HeaderText = Build.Child<Text>(root, "RateHeader");
             panel.StarsPanel = Build.Child(root, "Stars");
             panel.Star = Enumerable.Range(1, 5).Select(i => Build.Button(panel.StarsPanel, "Star" + i)).ToArray();
             panel.Yes = Build.Button(root, "Yes");

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using QuestSystem;
 using UnityEngine;
@@ -10,7 +9,7 @@ namespace Host
     // The scenes the code loads by name, each with the components it carries.
     public static class Scenes
     {
-        static readonly System.Reflection.Assembly GameAsm = typeof(GameManager).Assembly;
+        public static readonly string[] Tracks = { Loader.TRACK1_SCENE, Loader.TRACK2_SCENE, Loader.TRACK3_SCENE, Loader.TRACK4_SCENE, Loader.TRACK5_SCENE, Loader.TRACK6_SCENE };
 
         public static void Register()
         {
@@ -18,18 +17,14 @@ namespace Host
             SceneManager.AddBuilder(Loader.INITIALIZATION, Initialization);
             SceneManager.AddBuilder(Loader.LOADING_SCENE, Loading);
             SceneManager.AddBuilder(Loader.GARAGE_SCENE, Garage);
-            foreach (var track in new[] { Loader.TRACK1_SCENE, Loader.TRACK2_SCENE, Loader.TRACK3_SCENE, Loader.TRACK4_SCENE, Loader.TRACK5_SCENE, Loader.TRACK6_SCENE })
+            foreach (var track in Tracks)
                 SceneManager.AddBuilder(track, Track);
         }
-
-        // Game types that other parts declare: added when they are components.
-        public static Type[] Types(params string[] names) => names.Select(n => GameAsm.GetTypes().FirstOrDefault(t => t.Name == n))
-            .Where(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t)).ToArray();
 
         static void Preload()
         {
             var canvas = Build.Root("Canvas", typeof(Canvas));
-            var first = (FirstSceneManager)Build.Add(Build.Child(canvas, "FirstSceneManager"), typeof(FirstSceneManager));
+            var first = Build.Child<FirstSceneManager>(canvas, "FirstSceneManager");
             var view = Build.Child(canvas, "PermissionRequired");
             Build.Label(view, "PermissionText", "read_external_storage_is_required");
             Build.Set(first, "okButton", Build.Button(view, "Ok", "ok", first, "onClick_permission").gameObject);
@@ -47,26 +42,26 @@ namespace Host
                 typeof(TournamentManager), typeof(QualityManager), typeof(NotificationsManager), typeof(UpgrateTimersManager), typeof(PremiumController),
                 typeof(AudioSource), typeof(SoundSystem), typeof(CampainManager), typeof(TournamentController), typeof(TournamentQuestController),
                 typeof(TempPlayerDB), typeof(Regulation));
-            Build.Get<SoundSystem>(managers).Source = Build.Get<AudioSource>(managers);
-            var rules = Build.Get<Regulation>(managers);
+            managers.GetComponent<SoundSystem>().Source = managers.GetComponent<AudioSource>();
+            var rules = managers.GetComponent<Regulation>();
             rules.MSecToScoreValue = 0.01f;
             rules.DriftToScoreValue = 1f;
             rules.ComboToScoreValue = 100;
 
             var canvas = Build.Root("Canvas", typeof(Canvas));
-            var init = (InitializationManager)Build.Add(Build.Child(canvas, "InitializationManager"), typeof(InitializationManager));
+            var init = Build.Child<InitializationManager>(canvas, "InitializationManager");
             var bar = Build.Child(canvas, "LoadingBar");
             Build.Label(bar, "LoadingLabel", "loading");
             Build.Child(bar, "Tip", typeof(Text), typeof(TipsLoader));
             Build.Child(canvas, "Version", typeof(Text), typeof(ShowAppVersion));
-            Build.Set(init, "loadingPercentage", Build.Child(bar, "LoadingPercentage", typeof(Text)).GetComponent<Text>());
+            Build.Set(init, "loadingPercentage", Build.Child<Text>(bar, "LoadingPercentage"));
             Build.Set(init, "objectsForDisabling", new[] { bar });
             var update = Build.Child(canvas, "UpdateRequired");
             Build.Label(update, "UpdateText", "update_is_required");
             Build.Button(update, "GooglePlay", "go_to_googleplay", init, "onClick_openGooglePlay");
             Build.Set(init, "updateIsRequiredView", update);
             update.SetActive(false);
-            Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+            Build.Child<Loader>(canvas, "Loader");
             DebugOverlay(managers);
             Build.Wire(false, managers);
             managers.SetActive(true);
@@ -76,7 +71,7 @@ namespace Host
         static void Loading()
         {
             var canvas = Build.Root("Canvas", typeof(Canvas));
-            var loader = (Loader)Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+            var loader = Build.Child<Loader>(canvas, "Loader");
             var garage = Build.Child(canvas, "GarageLoading");
             Build.Label(garage, "LoadingLabel", "loading");
             Build.Child(garage, "Tip", typeof(Text), typeof(TipsLoader));
@@ -84,10 +79,10 @@ namespace Host
             var race = Build.Child(canvas, "RaceLoading");
             Build.Set(loader, "raceLoadingScreen", race);
             Build.Child(race, "Tip", typeof(Text), typeof(TipsLoader));
-            Build.Set(loader, "gameModeField", Build.Child(race, "GameMode", typeof(Text)).GetComponent<Text>());
-            Build.Set(loader, "gameModeDescField", Build.Child(race, "GameModeDesc", typeof(Text)).GetComponent<Text>());
-            Build.Set(loader, "trackName", Build.Child(race, "TrackName", typeof(Text)).GetComponent<Text>());
-            Build.Set(loader, "trackDir", Build.Child(race, "TrackDir", typeof(Text)).GetComponent<Text>());
+            Build.Set(loader, "gameModeField", Build.Child<Text>(race, "GameMode"));
+            Build.Set(loader, "gameModeDescField", Build.Child<Text>(race, "GameModeDesc"));
+            Build.Set(loader, "trackName", Build.Child<Text>(race, "TrackName"));
+            Build.Set(loader, "trackDir", Build.Child<Text>(race, "TrackDir"));
             var tournament = Build.Child(canvas, "TournamentLoading", typeof(TournamentLoadingScreen));
             Build.Set(loader, "tournamentScreen", tournament.GetComponent<TournamentLoadingScreen>());
             Build.Wire(true, canvas);
@@ -102,9 +97,9 @@ namespace Host
             var main = Build.Child(garage, "MainPanel", typeof(Canvas));
             var ui = (UIPanelController)Build.Add(main, typeof(UIPanelController));
             foreach (var counter in ui.GarageCounters)
-                counter.body = Build.Child(main, counter.ID, typeof(Text)).GetComponent<Text>();
-            ui.fuelCounter = Build.Child(main, "FuelCount", typeof(Text)).GetComponent<Text>();
-            var buttons = (Buttons)Build.Add(Build.Child(main, "CarButtons"), typeof(Buttons));
+                counter.body = Build.Child<Text>(main, counter.ID);
+            ui.fuelCounter = Build.Child<Text>(main, "FuelCount");
+            var buttons = Build.Child<Buttons>(main, "CarButtons");
             var system = Build.Child(garage, "SystemPanel");
             var top = Build.Child(garage, "Panel[Money]");
             top.transform.SetSiblingIndex(1);
@@ -124,42 +119,44 @@ namespace Host
             ui.fuelCounter.transform.SetParent(ui.Fuel.transform, false);
             Build.OnClick(ui.PrevCar, buttons, "ChoiseCar", "PREV");
             Build.OnClick(ui.NextCar, buttons, "ChoiseCar", "FORWARD");
-            Build.Add(Build.Child(main, "StatsBar"), typeof(UI.StatsBar));
-            Build.Add(Build.Child(main, "BestResults"), typeof(BestResultsUI));
-            Build.Add(Build.Child(main, "Offers"), typeof(OffersButtonsController));
-            var offers = main.GetComponentsInChildren<OffersButtonsController>(true)[0];
-            var offerButton = (OfferButton)Build.Add(Build.Child(offers, "OfferButton"), typeof(OfferButton));
+            Build.Child<UI.StatsBar>(main, "StatsBar");
+            Build.Child<BestResultsUI>(main, "BestResults");
+            var offers = Build.Child<OffersButtonsController>(main, "Offers");
+            var offerButton = Build.Child<OfferButton>(offers, "OfferButton");
             Build.Set(offerButton, "offerPopupPrefab", Prefabs.OfferPopup("OfferPopup", typeof(OfferPopUpManager)).GetComponent<OfferPopUpManager>());
             Build.Set(offerButton, "SpecialOfferPopupPrefab", Prefabs.OfferPopup("SpecialOfferPopup", typeof(SpecialOfferBankPopup)).GetComponent<SpecialOfferBankPopup>());
             Build.Button(offerButton.gameObject, "Offer", offerButton, "onClick");
             Build.Set(offers, "offerButton", offerButton);
             Build.Set(offers, "NoADS", Build.Button(offers.gameObject, "NoAds"));
-            Build.Set(Build.Add(Build.Child(top, "PremiumTimer"), typeof(PremiumTimer)), "timerText", Build.Child(top, "PremiumTime", typeof(Text)).GetComponent<Text>());
-            Build.Add(Build.Child(top, "Profile"), typeof(Profile_UI));
+            Build.Set(Build.Child<PremiumTimer>(top, "PremiumTimer"), "timerText", Build.Child<Text>(top, "PremiumTime"));
+            Build.Child<Profile_UI>(top, "Profile");
 
-            foreach (var t in Types("RewardPanel", "NotEnoughMoneyUI", "FuelPanel", "ErrorPanel", "PurchasePanel", "ChestsPopup", "PurchaseUI"))
-                Build.Add(Build.Child(canvas, t.Name), t);
+            T Panel<T>() where T : Component => Build.Child<T>(canvas, typeof(T).Name);
+            var reward = Panel<RewardPanel>();
+            var notEnough = Panel<NotEnoughMoneyUI>();
+            var fuel = Panel<FuelPanel>();
+            Panel<ErrorPanel>();
+            var purchase = Panel<PurchasePanel>();
+            var chests = Panel<ChestsPopup>();
+            Panel<PurchaseUI>();
             Build.Add(Build.Child(canvas, "LoadingOverlay", typeof(CanvasGroup)), typeof(LoadingOverlay));
-            var notEnough = canvas.GetComponentsInChildren<NotEnoughMoneyUI>(true)[0];
             Build.Set(notEnough, "closeButton", Build.Button(notEnough.gameObject, "CloseNotEnough", notEnough, "hide"));
-            var purchase = canvas.GetComponentsInChildren<PurchasePanel>(true)[0];
             Build.Set(purchase, "closeButton", Build.Button(purchase.gameObject, "ClosePurchase", purchase, "hide"));
-            Chests(canvas.GetComponentsInChildren<ChestsPopup>(true)[0]);
-            Fuel(canvas.GetComponentsInChildren<FuelPanel>(true)[0]);
-            ServerGift(Build.Add(Build.Child(canvas, "TournamentRewardsPanel"), typeof(TournamentRewardsPanel)));
-            var reward = canvas.GetComponentsInChildren<RewardPanel>(true)[0];
-            Build.Set(reward, "textValueField", Build.Child(reward, "RewardValue", typeof(Text)).GetComponent<Text>());
+            Chests(chests);
+            Fuel(fuel);
+            ServerGift(Build.Child<TournamentRewardsPanel>(canvas, "TournamentRewardsPanel"));
+            Build.Set(reward, "textValueField", Build.Child<Text>(reward, "RewardValue"));
             reward.showAdvButton = Build.Button(reward.gameObject, "DoubleReward", reward, "onClick_doubleReward");
-            Build.OnClick(ui.OpenChest, canvas.GetComponentsInChildren<ChestsPopup>(true)[0], "Show");
+            Build.OnClick(ui.OpenChest, chests, "Show");
             var adv = (AdvRewardButton)Build.Add(ui.FreeGold.gameObject, typeof(AdvRewardButton));
             Build.Set(adv, "btn", ui.FreeGold);
-            Build.Set(adv, "timer", Build.Child(ui.FreeGold, "FreeGoldTimer", typeof(Text)).GetComponent<Text>());
+            Build.Set(adv, "timer", Build.Child<Text>(ui.FreeGold, "FreeGoldTimer"));
             Build.OnClick(ui.FreeGold, adv, "onClick");
-            Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
+            Build.Child<Loader>(canvas, "Loader");
 
             Tutorial(Build.Child(canvas, "Tutorial"));
 
-            var world = Build.Root("World", Types("Spawn", "reflectionCustom", "BuyManager"));
+            var world = Build.Root("World", typeof(Spawn), typeof(reflectionCustom), typeof(BuyManager));
             Build.Child(world, "TournamentCamera", typeof(Camera)).tag = "TournamentCamera";
             Build.Scene(world, canvas);
         }
@@ -167,15 +164,14 @@ namespace Host
         // The chests popup: the choice of a chest, its rewards and price, then the three cards to take and the buttons to open more.
         static void Chests(ChestsPopup popup)
         {
-            T Text<T>(GameObject parent, string name) where T : Component => Build.Child(parent, name, typeof(T)).GetComponent<T>();
             var choose = Build.Child(popup, "ChooseChest");
             Build.Button(choose, "ClassicChest", "chest_classic", popup, "onClick_openChestSimple");
             Build.Button(choose, "PremiumChest", "chest_premium", popup, "onClick_openChestGold");
             var rewards = Build.Child(popup, "ChestRewards");
             var layout = Build.Child(rewards, "ChestRewardsList");
-            var item = (ChestRewardItemUI)Build.Add(Build.Child(layout, "ChestReward"), typeof(ChestRewardItemUI));
+            var item = Build.Child<ChestRewardItemUI>(layout, "ChestReward");
             Build.NoClick(item, "onClick");
-            Build.Set(item, "textField", Text<Text>(item.gameObject, "ChestRewardValue"));
+            Build.Set(item, "textField", Build.Child<Text>(item.gameObject, "ChestRewardValue"));
             var gold = Build.Button(rewards, "BuyPremiumChest", popup, "onClick_purchaseChest", true);
             var silver = Build.Button(rewards, "BuyClassicChest", popup, "onClick_purchaseChest", true);
             var cards = Build.Child(popup, "ChestCards");
@@ -188,17 +184,17 @@ namespace Host
                 var card = Build.Button(cards, "Card" + i);
                 mine[i] = (ChestRewardItemUI)Build.Add(card.gameObject, typeof(ChestRewardItemUI));
                 Build.OnClick(card, mine[i], "onClick");
-                prices[i] = Text<Text>(Build.Child(cards, "CardPrice" + i), "CardPriceText" + i);
-                chosen[i] = Text<Text>(cards, "YourChoice" + i);
+                prices[i] = Build.Child<Text>(Build.Child(cards, "CardPrice" + i), "CardPriceText" + i);
+                chosen[i] = Build.Child<Text>(cards, "YourChoice" + i);
             }
             object[,] fields = { { "StepChoseChestType", choose }, { "StepShowRewards", rewards }, { "StepShowMyRewards", cards },
                 { "backButton", Build.Button(popup.gameObject, "CloseChests", popup, "hide") }, { "layout", layout.transform },
-                { "goldButton", gold }, { "silverButton", silver }, { "goldPrice", Text<Text>(gold.gameObject, "PremiumChestPrice") },
-                { "silverPrice", Text<Text>(silver.gameObject, "ClassicChestPrice") }, { "chestNameField", Text<Text>(rewards, "ChestName") },
+                { "goldButton", gold }, { "silverButton", silver }, { "goldPrice", Build.Child<Text>(gold.gameObject, "PremiumChestPrice") },
+                { "silverPrice", Build.Child<Text>(silver.gameObject, "ClassicChestPrice") }, { "chestNameField", Build.Child<Text>(rewards, "ChestName") },
                 { "itemTemplate", item }, { "myRewards", mine }, { "OpenCardButtons", mine.Select(c => c.GetComponent<Button>()).ToArray() }, { "CardsPrices", prices }, { "YourChose", chosen },
-                { "OpenMoreGold", more[0] }, { "OpenMoreSilver", more[1] }, { "OpenMoreGoldPrice", Text<Text>(more[0].gameObject, "OpenMorePremiumPrice") },
-                { "OpenMoreSilverPrice", Text<Text>(more[1].gameObject, "OpenMoreClassicPrice") },
-                { "skipAnimationButton", Build.Button(cards, "SkipAnimation", popup, "onClick_skipAnimation") }, { "chooseCard", Text<Text>(cards, "ChooseCard") } };
+                { "OpenMoreGold", more[0] }, { "OpenMoreSilver", more[1] }, { "OpenMoreGoldPrice", Build.Child<Text>(more[0].gameObject, "OpenMorePremiumPrice") },
+                { "OpenMoreSilverPrice", Build.Child<Text>(more[1].gameObject, "OpenMoreClassicPrice") },
+                { "skipAnimationButton", Build.Button(cards, "SkipAnimation", popup, "onClick_skipAnimation") }, { "chooseCard", Build.Child<Text>(cards, "ChooseCard") } };
             for (int i = 0; i < fields.GetLength(0); i++) Build.Set(popup, (string)fields[i, 0], fields[i, 1]);
         }
 
@@ -206,7 +202,7 @@ namespace Host
         static void Fuel(FuelPanel panel)
         {
             foreach (var (field, name) in new[] { ("fuelCountText", "FuelPanelCount"), ("timerText", "FuelTimer"), ("priceText", "RefillPrice") })
-                Build.Set(panel, field, Build.Child(panel, name, typeof(Text)).GetComponent<Text>());
+                Build.Set(panel, field, Build.Child<Text>(panel, name));
             Build.Set(panel, "refillButton", Build.Button(panel.gameObject, "Refill"));
             Build.Set(panel, "closeButton", Build.Button(panel.gameObject, "CloseFuel"));
             Build.NoClick(panel, "onClick_refill");
@@ -216,16 +212,16 @@ namespace Host
         static void ServerGift(Component panel)
         {
             var slots = Enumerable.Range(0, 3).Select(i => Build.Child(panel, "ServerGift" + i)).ToArray();
-            Build.Set(panel, "textValueField", slots.Select((s, i) => Build.Child(s, "ServerGiftValue" + i, typeof(Text)).GetComponent<Text>()).ToArray());
+            Build.Set(panel, "textValueField", slots.Select((s, i) => Build.Child<Text>(s, "ServerGiftValue" + i)).ToArray());
             Build.Set(panel, "imageValueField", slots.Select(s => (Image)Build.Add(s, typeof(Image))).ToArray());
             Build.Button(panel.gameObject, "ServerGiftOk", panel, "onClick_yes");
         }
 
         static void Track()
         {
-            var world = Build.Root("World", Types("reflectionCustom"));
+            var world = Build.Root("World", typeof(reflectionCustom));
             var spawn = Build.Child(world, "Spawn", typeof(Spawn));
-            var track = Build.Child(world, "Waypoints", typeof(RCC_AIWaypointsContainer)).GetComponent<RCC_AIWaypointsContainer>();
+            var track = Build.Child<RCC_AIWaypointsContainer>(world, "Waypoints");
             track.spawn = spawn.transform;
             track.angle = 160f;
             for (int i = 0; i < 4; i++)
@@ -237,36 +233,35 @@ namespace Host
                 track.waypoints.Add(point.transform);
             }
             Build.Child(world, "Camera", typeof(Camera), typeof(RCC_Camera));
-            Build.Child(world, "TraceManager", typeof(AudioSource), typeof(TraceManager));
-            var particles = (ParticleTraceManager)Build.Add(Build.Child(world, "FinishParticles"), typeof(ParticleTraceManager));
+            var traceManager = Build.Child(world, "TraceManager", typeof(AudioSource), typeof(TraceManager)).GetComponent<TraceManager>();
+            var particles = Build.Child<ParticleTraceManager>(world, "FinishParticles");
             particles.ParticleFinish = new[] { Build.Child(particles, "Finish0"), Build.Child(particles, "Finish1") };
             foreach (var p in particles.ParticleFinish) p.SetActive(false);
 
             var canvas = Build.Root("Canvas", typeof(Canvas));
-            Build.Add(Build.Child(canvas, "Loader"), typeof(Loader));
-            Build.Child(canvas, "MobileButtons", typeof(RCC_MobileButtons)).GetComponent<RCC_MobileButtons>().GasDummy = Build.Child(canvas, "Gas");
-            var score = (ScoreCounter)Build.Add(Build.Child(canvas, "Score"), typeof(ScoreCounter));
+            Build.Child<Loader>(canvas, "Loader");
+            Build.Child<RCC_MobileButtons>(canvas, "MobileButtons").GasDummy = Build.Child(canvas, "Gas");
+            var score = Build.Child<ScoreCounter>(canvas, "Score");
             score.NoGoodSideDialog = Build.Child(score, "WrongWay");
             score.NoGoodSideDialog.SetActive(false);
-            Build.Add(Build.Child(canvas, "Time"), typeof(UITimeCounter));
-            var race = (RaceCanvasManager)Build.Add(Build.Child(canvas, "RaceCanvas"), typeof(RaceCanvasManager));
+            Build.Child<UITimeCounter>(canvas, "Time");
+            var race = Build.Child<RaceCanvasManager>(canvas, "RaceCanvas");
             var finish = Build.Asset("Finish", Finish);
             Build.Set(race, "finishPrefabSingleMode", finish);
             Build.Set(race, "finishPrefabBetMode", finish);
-            Build.Set(race, "finishPrefabTournamentMode", Asset("FinishTournament", typeof(FinishTournament)));
+            Build.Set(race, "finishPrefabTournamentMode", Build.Asset("FinishTournament", typeof(FinishTournament)));
             Build.Set(race, "CampainFinishPrefab", Build.Asset("CampainFinish", Prefabs.CampaignFinish));
             Build.Set(race, "levelRewardPrefab", Build.Asset("LevelReward", LevelReward).GetComponent<LevelRewardsChecker>());
-            var bank = Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>();
+            var bank = Build.Asset("InGameBank", typeof(InGameBank)).GetComponent<InGameBank>();
             Build.Set(bank, "bankPrefab", Resources.Load<GameObject>("UI/Panel[RightMoneyBar]"));
             Build.Set(race, "inGameBankPrefab", bank);
-            Build.Add(Build.Child(canvas, "Pause"), typeof(RaceUIPauseButton));
-            var pause = canvas.GetComponentsInChildren<RaceUIPauseButton>(true)[0];
+            var pause = Build.Child<RaceUIPauseButton>(canvas, "Pause");
             Build.OnClick((Button)Build.Add(pause.gameObject, typeof(Button)), pause, "clickMyButton");
             pause.pauseMenu = Build.Child(canvas, "PauseMenu", typeof(PauseM));
             Build.Button(pause.pauseMenu, "Continue", pause, "ContinueButton");
-            Build.Button(pause.pauseMenu, "ToGarage", world.GetComponentsInChildren<TraceManager>(true)[0], "GoToGarage");
+            Build.Button(pause.pauseMenu, "ToGarage", traceManager, "GoToGarage");
             pause.pauseMenu.SetActive(false);
-            Build.Add(Build.Child(canvas, "InputScaner"), typeof(InputScaner));
+            Build.Child<InputScaner>(canvas, "InputScaner");
             RaceHelpers(canvas);
             if (SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE) Tutorial(Build.Child(canvas, "Tutorial"));
             Build.Scene(world, canvas);
@@ -278,33 +273,33 @@ namespace Host
             var root = Build.Root("Finish", typeof(Finish_UI));
             var finish = root.GetComponent<Finish_UI>();
             var score = Build.Child(root, "FinalScore", typeof(FinalScoreController));
-            var table = (TableController)Build.Add(Build.Child(score, "Table"), typeof(TableController));
+            var final = score.GetComponent<FinalScoreController>();
+            var table = Build.Child<TableController>(score, "Table");
             var rows = Build.Child(table, "Rows");
             var places = new Text[10];
             for (int i = 0; i < 10; i++)
             {
                 Build.Child(rows, "Row" + i, typeof(TableRowController));
-                places[i] = Build.Child(table, "Place" + i, typeof(Text)).GetComponent<Text>();
+                places[i] = Build.Child<Text>(table, "Place" + i);
             }
-            Build.Set(table, "animatedRow", Build.Child(rows, "PlayerRow", typeof(TableRowController)).GetComponent<TableRowController>());
+            Build.Set(table, "animatedRow", Build.Child<TableRowController>(rows, "PlayerRow"));
             Build.Set(table, "rowsContainer", rows.transform);
             Build.Set(table, "placeFields", places);
-            Build.Set(score.GetComponent<FinalScoreController>(), "table", table);
-            Build.Set(finish, "finalScoreController", score.GetComponent<FinalScoreController>());
-            var final = score.GetComponent<FinalScoreController>();
+            Build.Set(final, "table", table);
+            Build.Set(finish, "finalScoreController", final);
             Build.Set(final, "premButton", Build.Button(score, "premium", final, "onClick_premium").gameObject.AddComponent<CanvasGroup>());
             var adv = Build.Button(score, "doubleReward", final, "onClick_doubleReward");
             adv.gameObject.AddComponent<CanvasGroup>();
             Build.Set(final, "showAdvButton", adv);
             var clip = score.AddComponent<Clip>();
             clip.target = final;
-            Build.Set(final, "scoreAnimation", clip.animator = Build.Child(score, "ScoreAnimation", typeof(Animator)).GetComponent<Animator>());
+            Build.Set(final, "scoreAnimation", clip.animator = Build.Child<Animator>(score, "ScoreAnimation"));
             clip.events = new[] { "timeAnimation", "firstScoreAnimation", "secondScoreAnimation", "cupScoreAnimation", "animationEnded" };
             finish.ToRestart = new[] { Build.Button(root, "Restart", finish, "onClick_Restart") };
             var bet = Build.Child(root, "FinalScoreBet", typeof(FinalScoreControllerBet));
             var betScore = bet.GetComponent<FinalScoreControllerBet>();
             Build.Set(betScore, "premButtons", new[] { Build.Button(bet, "premium", betScore, "onClick_premium").gameObject.AddComponent<CanvasGroup>() });
-            Build.Set(finish, "finalScoreControllerBet", bet.GetComponent<FinalScoreControllerBet>());
+            Build.Set(finish, "finalScoreControllerBet", betScore);
             score.SetActive(false);
             bet.SetActive(false);
             Build.Prefab(root);
@@ -315,7 +310,7 @@ namespace Host
         // The race's map (the map turns with the car and moves under it, the opponent on the map), the speed bar and the combo letters.
         static void RaceHelpers(GameObject canvas)
         {
-            var mini = (MiniMap)Build.Add(Build.Child(canvas, "MiniMap"), typeof(MiniMap));
+            var mini = Build.Child<MiniMap>(canvas, "MiniMap");
             var container = Build.Child(mini, "Container");
             var map = Build.Child(container, "Map", typeof(Image));
             Build.Set(mini, "container", container.transform);
@@ -323,7 +318,7 @@ namespace Host
             Build.Set(mini, "opponentImage", Build.Child(map, "Opponent", typeof(Image)).transform);
             Build.Child(Build.Child(canvas, "Speedometer"), "SpeedBar", typeof(Image), typeof(ColorForSpeedUI));
             var combo = Build.Child(canvas, "Sensational");
-            var letters = Enumerable.Range(0, 14).Select(i => Build.Child(combo, "Letter" + i, typeof(Text)).GetComponent<Text>()).ToArray();
+            var letters = Enumerable.Range(0, 14).Select(i => Build.Child<Text>(combo, "Letter" + i)).ToArray();
             ((UITextAnim)Build.Add(combo, typeof(UITextAnim))).TextCombo = letters;
         }
 
@@ -331,10 +326,10 @@ namespace Host
         static void DebugOverlay(GameObject managers)
         {
             var fps = Build.Child(managers, "FPSCounter", typeof(GUIFpsCounter));
-            var tour = (DebugTour)Build.Add(Build.Child(fps, "DebugTour"), typeof(DebugTour));
-            tour.Texts = Enumerable.Range(0, 4).Select(i => Build.Child(tour, "DebugTour" + i, typeof(Text)).GetComponent<Text>()).ToArray();
+            var tour = Build.Child<DebugTour>(fps, "DebugTour");
+            tour.Texts = Enumerable.Range(0, 4).Select(i => Build.Child<Text>(tour, "DebugTour" + i)).ToArray();
             fps.SetActive(false);
-            Build.Get<GameManager>(managers).FPSCounter = fps;
+            managers.GetComponent<GameManager>().FPSCounter = fps;
         }
 
         // The level-up popup: the new level, a box with its value per reward kind, and its ok button.
@@ -342,18 +337,16 @@ namespace Host
         {
             var root = Build.Root("LevelReward", typeof(LevelRewardsChecker), typeof(Animator));
             var level = root.GetComponent<LevelRewardsChecker>();
-            Build.Set(level, "levelNumberField", Build.Child(root, "NewLevel", typeof(Text)).GetComponent<Text>());
+            Build.Set(level, "levelNumberField", Build.Child<Text>(root, "NewLevel"));
             foreach (var kind in new[] { "Gold", "Silver", "Fuel" })
             {
                 var box = Build.Child(root, kind + "Reward");
                 Build.Set(level, kind.ToLower() + "Container", box);
-                Build.Set(level, kind.ToLower() + "Value", Build.Child(box, kind + "RewardValue", typeof(Text)).GetComponent<Text>());
+                Build.Set(level, kind.ToLower() + "Value", Build.Child<Text>(box, kind + "RewardValue"));
             }
             Build.Button(root, "CloseLevelReward", level, "hide");
             return Build.Prefab(root);
         }
-
-        static GameObject Asset(string name, Type type) => Build.Asset(name, () => Build.Prefab(Build.Root(name, type)));
 
         // The tutorial's dialogue canvas (scene object in the garage and the first track, and the prefab Tutorial/CanvasTutorial).
         public static void Tutorial(GameObject root)
@@ -362,9 +355,9 @@ namespace Host
             var quest = (QuestManager)Build.Add(root, typeof(QuestManager));
             var brief = quest.QuestBriefPanel = new QuestBriefing();
             brief.Panel = Build.Child(root, "Briefing", typeof(Canvas), typeof(Animator));
-            brief.Briefing = Build.Child(brief.Panel, "BriefingText", typeof(Text)).GetComponent<Text>();
+            brief.Briefing = Build.Child<Text>(brief.Panel, "BriefingText");
             brief.ButtonActiveQuest = Build.Button(brief.Panel, "Next");
-            brief.TextButton = Build.Child(brief.ButtonActiveQuest.gameObject, "NextLabel", typeof(Text)).GetComponent<Text>();
+            brief.TextButton = Build.Child<Text>(brief.ButtonActiveQuest.gameObject, "NextLabel");
             brief.Panel.SetActive(false);
         }
     }
