@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -19,6 +20,7 @@ namespace Host
             GameFunctionsServer.Register();
             Scenes.Register();
             Prefabs.Register();
+            if (Player.Loop == null) Engine.FrameUpdated += () => Player.Loop = TaskScheduler.Current;
             SceneManager.LoadScene(Loader.PRELOAD_SCENE);
             Engine.Run(0.5f);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +13,8 @@ namespace Host
     public static class Player
     {
         public static float Step = 0.5f;
+        // The frame loop's task scheduler: what a click starts continues on the frame loop, as after a touch in Unity.
+        internal static TaskScheduler Loop;
 
         static IEnumerable<T> Active<T>() where T : Component =>
             UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(c => c != null && c.gameObject.activeInHierarchy);
@@ -23,9 +26,15 @@ namespace Host
             if (nth > 0) name = name.Substring(0, at);
             var button = Active<Button>().Where(b => b.gameObject.name == name && b.interactable).Skip(Math.Max(nth - 1, 0)).FirstOrDefault();
             if (button == null) return false;
-            try { button.onClick.Invoke(); }
-            catch (Exception e) { Debug.LogException(e); }
+            OnLoop(button.onClick.Invoke);
             return true;
+        }
+
+        static void OnLoop(Action act)
+        {
+            var t = new Task(act);
+            t.RunSynchronously(Loop ?? TaskScheduler.Current);
+            if (t.Exception != null) Debug.LogException(t.Exception.InnerException);
         }
 
         public static List<string> Screen()
@@ -59,11 +68,14 @@ namespace Host
             var point = Active<Collider>().FirstOrDefault(c => c.gameObject.name == name);
             if (car == null || point == null) return false;
             var carCollider = car.GetComponent<Collider>();
-            foreach (var message in new[] { "OnTriggerEnter", "OnTriggerExit" })
+            OnLoop(() =>
             {
-                Send(car.gameObject, message, point);
-                Send(point.gameObject, message, carCollider);
-            }
+                foreach (var message in new[] { "OnTriggerEnter", "OnTriggerExit" })
+                {
+                    Send(car.gameObject, message, point);
+                    Send(point.gameObject, message, carCollider);
+                }
+            });
             return true;
         }
 

@@ -178,9 +178,7 @@ namespace Host
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
-            Build.Prefab(root);
-            ui.ScrollViewMultiplayer = ui.ViewBet = null;
-            return root;
+            return Build.Prefab(root);
         }
 
         // The bet modes: drift or time, for silver or gold.
