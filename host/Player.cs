@@ -58,11 +58,14 @@ namespace Host
             var point = Active<Collider>().FirstOrDefault(c => c.gameObject.name == name);
             if (car == null || point == null) return false;
             var carCollider = car.GetComponent<Collider>();
-            foreach (var message in new[] { "OnTriggerEnter", "OnTriggerExit" })
+            Engine.Send(() =>
             {
-                Send(car.gameObject, message, point);
-                Send(point.gameObject, message, carCollider);
-            }
+                foreach (var message in new[] { "OnTriggerEnter", "OnTriggerExit" })
+                {
+                    Send(car.gameObject, message, point);
+                    Send(point.gameObject, message, carCollider);
+                }
+            });
             return true;
         }
 
