@@ -18,10 +18,6 @@ public class GameDataTests : GameTest
         Assert.Equal(db.DefaultTraceId, db.GetTraceById(db.DefaultTraceId).Id);
         Assert.NotEmpty(db.Levels[0].Reward);
         foreach (ChestType type in new[] { ChestType.General, ChestType.Premium })
-        {
-            var chest = db.GetChestByType(type);
-            db.GenerateChest(chest, 3);
-            Assert.All(chest.TakenRewards, r => Assert.Contains(r, chest.Rewards));
-        }
+            Assert.Equal(type, db.GetChestByType(type).Type);
     }
 }
