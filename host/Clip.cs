@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Host
 {
-    // An animation clip started when its object shows: its events call the target's methods one per interval, faster with the animator's speed.
+    // An animation clip started when its object shows and its animator is enabled: its events call the target's methods one per interval, faster with the animator's speed.
     public class Clip : MonoBehaviour
     {
         public Component target;
@@ -13,6 +13,7 @@ namespace Host
 
         IEnumerator Start()
         {
+            while (animator != null && !animator.enabled) yield return null;
             foreach (var e in events)
             {
                 for (float t = 0; t < interval; t += Time.deltaTime * (animator != null ? animator.speed : 1f)) yield return null;

@@ -30,7 +30,7 @@ namespace Host
             multiplayerView = Build.Asset("MultiplayerView", MultiplayerView);
             Resources.AddPrefab("UI/Panel[MapSelection]", MapSelection);
             Resources.AddPrefab("UI/Panel[RightMoneyBar]", Bank);
-            Panel("UI/Panel[Settings]");
+            Resources.AddPrefab("UI/Panel[Settings]", Settings);
             Resources.AddPrefab("UI/Panel[Leaderboard]", Leaderboard);
             Resources.AddPrefab("UI/Panel[DailyGift]", DailyGift);
             Resources.AddPrefab("UI/Panel[Tournament]", () =>
@@ -178,6 +178,8 @@ namespace Host
             }
             Build.Set(ui, "BetViewPrefab", betView);
             Build.Set(ui, "MultiplayerModeViewPrefab", multiplayerView);
+            Build.NoClick(ui, "onClick_GoBet");
+            Build.NoClick(ui, "onClick_purchaceYes");
             return Build.Prefab(root);
         }
 
@@ -261,6 +263,7 @@ namespace Host
             ui.goldPrice = Build.Child<Text>(ui.goldButton, "GoldPrice");
             ui.moneyButton = Build.Button(ui.PanelPrice, "BuyForSilver", ui, "onClick_purchase");
             ui.moneyPrice = Build.Child<Text>(ui.moneyButton, "SilverPrice");
+            Build.NoClick(ui, "onClick_yes");
             return Build.Prefab(root);
         }
 
@@ -281,6 +284,7 @@ namespace Host
             Build.Child(ui.SkipButton, "SkipCoin", typeof(Image));
             ui.SkipPriceText = Build.Child<Text>(ui.SkipButton, "SkipPriceText");
             Build.Child(ui.SkipButton, "dummy");
+            Build.NoClick(ui, "onClick_yes");
             return Build.Prefab(root);
         }
 
@@ -318,16 +322,45 @@ namespace Host
             return Build.Prefab(root, false);
         }
 
-        // The campaign finish: Next (its label says Restart when the quest is replayed) and Map in the button group.
+        // The campaign finish: Next (its label says Restart when the quest is replayed) and Map in the button group;
+        // the animation, enabled by the code after the rewards, counts the score in three steps.
         public static GameObject CampaignFinish()
         {
             var root = Build.Root("CampainFinish", typeof(CompainFinish));
             var finish = root.GetComponent<CompainFinish>();
+            var clip = root.AddComponent<Clip>();
+            clip.target = finish;
+            clip.animator = finish.Animator = Build.Child<Animator>(root, "FinishAnimation");
+            finish.Animator.enabled = false;
+            clip.events = new[] { "FirstCount", "SecondCount", "ThirdCount" };
+            clip.interval = 1.5f;
             finish.ButtonGroups = Build.Child<CanvasGroup>(root, "Buttons");
             finish.Next = Build.Button(finish.ButtonGroups.gameObject, "Next");
             finish.NextButtonText = Build.Child<Text>(finish.Next, "NextButtonText");
             finish.ToMap = Build.Button(finish.ButtonGroups.gameObject, "Map");
             return Build.Prefab(root, false);
+        }
+
+        // The settings: quality low, medium or high, the volume down and up with its value, steering by buttons or gyroscope, smoke on or off.
+        static GameObject Settings()
+        {
+            var root = Build.Root("Panel[Settings]", typeof(SettingsUI));
+            var ui = root.GetComponent<SettingsUI>();
+            Build.Label(root, "SettingsTitle", "settings");
+            Build.Label(root, "Graphics", "settings_graphics");
+            Build.Label(root, "GraphicsLevel", "settings_graphics_level");
+            Build.Set(ui, "qualityButtons", new[] { "Low", "Medium", "High" }
+                .Select((l, i) => Build.Button(root, "Quality" + l, "settings_graphics_level_" + l.ToLower(), ui, "onClick_quality", i)).ToArray());
+            Build.Label(root, "Volume", "settings_sounds_volume");
+            Build.Button(root, "VolumeDown", ui, "onClick_volume", -0.1f);
+            Build.Set(ui, "volumeField", Build.Child<Text>(root, "VolumeValue"));
+            Build.Button(root, "VolumeUp", ui, "onClick_volume", 0.1f);
+            Build.Label(root, "Input", "settings_input");
+            Build.Set(ui, "controlButtons", new[] { Build.Button(root, "Buttons", "settings_buttons", ui, "onClick_controls", 0),
+                Build.Button(root, "Gyro", "settings_gyro", ui, "onClick_controls", 1) });
+            var smoke = Build.Button(root, "Smoke", "settings_smoke", ui, "onClick_smoke");
+            Build.Set(ui, "smokeCheck", Build.Label(smoke.gameObject, "SmokeCheck", "yes").gameObject);
+            return Build.Prefab(root);
         }
 
         // Mode buttons (drift, time), a button per track (ids 1..12 as the code counts them) and the close button.

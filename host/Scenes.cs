@@ -1,6 +1,7 @@
 using System.Linq;
 using QuestSystem;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -117,6 +118,7 @@ namespace Host
                 typeof(UIPanelController).GetField(keys[i, 0]).SetValue(ui, button);
             }
             ui.fuelCounter.transform.SetParent(ui.Fuel.transform, false);
+            ui.FakeButtonTournament.gameObject.SetActive(false);
             Build.OnClick(ui.PrevCar, buttons, "ChoiseCar", "PREV");
             Build.OnClick(ui.NextCar, buttons, "ChoiseCar", "FORWARD");
             Build.Child<UI.StatsBar>(main, "StatsBar");
@@ -127,21 +129,20 @@ namespace Host
             Build.Set(offerButton, "SpecialOfferPopupPrefab", Prefabs.OfferPopup("SpecialOfferPopup", typeof(SpecialOfferBankPopup)).GetComponent<SpecialOfferBankPopup>());
             Build.Button(offerButton.gameObject, "Offer", offerButton, "onClick");
             Build.Set(offers, "offerButton", offerButton);
-            Build.Set(offers, "NoADS", Build.Button(offers.gameObject, "NoAds"));
+            // the no_ads product (ProductId 10 of the data)
+            Build.Set(offers, "NoADS", Build.Button(offers.gameObject, "NoAds", In_app_purchasing.Instance, "BuyProduct", 10));
+            Build.Child<RentInfoUI>(main, "RentInfo");
             Build.Set(Build.Child<PremiumTimer>(top, "PremiumTimer"), "timerText", Build.Child<Text>(top, "PremiumTime"));
             Build.Child<Profile_UI>(top, "Profile");
 
             T Panel<T>() where T : Component => Build.Child<T>(canvas, typeof(T).Name);
             var reward = Panel<RewardPanel>();
-            var notEnough = Panel<NotEnoughMoneyUI>();
             var fuel = Panel<FuelPanel>();
             Panel<ErrorPanel>();
-            var purchase = Panel<PurchasePanel>();
+            Popups(canvas);
             var chests = Panel<ChestsPopup>();
             Panel<PurchaseUI>();
             Build.Add(Build.Child(canvas, "LoadingOverlay", typeof(CanvasGroup)), typeof(LoadingOverlay));
-            Build.Set(notEnough, "closeButton", Build.Button(notEnough.gameObject, "CloseNotEnough", notEnough, "hide"));
-            Build.Set(purchase, "closeButton", Build.Button(purchase.gameObject, "ClosePurchase", purchase, "hide"));
             Chests(chests);
             Fuel(fuel);
             ServerGift(Build.Child<TournamentRewardsPanel>(canvas, "TournamentRewardsPanel"));
@@ -156,9 +157,28 @@ namespace Host
 
             Tutorial(Build.Child(canvas, "Tutorial"));
 
-            var world = Build.Root("World", typeof(Spawn), typeof(reflectionCustom), typeof(BuyManager));
+            var world = Build.Root("World", typeof(Spawn), typeof(reflectionCustom), typeof(BuyManager), typeof(EventSystem));
             Build.Child(world, "TournamentCamera", typeof(Camera)).tag = "TournamentCamera";
+            // the garage camera circles the car's place; the garage and the tournament each have their light
+            var view = Build.Child<MenuCameraController>(world, "GarageCamera");
+            view.Camera = (Camera)Build.Add(view.gameObject, typeof(Camera));
+            view.Target = world.transform;
+            var lights = Build.Child<GarageTournamentManager>(world, "Lights");
+            Build.Set(lights, "garageLight", Build.Child(lights, "GarageLight"));
+            var tournamentLight = Build.Child(lights, "TournamentLight");
+            Build.Set(lights, "tournamentLight", tournamentLight);
+            tournamentLight.SetActive(false);
             Build.Scene(world, canvas);
+        }
+
+        // The purchase confirmation and the not-enough-money popup, which the code opens through their static Show.
+        static void Popups(GameObject canvas)
+        {
+            var notEnough = Build.Child<NotEnoughMoneyUI>(canvas, "NotEnoughMoneyUI");
+            Build.Label(notEnough.gameObject, "NotEnoughText", "not_enough_money");
+            Build.Set(notEnough, "closeButton", Build.Button(notEnough.gameObject, "CloseNotEnough", notEnough, "hide"));
+            var purchase = Build.Child<PurchasePanel>(canvas, "PurchasePanel");
+            Build.Set(purchase, "closeButton", Build.Button(purchase.gameObject, "ClosePurchase", purchase, "hide"));
         }
 
         // The chests popup: the choice of a chest, its rewards and price, then the three cards to take and the buttons to open more.
@@ -246,9 +266,8 @@ namespace Host
             score.NoGoodSideDialog.SetActive(false);
             Build.Child<UITimeCounter>(canvas, "Time");
             var race = Build.Child<RaceCanvasManager>(canvas, "RaceCanvas");
-            var finish = Build.Asset("Finish", Finish);
-            Build.Set(race, "finishPrefabSingleMode", finish);
-            Build.Set(race, "finishPrefabBetMode", finish);
+            Build.Set(race, "finishPrefabSingleMode", Build.Asset("Finish", Finish));
+            Build.Set(race, "finishPrefabBetMode", Build.Asset("FinishBet", FinishBet));
             Build.Set(race, "finishPrefabTournamentMode", Build.Asset("FinishTournament", typeof(FinishTournament)));
             Build.Set(race, "CampainFinishPrefab", Build.Asset("CampainFinish", Prefabs.CampaignFinish));
             Build.Set(race, "levelRewardPrefab", Build.Asset("LevelReward", LevelReward).GetComponent<LevelRewardsChecker>());
@@ -262,6 +281,7 @@ namespace Host
             Build.Button(pause.pauseMenu, "ToGarage", traceManager, "GoToGarage");
             pause.pauseMenu.SetActive(false);
             Build.Child<InputScaner>(canvas, "InputScaner");
+            Popups(canvas);
             RaceHelpers(canvas);
             if (SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE) Tutorial(Build.Child(canvas, "Tutorial"));
             Build.Scene(world, canvas);
@@ -296,11 +316,21 @@ namespace Host
             Build.Set(final, "scoreAnimation", clip.animator = Build.Child<Animator>(score, "ScoreAnimation"));
             clip.events = new[] { "timeAnimation", "firstScoreAnimation", "secondScoreAnimation", "cupScoreAnimation", "animationEnded" };
             finish.ToRestart = new[] { Build.Button(root, "Restart", finish, "onClick_Restart") };
+            score.SetActive(false);
+            return Build.Prefab(root);
+        }
+
+        // The bet's finish: Finish_UI with the bet's score controller (the bet view, a new opponent, upgrades) and the garage; no restart.
+        static GameObject FinishBet()
+        {
+            var root = Build.Root("FinishBet", typeof(Finish_UI));
+            var finish = root.GetComponent<Finish_UI>();
+            finish.ToRestart = new Button[0];
+            Build.NoClick(finish, "onClick_Restart");
             var bet = Build.Child(root, "FinalScoreBet", typeof(FinalScoreControllerBet));
             var betScore = bet.GetComponent<FinalScoreControllerBet>();
             Build.Set(betScore, "premButtons", new[] { Build.Button(bet, "premium", betScore, "onClick_premium").gameObject.AddComponent<CanvasGroup>() });
             Build.Set(finish, "finalScoreControllerBet", betScore);
-            score.SetActive(false);
             bet.SetActive(false);
             Build.Prefab(root);
             Build.Set(bet.GetComponentsInChildren<BetView>(true)[0], "betSlider", null);

@@ -18,8 +18,8 @@ public class GarageTests : GameTest
         foreach (var counter in new[] { "StoreCounter: 1/5", "UpgradeCounter: 0/25", "TuningCounter: 2/5", "FuelCounter: 10/10" })
             Assert.True(Shows(counter), counter);
         var panels = new Dictionary<string, Type> { { "AutoStore", typeof(AutoStoreUIController) }, { "Custom", typeof(CustomizationUI) },
-            { "Upgrade", typeof(UpgradeUi) }, { "Go", typeof(MapSelectionUI) }, { "Settings", null }, { "Daily", typeof(DailyGiftController) },
-            { "Silver", typeof(BankUI) }, { "Gold", typeof(BankUI) }, { "BankPlus", typeof(BankUI) }, { "FakeButtonTournament", typeof(UITournament) } };
+            { "Upgrade", typeof(UpgradeUi) }, { "Go", typeof(MapSelectionUI) }, { "Settings", typeof(SettingsUI) }, { "Daily", typeof(DailyGiftController) },
+            { "Silver", typeof(BankUI) }, { "Gold", typeof(BankUI) }, { "BankPlus", typeof(BankUI) } };
         foreach (var p in panels)
         {
             Play("click " + p.Key);
@@ -28,7 +28,19 @@ public class GarageTests : GameTest
             Assert.True(Shows("[AutoStore]") && (p.Value == null || !Open(p.Value)), p.Key);
         }
         Play("click Leaderboard", "click Close", "click Fuel");
-        Assert.True(Shows("FuelPanelCount: 10/10") && Shows("[AutoStore]"));
+        Assert.True(Shows("FuelPanelCount: 10/10") && Shows("[AutoStore]") && !Shows("[FakeButtonTournament]"));
+
+        // settings are applied at once and again at the next start (a new process has the engine's defaults)
+        Play("click CloseFuel", "click Settings", "click QualityHigh", "click VolumeDown", "click Gyro", "click Smoke", "click Back");
+        void Applied() => Assert.True(QualitySettings.Level == 2 && Math.Abs(AudioListener.volume - 0.9f) < 1e-4
+            && RCC_Settings.Instance.useAccelerometerForSteering && RCC_Settings.Instance.dontUseAnyParticleEffects);
+        Applied();
+        RCC_Settings.instance = new RCC_Settings();
+        AudioListener.volume = 1f;
+        QualitySettings.SetQualityLevel(1);
+        Engine.Reset();
+        StartInGarage();
+        Applied();
     }
 
     // Rent the BMW for 5 races, browse to it and back; its races count down and then it is gone.

@@ -203,13 +203,13 @@ public class GameManager : Singleton<GameManager>, IPurchaseble
     {
     }
 
-    private void setControlSettings()
+    public void setControlSettings()
     {
         var state = PlayerPrefs.GetInt("controllSettings", 0);
         RCC_Settings.instance.useAccelerometerForSteering = state == 1;
     }
 
-    private void setSmokeSettings()
+    public void setSmokeSettings()
     {
         if(PlayerPrefs.HasKey("ToggleSmoke"))
         {
