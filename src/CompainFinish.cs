@@ -316,11 +316,11 @@ public class CompainFinish : MonoBehaviour
 
     private IEnumerator Count(int counter, int maxVal, bool sliderTrigger = false, params Text[] texts)
     {
-        while (counter < maxVal)
+        do
         {
             if (!IsSkip)
             {
-                counter += Mathf.Max(1, maxVal / 60);
+                counter = Mathf.Min(counter + Mathf.Max(1, maxVal / 60), maxVal);
             }
 
             else
@@ -380,7 +380,7 @@ public class CompainFinish : MonoBehaviour
             {
                 scoreSlider.value = maxVal;
             }
-        }
+        } while (counter < maxVal);
 
         foreach (var text in texts)
         {

@@ -44,6 +44,10 @@ public class CampaignTests : GameTest
         Assert.Equal(new[] { true, false, false }, player.CarrerProgress.Chapters[0].QuestData[0].ApplyRewarded);
         Assert.Equal(silver + 1000, player.PlayerSilver);
         Assert.Contains("NextButtonText: " + Localizator.Get("Brief_Next"), Screen);
+        var finish = UnityEngine.Object.FindObjectOfType<CompainFinish>();
+        Until(() => finish.cups[0]);
+        Assert.Contains("CurrentScore: " + ScoreCounter.Instance.GetTotalScore(), Screen);
+        Assert.Equal(new[] { true, false, false }, finish.cups);
         Play("click Next");
         Until(() => Screen.Contains("NameQuest: " + Localizator.Get("campain_mission") + " 1-2"));
 

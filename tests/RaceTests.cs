@@ -28,12 +28,17 @@ public class RaceTests : GameTest
         var screen = Host.Player.Screen();
         Assert.Contains("totalScoreField: 18600", screen);
         Assert.Contains("moneyField: 6750", screen);
+        // the race's bank sells premium for gold, and the finish pays its premium reward at once
+        player.PlayerGold = 30;
+        Play("click premium", "click Premium8", "click BuyPremium", "click yes");
+        Assert.True(PremiumController.IsActive && player.PlayerGold == 0);
+        Assert.Equal(5000 + 10125 + 4000, player.PlayerSilver);
         Play("click Garage");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE);
 
         Play("wait 1", "click Back", "click Go", "click Single", "click Drift", "click Buy1");
         Assert.Equal(1, player.getTrackLevel(1));
-        Assert.Equal(5000 + 6750 + 4000 - 5000, player.PlayerSilver);
+        Assert.Equal(5000 + 10125 + 4000 - 5000, player.PlayerSilver);
     }
 
     [Fact]
@@ -61,6 +66,7 @@ public class RaceTests : GameTest
         Assert.Contains("raceResultEnemy: " + ghost, Host.Player.Screen());
         Assert.Contains("moneyReward: " + bet * 2, Host.Player.Screen());
         Assert.Equal(silver + bet, player.PlayerSilver);
+        Assert.DoesNotContain("[Restart]", Host.Player.Screen());
         Play("click lookForNewOpponent");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && Host.Player.Screen().Any(l => l.StartsWith("betValue: ")));
     }
