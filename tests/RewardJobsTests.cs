@@ -23,6 +23,14 @@ public class RewardJobsTests : GameTest
         var cards = new[] { 1, 0 }.Select(i => chest.TakenRewards[ChestModelController.cardsIndexes[i]]).Where(r => r.Type == GiftType.Money);
         Assert.Equal(silver - chest.Price.PriceCount + cards.Where(r => r.SubIndex == 0).Sum(r => r.Value), P.PlayerSilver);
         Assert.Equal(gold + cards.Where(r => r.SubIndex == 1).Sum(r => r.Value) - chest.CardsPrices[0].PriceCount, P.PlayerGold);
+        P.PlayerSilver = chest.Price.PriceCount;
+        Press("OpenMoreClassic");
+        Wait(4f);
+        Press("Card2");
+        Wait(1.5f);
+        var card = chest.TakenRewards[ChestModelController.cardsIndexes[2]];
+        Assert.Contains("CardPriceText0: " + chest.CardsPrices[0].PriceCount, Screen);
+        Assert.Equal(card.Type == GiftType.Money && card.SubIndex == 0 ? card.Value : 0, P.PlayerSilver);
 
         P.AddChests(ChestType.Premium, 1);
         Loader.Instance.LoadGarage();

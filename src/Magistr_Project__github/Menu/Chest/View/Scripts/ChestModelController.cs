@@ -183,7 +183,10 @@ public class ChestModelController : MonoBehaviour
 
     private void OnDisable()
     {
+        var current = Instance;
+        Instance = this;
         Reset();
+        Instance = current;
     }
 
     public static void OpenCard(int cardIndex)
