@@ -184,5 +184,14 @@ public class RewardJobsTests : GameTest
         Assert.Contains("NewLevel: 2", Screen);
         Assert.Contains("SilverRewardValue: " + level.Reward[0].Value, Screen);
         Press("CloseLevelReward");
+        P.PlayerLevel = Db.Levels.Count - 2;
+        P.PlayerExp = Db.Levels[P.PlayerLevel + 1].ExpToLevel - 1;
+        silver = P.PlayerSilver;
+        Play("wait 6", "drive 80 1", "wait 3");
+        for (int i = 0; i < 9; i++) Play("checkpoint Checkpoint" + i % 4);
+        Wait(5f);
+        Assert.Contains("NewLevel: " + Db.Levels.Count, Screen);
+        Assert.Contains("moneyField: " + (P.PlayerSilver - silver - Db.Levels[P.PlayerLevel].Reward[0].Value), Screen);
+        Press("CloseLevelReward");
     }
 }

@@ -185,7 +185,7 @@ namespace DataBase
 			if (PlayerLevel + 1 < GameData.Instance.GameDataBase.Levels.Count)
 			{
 				PlayerExp += exp;
-				while (PlayerExp >= GameData.Instance.GameDataBase.Levels[PlayerLevel + 1].ExpToLevel)
+				while (PlayerLevel + 1 < GameData.Instance.GameDataBase.Levels.Count && PlayerExp >= GameData.Instance.GameDataBase.Levels[PlayerLevel + 1].ExpToLevel)
 				{
 					PlayerExp -= GameData.Instance.GameDataBase.Levels[PlayerLevel + 1].ExpToLevel;
 					LevelUp();
