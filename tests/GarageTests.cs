@@ -99,5 +99,14 @@ public class GarageTests : GameTest
         Assert.Equal(93f, ProfileData.CurrentCar.Acseleration);
         Play("click DetailButtons0", "click UpgradeButton", "click yes", "click DetailButtons2", "click UpgradeButton");
         Assert.True(Shows("[openBank]") && P.PlayerSilver == 0 && !ProfileData.CurrentCar.UpgradeIsRunning(TypeDetail.Wheels));
+        P.PlayerSilver = 5000 + 7000 + 9000;
+        P.PlayerGold = 5 + 8 + 11 + 14;
+        Play("click CloseNotEnough", "click DetailButtons0");
+        for (int level = 2; level < 5; level++)
+            Play("click Button_skip", "click yes", "click UpgradeButton", "click yes");
+        Play("click Button_skip", "click yes");
+        Assert.True(Shows("LevelTexts0: 5/5") && !Shows("[UpgradeButton]") && P.PlayerSilver == 0 && P.PlayerGold == 0);
+        Play("click Back");
+        Assert.True(Shows("UpgradeCounter: 6/25"));
     }
 }
