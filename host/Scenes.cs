@@ -44,7 +44,7 @@ namespace Host
                 typeof(TempPlayerDB), typeof(Regulation));
             managers.GetComponent<SoundSystem>().Source = managers.GetComponent<AudioSource>();
             var rules = managers.GetComponent<Regulation>();
-            rules.MSecToScoreValue = 0.01f;
+            rules.MSecToScoreValue = 0.1f;
             rules.DriftToScoreValue = 1f;
             rules.ComboToScoreValue = 100;
 

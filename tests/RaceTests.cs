@@ -66,7 +66,7 @@ public class RaceTests : GameTest
     }
 
     [Fact]
-    public void LockedTrackIsBoughtOnConfirmAndATimeRaceStartsThroughTheLoadingScreenForOneFuel()
+    public void LockedTrackIsBoughtOnConfirmAndATimeRaceStartsThroughTheLoadingScreenForOneFuelAndPaysTheOpponentsBeaten()
     {
         StartInGarage();
         var player = ProfileData.Instance.PlayerData;
@@ -85,6 +85,14 @@ public class RaceTests : GameTest
         Assert.Contains(screen, l => l.StartsWith("Tip: "));
         Assert.Equal(9, player.FuelCount);
         Until(() => SceneManager.GetActiveScene().name == Loader.TRACK1_SCENE);
+        Until(() => Host.Player.Car() != null);
+        Play("wait 6");
+        for (int i = 0; i < 9; i++) Play("checkpoint Checkpoint" + i % 4);
+        Play("wait 3");
+        screen = Host.Player.Screen();
+        Assert.Contains("totalScoreField: 14432", screen);
+        Assert.Contains("moneyField: 8101", screen);
+        Assert.Equal(3000 + 8101 + 4000, player.PlayerSilver);
     }
 
     [Fact]
