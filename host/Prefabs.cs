@@ -267,7 +267,8 @@ namespace Host
             return Build.Prefab(root);
         }
 
-        // Upgrades: the detail panels (Motor first), the price on the upgrade button and the timer panel with its skip button (coin, price).
+        // Upgrades: the detail panels (Motor first), the price on the upgrade button and the timer panel with its skip button (coin, price);
+        // the panel adds their calls itself.
         static GameObject Upgrade()
         {
             var root = Build.Root("Panel[Upgrade]", typeof(UpgradeUi));
@@ -284,7 +285,7 @@ namespace Host
             Build.Child(ui.SkipButton, "SkipCoin", typeof(Image));
             ui.SkipPriceText = Build.Child<Text>(ui.SkipButton, "SkipPriceText");
             Build.Child(ui.SkipButton, "dummy");
-            Build.NoClick(ui, "onClick_yes");
+            foreach (var m in new[] { "onClick_upgrade", "onClick_skip", "onClick_yes" }) Build.NoClick(ui, m);
             return Build.Prefab(root);
         }
 

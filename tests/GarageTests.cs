@@ -52,7 +52,7 @@ public class GarageTests : GameTest
         Assert.True(Shows("TextStatus: Purchased") && Shows("StarsText: 1.00") && P.IdCurrentCar == 1);
         Play("click PrevCar");
         Assert.Equal(34, GameManager.Instance.CurrentCar.CarId);
-        Assert.True(Shows("TextStatus: Rented: 5 races left") && Shows("StarsText: 1.50") && Shows("bestDriftValue: -"));
+        Assert.True(Shows("TextStatus: Rented: 5 races left") && Shows("info: Races left: 5") && Shows("StarsText: 1.50") && Shows("bestDriftValue: -"));
         var race = "click Go\nclick Single\nclick Drift\nclick Track1\nwait 15\ndrive 30 1";
         for (int i = 0; i < 9; i++) race += $"\ncheckpoint Checkpoint{i % 4}\nwait 2";
         for (int n = 1; n <= 5; n++)

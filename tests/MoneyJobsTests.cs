@@ -42,6 +42,13 @@ public class MoneyJobsTests : GameTest
         Assert.Equal(20 + 200 + 100, P.PlayerGold);
         StoreStandIn.Pay("gold_100");
         Assert.Equal(320 + 100, P.PlayerGold);
+
+        // the garage's NoAds button (one of the offers in turn) asks the store, which declines
+        Press("Back");
+        string declined = null;
+        In_app_purchasing.PurchaseFailed += (product, reason) => declined = product.definition.id;
+        UnityEngine.Object.FindObjectOfType<OffersButtonsController>().transform.Find("NoAds").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(declined == "no_ads" && !P.IsNoAds);
     }
 
     [Fact]
