@@ -101,9 +101,10 @@ public static class GameFunctionsServer
         return JToken.DeepEquals(a[field], b[field]);
     }
 
+    // Another player's matching record first (the nearest, then the latest); with none, the caller's own latest, so a lone player races their own ghost.
     static string Pick(string playerId, Func<JObject, bool> match, Func<JObject, double> distance)
     {
-        JObject found = records.Where(r => (string)r["playerId"] != playerId && match(r)).Reverse().OrderBy(distance).FirstOrDefault();
+        JObject found = records.Where(r => (string)r["playerId"] != playerId && match(r)).Reverse().OrderBy(distance).FirstOrDefault() ?? records.LastOrDefault(match);
         return found == null ? "" : found.ToString(Formatting.None);
     }
 
