@@ -32,6 +32,7 @@ public class MoneyJobsTests : GameTest
     [Fact]
     public void StoreRestoresNothingAndAPaidLotIsDoubledTheFirstTimeWithTheWeekendGiftOnce()
     {
+        GameFunctionsServer.Now = new DateTimeOffset(2026, 12, 12, 12, 0, 0, TimeSpan.Zero); // a Saturday: the weekend offer is served
         StartInGarage();
         Assert.Equal("$0.00", GameData.Instance.GameDataBase.GetGooglePlayProduct(1).Price);
         Assert.False(GameData.Instance.GameDataBase.GetSpecialOffer(1).Purchased);
@@ -68,6 +69,7 @@ public class MoneyJobsTests : GameTest
     [Fact]
     public void OfferButtonCyclesTheOffersAndAnUnpaidOfferIsNotTaken()
     {
+        GameFunctionsServer.Now = new DateTimeOffset(2026, 12, 12, 12, 0, 0, TimeSpan.Zero); // a Saturday: the weekend offer is served
         StartInGarage();
         bool offerFirst = Screen.Contains("[Offer]");
         void Reload()

@@ -21,6 +21,8 @@ public static class GameFunctionsServer
     const long FirstSeasonStart = 1767571200;
     static readonly List<JObject> records = new List<JObject>();
     static readonly Dictionary<string, TournamentPlayer> players = new Dictionary<string, TournamentPlayer>();
+    // The server's clock: the machine's, unless a test sets a time here (Reset puts the machine's back).
+    public static DateTimeOffset? Now;
 
     public static void Register()
     {
@@ -31,6 +33,7 @@ public static class GameFunctionsServer
     {
         records.Clear();
         players.Clear();
+        Now = null;
     }
 
     public static string Handle(string url, Dictionary<string, string> form)
@@ -85,12 +88,13 @@ public static class GameFunctionsServer
                 board["rewards"] = rewards;
                 return board.ToString(Formatting.None);
             case "getWeekendOffer":
+                // Served from Friday 00:00 UTC to Monday 00:00 UTC; on other days with no time left.
                 DateTimeOffset end = WeekStart().AddDays(7);
                 return new JObject
                 {
                     ["weekId"] = WeekStart().ToUnixTimeSeconds() / 604800,
                     ["rewards"] = new JArray(Reward(1, 100)),
-                    ["remainingTime"] = (end - DateTimeOffset.UtcNow).TotalMilliseconds
+                    ["remainingTime"] = UtcNow() >= WeekStart().AddDays(4) ? (end - UtcNow()).TotalMilliseconds : 0
                 }.ToString(Formatting.None);
         }
         throw new Exception("404 Not Found");
@@ -121,9 +125,14 @@ public static class GameFunctionsServer
         return player;
     }
 
+    static DateTimeOffset UtcNow()
+    {
+        return Now ?? DateTimeOffset.UtcNow;
+    }
+
     static DateTimeOffset WeekStart()
     {
-        DateTimeOffset today = new DateTimeOffset(DateTimeOffset.UtcNow.UtcDateTime.Date, TimeSpan.Zero);
+        DateTimeOffset today = new DateTimeOffset(UtcNow().UtcDateTime.Date, TimeSpan.Zero);
         return today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
     }
 
