@@ -51,6 +51,9 @@ public abstract class GameTest : IDisposable
         Assert.True(done());
     }
 
+    // The daily bonus is due: its stored next time has passed (a new player's first comes at 05:00 UTC).
+    protected static void DailyDue() => P.PlayerNextUnixTime = NetworkTime.NowCached - 1;
+
     // A player past the tutorial (its step is kept in PlayerPrefs) lands in the garage.
     protected static void StartInGarage()
     {

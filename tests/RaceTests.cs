@@ -18,6 +18,7 @@ public class RaceTests : GameTest
     public void DriftRaceWonPaysEveryOpponentBeatenAndKeepsTheBest()
     {
         StartInGarage();
+        DailyDue();
         var player = ProfileData.Instance.PlayerData;
         Play("click Go", "click Single", "click Drift");
         Race("Track1", 600, 30);
@@ -40,6 +41,7 @@ public class RaceTests : GameTest
     public void BetAgainstAnotherPlayersGhostIsPaidAndAWinPaysTwiceTheBet()
     {
         StartInGarage();
+        DailyDue();
         var player = ProfileData.Instance.PlayerData;
         player.PlayerLevel = MapSelectionUI.multiplayerLevelLock;
         Play("click Go", "click Multiplayer", "click BetDrift", "click Track1", "wait 1");
@@ -91,6 +93,7 @@ public class RaceTests : GameTest
     public void LeaderboardShowsTheTopRowsAndMyPlaceByModeAndTrack()
     {
         StartInGarage();
+        DailyDue();
         var board = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child("leaderboard");
         for (int i = 1; i <= 4; i++)
             board.Child("p" + i).Child("_0_1").SetRawJsonValueAsync($"{{\"Username\":\"P{i}\",\"Score\":{(i < 4 ? 1400 + i * 200 : 500)},\"CarId\":1,\"CarRating\":1}}");

@@ -12,6 +12,7 @@ public class RewardJobsTests : GameTest
     public void ChestsBoughtOrOwnedOpenAndTheirCardsAreTakenFirstFreeThenForTheirPrice()
     {
         StartInGarage();
+        DailyDue();
         var chest = Db.GetChestByType(ChestType.General);
         int silver = P.PlayerSilver, gold = P.PlayerGold;
         Press("OpenChest", "PremiumChest", "BuyPremiumChest", "CloseNotEnough", "CloseChests", "OpenChest", "ClassicChest", "BuyClassicChest");
@@ -50,6 +51,7 @@ public class RewardJobsTests : GameTest
     public void DailyGiftIsTakenDoubleAfterAnAdAndTheNextOpensByItselfAfterTheDaySwitch()
     {
         StartInGarage();
+        DailyDue();
         var daily = Db.DailyRewards;
         string Day(int i) => $"Day(Clone): Day {i + 1}: {daily[i].Value} {daily[i].GetTranslation()} {Localizator.Get("daily_pickup")}";
         Press("Daily");
@@ -60,7 +62,7 @@ public class RewardJobsTests : GameTest
         Assert.Equal(silver + 2 * daily[0].Value, P.PlayerSilver);
         Assert.False(Click("Take"));
 
-        P.PlayerNextUnixTime = NetworkTime.NowCached - 1;
+        DailyDue();
         Loader.Instance.LoadGarage();
         Until(() => Screen.Contains(Day(1)));
         Press("Take");
@@ -71,6 +73,7 @@ public class RewardJobsTests : GameTest
     public void RaceSpendsFuelWhichComesBackWithTheTimerAndWithNoneLeftTheFuelPanelOpens()
     {
         StartInGarage();
+        DailyDue();
         var fuel = Db.FuelData;
         Press("Go", "Single", "Drift", "Track1");
         Loader.Instance.LoadGarage();
@@ -113,6 +116,7 @@ public class RewardJobsTests : GameTest
     public void GarageSchedulesFuelDailyAndComebackNotificationsOutOfTheNight()
     {
         StartInGarage();
+        DailyDue();
         Press("Daily", "Take", "Go", "Single", "Drift", "Track1");
         var sent = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Select(n => n.Delay).ToArray();
         Assert.Equal(4, sent.Length);
