@@ -108,7 +108,8 @@ public class RewardJobsTests : GameTest
         }
         Assert.False(Click("FreeGold"));
         long left = 86400 - NetworkTime.NowCached % 86400;
-        Assert.Contains(Screen, l => l.StartsWith($"FreeGoldTimer: {left / 3600:00}:{left / 60 % 60:00}"));
+        var shown = Screen.Single(l => l.StartsWith("FreeGoldTimer: ")).Substring(15).Split(':').Select(int.Parse).ToArray();
+        Assert.InRange(shown[0] * 3600 + shown[1] * 60 + shown[2] - left, 0, 2);
         Assert.Equal(gold + 2 * Db.VideoRewards[1].Value, P.PlayerGold);
     }
 
