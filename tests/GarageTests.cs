@@ -90,10 +90,11 @@ public class GarageTests : GameTest
     public void UpgradeRisesWhenItsTimeHasPassedOrWhenSkipped()
     {
         StartInGarage();
-        GameData.Instance.GameDataBase.GetCarById(1).Motor[0].SecondsBeforeUpgrade = 1;
         Play("click Upgrade", "click UpgradeButton", "click yes");
         Assert.True(ProfileData.CurrentCar.UpgradeIsRunning(TypeDetail.Motor) && P.PlayerSilver == 4000 && Shows("SkipPriceText: 2"));
-        System.Threading.Thread.Sleep(1100);
+        var timers = ProfileData.CurrentCar.UpgradeTimers; // the motor's time has passed
+        UpgrateTimersManager.RemoveTimer(timers[TypeDetail.Motor]);
+        UpgrateTimersManager.AddTimer(timers[TypeDetail.Motor] = new UpgradeTimer(TypeDetail.Motor, DateTime.UtcNow.Ticks, timers[TypeDetail.Motor].skipPrice));
         Play("wait 1", "click DetailButtons1", "click UpgradeButton", "click yes", "click Button_skip", "click yes");
         Assert.True(Shows("LevelTexts0: 1/5") && Shows("LevelTexts1: 1/5") && P.PlayerGold == 18 && !Screen.Exists(l => l.StartsWith("TimerText")));
         Assert.Equal(93f, ProfileData.CurrentCar.Acseleration);
