@@ -12,6 +12,7 @@ public class RewardJobsTests : GameTest
     public void ChestsBoughtOrOwnedOpenAndTheirCardsAreTakenFirstFreeThenForTheirPrice()
     {
         StartInGarage();
+        DailyDue();
         var chest = Db.GetChestByType(ChestType.General);
         int silver = P.PlayerSilver, gold = P.PlayerGold;
         Press("OpenChest", "PremiumChest", "BuyPremiumChest", "CloseNotEnough", "CloseChests", "OpenChest", "ClassicChest", "BuyClassicChest");
@@ -58,6 +59,7 @@ public class RewardJobsTests : GameTest
     public void DailyGiftIsTakenDoubleAfterAnAdAndTheNextOpensByItselfAfterTheDaySwitch()
     {
         StartInGarage();
+        DailyDue();
         var daily = Db.DailyRewards;
         string Day(int i) => $"Day(Clone): Day {i + 1}: {daily[i].Value} {daily[i].GetTranslation()} {Localizator.Get("daily_pickup")}";
         Press("Daily");
@@ -68,7 +70,7 @@ public class RewardJobsTests : GameTest
         Assert.Equal(silver + 2 * daily[0].Value, P.PlayerSilver);
         Assert.False(Click("Take"));
 
-        P.PlayerNextUnixTime = NetworkTime.NowCached - 1;
+        DailyDue();
         Loader.Instance.LoadGarage();
         Until(() => Screen.Contains(Day(1)));
         Press("Take");
@@ -79,6 +81,7 @@ public class RewardJobsTests : GameTest
     public void RaceSpendsFuelWhichComesBackWithTheTimerAndWithNoneLeftTheFuelPanelOpens()
     {
         StartInGarage();
+        DailyDue();
         var fuel = Db.FuelData;
         Press("Go", "Single", "Drift", "Track1");
         Loader.Instance.LoadGarage();
@@ -113,7 +116,8 @@ public class RewardJobsTests : GameTest
         }
         Assert.False(Click("FreeGold"));
         long left = 86400 - NetworkTime.NowCached % 86400;
-        Assert.Contains(Screen, l => l.StartsWith($"FreeGoldTimer: {left / 3600:00}:{left / 60 % 60:00}"));
+        var shown = Screen.Single(l => l.StartsWith("FreeGoldTimer: ")).Substring(15).Split(':').Select(int.Parse).ToArray();
+        Assert.InRange(shown[0] * 3600 + shown[1] * 60 + shown[2] - left, 0, 2);
         Assert.Equal(gold + 2 * Db.VideoRewards[1].Value, P.PlayerGold);
     }
 
@@ -121,6 +125,7 @@ public class RewardJobsTests : GameTest
     public void GarageSchedulesFuelDailyAndComebackNotificationsOutOfTheNight()
     {
         StartInGarage();
+        DailyDue();
         Press("Daily", "Take", "Go", "Single", "Drift", "Track1");
         var sent = Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Select(n => n.Delay).ToArray();
         Assert.Equal(4, sent.Length);
