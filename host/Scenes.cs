@@ -287,7 +287,7 @@ namespace Host
             Build.Scene(world, canvas);
         }
 
-        // The finish screen: Finish_UI with its score controllers (shown by Finish_UI) and the results table of ten rows.
+        // The single race's finish: Finish_UI with its score controller (shown by Finish_UI), the results table of ten rows and the restart.
         static GameObject Finish()
         {
             var root = Build.Root("Finish", typeof(Finish_UI));
