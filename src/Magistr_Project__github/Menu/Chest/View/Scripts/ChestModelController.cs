@@ -183,10 +183,8 @@ public class ChestModelController : MonoBehaviour
 
     private void OnDisable()
     {
-        var current = Instance;
-        Instance = this;
-        Reset();
-        Instance = current;
+        if (Instance == this)
+            Reset();
     }
 
     public static void OpenCard(int cardIndex)
