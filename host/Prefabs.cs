@@ -72,7 +72,7 @@ namespace Host
                 var nameId = (string)car["NameId"];
                 Resources.AddPrefab("Cars/" + nameId, () => Car(nameId));
                 foreach (var disk in car["Disks"] ?? new JArray())
-                    Resources.AddPrefab("Disks/" + disk["Id"], () => Build.Prefab(Build.Root("Disk")));
+                    Resources.AddPrefab("Disks/" + disk["Id"], () => Build.Prefab(Build.Root((string)disk["Id"])));
             }
         }
 

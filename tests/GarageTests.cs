@@ -96,6 +96,12 @@ public class GarageTests : GameTest
         Assert.Equal(new[] { true, true, true }, car.IsColorPurchased);
         Assert.Equal(new[] { true, false }, car.IsDiskPurchased);
         Assert.True(car.ColorBodyIndex == 1 && car.DiskAndColorIndex[0] == 0 && Shows("TuningCounter: 4/5"));
+
+        // the current car's new rims stay its own: a car browsed in the store shows its rims
+        P.PlayerGold = 15;
+        Play("click Custom", "click Disks", "click Panel#2", "click BuyForGold", "click Back", "click AutoStore", "click Next");
+        Assert.True(ProfileData.CurrentCar.DiskAndColorIndex[0] == 1 && GameManager.Instance.CurrentCar.CarId == 34);
+        Assert.Equal("disk_0(Clone)", GameManager.Instance.CurrentCar.WheelDummy[0].GetChild(0).name);
     }
 
     [Fact]

@@ -93,7 +93,7 @@ public class Car : MonoBehaviour, IPurchaseble
     {
         if (GameManager.Instance.GetTypePlay() != TypePlay.MENU)
             gameObject.AddComponent<SideInspector>();
-        SetDisk(ProfileData.Instance.PlayerData.GetCarById(ProfileData.CurrentCar.carId).DiskAndColorIndex[0]);  
+        SetDisk(ProfileData.Instance.PlayerData.GetCarById(CarId).DiskAndColorIndex[0]);  
         var meshs = GetComponentsInChildren<MeshRenderer>();
         var cubemaps = FindObjectOfType<reflectionCustom>().CubeMaps;
         foreach(var i in meshs)
