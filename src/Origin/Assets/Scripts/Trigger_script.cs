@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class TriggerCollider : MonoBehaviour
+public class Trigger_script : MonoBehaviour
 {
     void OnTriggerExit(Collider other)
     {

@@ -18,7 +18,7 @@ public class TempPlayerDB : MonoBehaviour
         set
         {
             ProfileData.Instance.PlayerData.QuestData.currentQuest = value;
-            ProfileData.Instance.PlayerData.QuestData.currentSeasonQuestCounter += value;
+            ProfileData.Instance.PlayerData.QuestData.currentSeasonQuestCounter++;
         }
     }
 
