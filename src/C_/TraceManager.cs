@@ -61,10 +61,13 @@ public class TraceManager : MonoBehaviour
                 renderer.sharedMaterials[numberMaterial].SetTextureScale("_MainTex", new Vector2(1, 1));
         }
 
-        soundSource.clip = clips[UnityEngine.Random.Range(0, clips.Length)];
-        soundSource.Play();
+        if (clips.Length > 0)
+        {
+            soundSource.clip = clips[UnityEngine.Random.Range(0, clips.Length)];
+            soundSource.Play();
 
-        StartCoroutine(MusicRandomizer());
+            StartCoroutine(MusicRandomizer());
+        }
     }
 
     public void EnablePause()

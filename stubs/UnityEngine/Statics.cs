@@ -5,10 +5,14 @@ using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    // A finger on the screen; its phase is Began (it has just touched) unless the host or a test sets another.
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode { Escape = 27 }

@@ -201,7 +201,7 @@ public class TournamentQuestController : MonoBehaviour
                 yield return new WaitForSeconds(1f);
                 TimeToNextDay -= t;
 
-                Debug.Log(TimeToNextQuest.TotalSeconds + "QUESTS_IS_REFRESH");
+                Debug.Log(TimeToNextDay.TotalSeconds + "QUESTS_IS_REFRESH");
             }
             UpdateChainQuests();
         }

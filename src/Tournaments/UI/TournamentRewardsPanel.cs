@@ -67,11 +67,11 @@ public class TournamentRewardsPanel:MonoBehaviour{
 				if(car != null){
 					imageValueField[i].sprite = reward.GetHighQualityIcon();
 				} else {
-					hide();
+					textValueField[i].transform.parent.gameObject.SetActive(false);
 				}
 				break;
 			default:
-				hide();
+				textValueField[i].transform.parent.gameObject.SetActive(false);
 				break;
 			}
 		}

@@ -349,7 +349,7 @@ public class GameManager : Singleton<GameManager>, IPurchaseble
                 }
         }
 
-        if (Input.touchCount == 5)
+        if (Input.touchCount == 5 && Input.GetTouch(4).phase == TouchPhase.Began)
         {
             SecretTrigger();
         }

@@ -18,7 +18,7 @@ public class trainSystem : MonoBehaviour {
             float currentPosition = _train.transform.localPosition.z;
             
             while (currentPosition < TraceLenth) {
-                _train.transform.localPosition = new Vector3(0, currentPosition, 0);
+                _train.transform.localPosition = new Vector3(0, 0, currentPosition);
                 yield return null;
                 currentPosition++;
             }

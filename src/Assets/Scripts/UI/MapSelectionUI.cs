@@ -48,7 +48,6 @@ public class MapSelectionUI : MonoBehaviour {
     private IEnumerator Start()
     {
         UIPanelController.ShowFuelButton();
-        ProfileData.Instance.PlayerData.OnChangeFuelCount += updateFuelCounter;
         updateFuelCounter();
         yield return null;
         yield return null;
@@ -63,6 +62,7 @@ public class MapSelectionUI : MonoBehaviour {
 
     private void OnEnable()
     {
+        ProfileData.Instance.PlayerData.OnChangeFuelCount += updateFuelCounter;
         ScrollViewType.SetActive(true);
         ScrollViewSingle.SetActive(false);
         ScrollViewLevel.SetActive(false);
@@ -151,7 +151,7 @@ public class MapSelectionUI : MonoBehaviour {
                 if (GameData.Instance.GameDataBase.MinBetValue * ProfileData.CurrentCar.Stars * 1.1f > ProfileData.Instance.PlayerData.PlayerSilver)
                 {
                     Instance.ScrollViewType.SetActive(true);
-                    NotEnoughMoneyUI.Show(MoneyType.Gold);
+                    NotEnoughMoneyUI.Show(MoneyType.InGame);
                     return;
                 }
                 else

@@ -108,7 +108,7 @@ public class FinalScoreController : MonoBehaviour {
         if (this.targetTime != 0 && this.targetTime != this.currentTime) {
             switch (Singleton<GameManager>.Instance.GetTypePlay()) {
             case TypePlay.FREE_DRIFT:
-                this.currentTime = Mathf.Min((int)((float)this.currentTime + (float)this.timeSpeed * Time.deltaTime), this.targetTime);
+                this.currentTime = Mathf.Min((int)((float)this.currentTime + Mathf.Max((float)this.timeSpeed * Time.deltaTime, 1f)), this.targetTime);
                 string text2 = this.currentTime.ToString();
                 this.timeAnimationField.text = text2;
                 this.timeField.text = text2;
