@@ -205,8 +205,11 @@ public class OfferPopUpManager : MonoBehaviour
                         string texturePath = "Offers/offer_track_" + reward.Value;
                         Debug.Log(texturePath);
 
-                        details[i].text = Localizator.Get(GameData.Instance.GameDataBase.GetTraceById(reward.Value).Name);
-                        details[i].gameObject.SetActive(true);
+                        if (details[i] != null)
+                        {
+                            details[i].text = Localizator.Get(GameData.Instance.GameDataBase.GetTraceById(reward.Value).Name);
+                            details[i].gameObject.SetActive(true);
+                        }
                         break;
                 }
             }

@@ -113,8 +113,11 @@ public class SpecialOfferBankPopup : MonoBehaviour
                     case GiftType.Track:
                         string path = "Offers/offer_track_" + r.Value;
                         Debug.Log(path);
-                        details[k].text = Localizator.Get(GameData.Instance.GameDataBase.GetTraceById(r.Value).Name);
-                        details[k].gameObject.SetActive(true);
+                        if (details[k] != null)
+                        {
+                            details[k].text = Localizator.Get(GameData.Instance.GameDataBase.GetTraceById(r.Value).Name);
+                            details[k].gameObject.SetActive(true);
+                        }
                         break;
 
                     case GiftType.CarUpgrade:
