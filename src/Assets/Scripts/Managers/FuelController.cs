@@ -34,8 +34,7 @@ public class FuelController : MonoBehaviour
 
                     ProfileData.Instance.PlayerData.RestoreFuel(fuelCount, dateTime);
                 }
-
-                if (OnChangedFuelTimer != null)
+                else if (OnChangedFuelTimer != null)
                 {
                     DateTime nextFuel = initialTime.AddSeconds(GameData.Instance.GameDataBase.FuelData.SecondsToRestore1);
 
