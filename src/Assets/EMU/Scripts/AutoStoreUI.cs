@@ -48,7 +48,7 @@ public class AutoStoreUIController : MonoBehaviour, IStatsUpdate
         }
         UpdateInfo();
 
-        if(!Singleton<GameManager>.Instance.IsActiveTutorial && ProfileData.Instance.PlayerData.PlayerLevel == nextCheckLevelForNewCars) {
+        if(!Singleton<GameManager>.Instance.IsActiveTutorial && ProfileData.Instance.PlayerData.PlayerLevel >= nextCheckLevelForNewCars) {
             nextCheckLevelForNewCars++;
             Debug.Log("Add level check: " + nextCheckLevelForNewCars);
         }
@@ -324,7 +324,7 @@ public class AutoStoreUIController : MonoBehaviour, IStatsUpdate
                     PanelStatistic.StarsPanel.SetActive(true);
                     break;
                 }
-            case RentType.NONE:
+            case RentType.NONE when ProfileData.Instance.PlayerData.UnlockedCars[carData.Id]:
                 
                 PanelStatistic.StarsPanel.SetActive(true);
                 break;
