@@ -298,6 +298,7 @@ public class ChestsPopup : MonoBehaviour
         for (float f = 0.0f; f <= 1.0f; f += 0.1f)
         {    
             chooseCard.color = new Color(1f, 1f, 1f, f);
+            yield return null;
         }
 	}
 
