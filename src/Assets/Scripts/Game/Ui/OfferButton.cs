@@ -138,6 +138,7 @@ public class OfferButton : MonoBehaviour
             newPrice.text = product.Price;
             oldPrice.text = ((int)(product.IntPrice * (1f + offer.Discount / 100f))).ToString();
             sale.text = string.Format(Localizator.Get("offer_sale"), offer.Discount);
+            timer.gameObject.SetActive(true);
             title.text = Localizator.Get("offer_title");
 
             Texture2D txt = Resources.Load<Texture2D>("Offers/" + product.GetStoreProductID() + "_button");
