@@ -32,7 +32,7 @@ public class ItemPanel : MonoBehaviour
     public void Close()
     {
         ChoiseImage.enabled = false;
-        Purchase.interactable = true;
+        Purchase.interactable = false;
     }
 
     public void Init()

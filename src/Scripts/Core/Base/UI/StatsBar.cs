@@ -100,7 +100,7 @@ namespace UI
                     }
                     else
                     {
-                        stats.SetStatus(Localizator.Get("does_not_purchased"), 2);
+                        stats.SetStatus(Localizator.Get("does_not_purchased"), 0);
                     }
                     break;
                 
