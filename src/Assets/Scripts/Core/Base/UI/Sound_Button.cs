@@ -17,7 +17,7 @@ public class Sound_Button : MonoBehaviour
 		var btn = GetComponent<Button>();
 
 		if(btn != null){
-			btn.onClick.AddListener(onClick);
+			btn.onClick.RemoveListener(onClick);
 		}
 	}
 
