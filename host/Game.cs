@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -23,7 +24,8 @@ namespace Host
             Engine.Run(0.5f);
         }
 
-        // A new launch starts with the game's static fields as a new process has them.
+        // A new launch starts with the game's static fields as a new process has them: the first launch's values, then
+        // the type initializers run again, so a collection or object that the last run changed is made anew.
         static void ResetStatics()
         {
             var fields = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
@@ -41,6 +43,14 @@ namespace Host
             else
             {
                 foreach (var f in statics) f.Key.SetValue(null, f.Value);
+                foreach (var init in statics.Keys.Select(f => f.DeclaringType.TypeInitializer).Where(c => c != null).Distinct())
+                {
+                    var rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, typeof(Game).Module, true);
+                    var il = rerun.GetILGenerator();
+                    il.Emit(OpCodes.Call, init);
+                    il.Emit(OpCodes.Ret);
+                    rerun.Invoke(null, null);
+                }
             }
         }
     }
