@@ -190,7 +190,7 @@ public class FirebaseController : MonoBehaviour
             ConnectionType = 1;
             ConnectedToFirebase = true;
             Ready = true;
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     private static void AuthAnon()
@@ -338,6 +338,7 @@ public class FirebaseController : MonoBehaviour
 
             Debug.Log("DATABASE: " + (FirebaseDatabase.DefaultInstance.RootReference == null));
 
+            skipped = false;
             loadProfileCoroutine = Instance.StartCoroutine(waitForTimeout(callback));
 
             FirebaseDatabase.DefaultInstance
@@ -389,7 +390,7 @@ public class FirebaseController : MonoBehaviour
 
                     callback.Invoke(playerData);
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 
@@ -614,7 +615,7 @@ public class FirebaseController : MonoBehaviour
                 Debug.Log("GetCurrentVersion: " + version);
                 callback.Invoke(version);
             }
-        });
+        }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public static void RequestLeaderboard(int mode, int trackId, System.Action<LeaderboardData> callback)
@@ -703,7 +704,7 @@ public class FirebaseController : MonoBehaviour
                       callback.Invoke(null);
                   }
               }
-          });
+          }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     public static void GetMineScore(int mode, int trackId, LeaderboardData data, Action<LeaderboardData> callback)
@@ -754,7 +755,7 @@ public class FirebaseController : MonoBehaviour
                           callback.Invoke(data);
                       }
                   }
-              });
+              }, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 
@@ -794,7 +795,7 @@ public class FirebaseController : MonoBehaviour
                       callback.Invoke(data);
                   }
               }
-          });
+          }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     private static int getPlayerPlace(LeaderboardData data)
@@ -920,7 +921,7 @@ public class FirebaseController : MonoBehaviour
         data.Score = score;
         string json = JsonConvert.SerializeObject(data);
         FirebaseDatabase.DefaultInstance
-          .RootReference.Child("leaderboard").Child(playerId).Child("_" + mode + "_" + trackId).SetRawJsonValueAsync(json);
+          .RootReference.Child("leaderboard").Child(playerId).Child(trackId > 0 ? "_" + mode + "_" + trackId : "_" + mode).SetRawJsonValueAsync(json);
     }
 
     public static void CheckDynamicData(Action<UserDynamicData> callback)
@@ -1000,7 +1001,7 @@ public class FirebaseController : MonoBehaviour
 
                         callback.Invoke(dynamicData);
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
         }
         else
         {
