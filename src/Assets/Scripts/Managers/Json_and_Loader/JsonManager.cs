@@ -82,6 +82,11 @@ public class JsonManager : MonoBehaviour
             ProfileData.Instance.PlayerData = tempData;
             
             Serialize(false); // сериализация в новом формате данных, без заливки на сервер
+            if (!PlayerPrefs.HasKey("ProfileDataV2")) // без машин Serialize профиль не сохраняет - сохраним его здесь
+            {
+                tempData.version++;
+                PlayerPrefs.SetString("ProfileDataV2", JsonConvert.SerializeObject(tempData));
+            }
             PlayerPrefs.DeleteKey("ProfileData");
         }
 
