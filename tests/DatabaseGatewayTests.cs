@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Firebase.Database;
 using Xunit;
 
@@ -10,17 +11,19 @@ public class DatabaseGatewayTests : GameTest
         DatabaseGateway.Init("https://drift.example.firebaseio.com");
         DatabaseGateway.GetRef("players").SetRawJsonValueAsync("{\"p1\":{\"level\":3},\"p2\":{\"level\":5}}");
         DatabaseGateway.GetRef("servers/eu/data/rooms/3").SetRawJsonValueAsync("{\"state\":1,\"users\":{\"p1\":true}}");
-        DataSnapshot all = null, filtered = null;
+        DataSnapshot all = null, filtered = null, byLevel = null;
         Dictionary<string, object> servers = null;
         UnityEngine.Engine.Send(() =>
         {
             DatabaseGateway.Load("players", s => all = s);
             DatabaseGateway.Load("players", new KeyValuePair<string, double>("p2", 5), s => filtered = s);
+            DatabaseGateway.Load("players", new KeyValuePair<string, double>("level", 5), s => byLevel = s);
             DatabaseGateway.LoadServers(s => servers = s);
         });
-        Until(() => all != null && filtered != null && servers != null);
+        Until(() => all != null && filtered != null && byLevel != null && servers != null);
         Assert.Equal(2, all.ChildrenCount);
         Assert.Null(filtered.Value);
+        Assert.Equal(new[] { "p2" }, byLevel.Children.Select(c => c.Key));
         Assert.True(servers.ContainsKey("eu"));
 
         var seen = new List<string>();

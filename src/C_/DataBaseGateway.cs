@@ -29,6 +29,7 @@ public sealed class DatabaseGateway
                     {
                         Debug.LogError(er.Message);
                     }
+                    callback(null);
                 }
                 else if (task.IsCompleted)
                 {
@@ -41,7 +42,8 @@ public sealed class DatabaseGateway
     {
         FirebaseDatabase.DefaultInstance
             .GetReference(path)
-            .EqualTo(filter.Value, filter.Key)
+            .OrderByChild(filter.Key)
+            .EqualTo(filter.Value)
             .GetValueAsync()
             .ContinueWith((task) =>
             {

@@ -126,7 +126,6 @@ namespace Firebase.Database
         string orderBy;
         int limit = -1;
         double? equalValue;
-        string equalKey;
 
         internal Query(FirebaseDatabase db, string path)
         {
@@ -136,12 +135,12 @@ namespace Firebase.Database
 
         string Spec
         {
-            get { return path + "|" + orderBy + "|" + limit + "|" + equalValue + "|" + equalKey; }
+            get { return path + "|" + orderBy + "|" + limit + "|" + equalValue; }
         }
 
         Query Copy()
         {
-            return new Query(db, path) { orderBy = orderBy, limit = limit, equalValue = equalValue, equalKey = equalKey };
+            return new Query(db, path) { orderBy = orderBy, limit = limit, equalValue = equalValue };
         }
 
         public Query OrderByChild(string childPath)
@@ -158,11 +157,10 @@ namespace Firebase.Database
             return q;
         }
 
-        public Query EqualTo(double value, string key)
+        public Query EqualTo(double value)
         {
             Query q = Copy();
             q.equalValue = value;
-            q.equalKey = key;
             return q;
         }
 
@@ -211,7 +209,7 @@ namespace Firebase.Database
             });
             if (equalValue != null)
                 children = children.Where(c => OrderValue(c)?.Type is JTokenType.Integer or JTokenType.Float
-                    && (double)OrderValue(c) == equalValue && (equalKey == null || c.Key == equalKey)).ToList();
+                    && (double)OrderValue(c) == equalValue).ToList();
             if (limit >= 0)
                 children = children.Skip(Math.Max(0, children.Count - limit)).ToList();
             JObject result = new JObject();
