@@ -1,4 +1,5 @@
 using QuestSystem;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -39,5 +40,20 @@ public class TutorialTests : GameTest
         Assert.True(car.IsColorPurchased[1]);
         Assert.Equal(1, car.GetDetailLevel(TypeDetail.Motor));
         Assert.False(car.UpgradeIsRunning(TypeDetail.Motor));
+    }
+
+    [Fact]
+    public void SkippingTheUpgradeWithATwoLineBriefingMovesOneStep()
+    {
+        PlayerPrefs.SetInt("CurrentTutorial", 10);
+        Host.Game.Start();
+        Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && QuestManager.Instance.QuestBriefPanel.Panel.activeInHierarchy);
+        GameData.Instance.GameDataBase.TutorialQuests[12].Briefing = new[] { "Brief_13_1", "Brief_12_1" };
+        Play("click Upgrade", "wait 2", "click UpgradeButton", "wait 2");
+        Assert.Equal(Localizator.Get("Brief_12_1"), Brief);
+
+        Play("click Button_skip", "wait 2");
+        Assert.Equal(13, GameManager.Instance.CurrentTutorial);
+        Assert.Equal(Localizator.Get("Brief_14_1"), Brief);
     }
 }

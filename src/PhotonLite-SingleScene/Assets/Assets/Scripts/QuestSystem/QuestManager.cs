@@ -239,15 +239,18 @@ namespace QuestSystem
                     QuestBriefPanel.AnimCircle.gameObject.SetActive(true);
                     QuestBriefPanel.ButtonActiveQuest.gameObject.SetActive(false);
                     
-                    UIPanelController.Instance.AutoStore.onClick.AddListener(() =>
+                    UnityAction onAutoStore = null;
+                    onAutoStore = () =>
                     {
+                        UIPanelController.Instance.AutoStore.onClick.RemoveListener(onAutoStore);
                         InteractButtonDestroyed(false, UIPanelController.Instance.AutoStore.gameObject);
                         GetComponent<Canvas>().enabled = false;
                        
                         GameManager.Instance.CurrentCar.gameObject.SetActive(true);
                         GameManager.Instance.CurrentTutorial++;
                         StartCoroutine(GarageInit(0));
-                    });
+                    };
+                    UIPanelController.Instance.AutoStore.onClick.AddListener(onAutoStore);
                     break;
                 }
             }
@@ -401,8 +404,10 @@ namespace QuestSystem
                         BriefFormer(new Vector2(300, 0), new Vector2(-587, 0),
                             Vector3.one);
 
-                        UIPanelController.Instance.Custom.onClick.AddListener(() =>
+                        UnityAction onCustom = null;
+                        onCustom = () =>
                         {
+                            UIPanelController.Instance.Custom.onClick.RemoveListener(onCustom);
                             Debug.Log("tutor tuning onclick start");
                             GameManager.Instance.CurrentTutorial++;
                             InteractButtonDestroyed(false, UIPanelController.Instance.Custom.gameObject);
@@ -413,7 +418,8 @@ namespace QuestSystem
                             QuestBriefPanel.questPanelImage.color = color;
                             StartCoroutine(GarageInit());
                             Debug.Log("tutor tuning onclick end");
-                        });
+                        };
+                        UIPanelController.Instance.Custom.onClick.AddListener(onCustom);
 
                         return;
                     }
@@ -491,6 +497,8 @@ namespace QuestSystem
 
                         QuestBriefPanel.AnimCircle.SetParent(QuestBriefPanel.Panel.transform);
 
+                        InteractButtonDestroyed(false, _customizationUi.PanelColor);
+
                         StartCoroutine(GarageInit(0));
                         Destroy(_customizationUi.PanelPrice.gameObject);
                     });
@@ -532,8 +540,10 @@ namespace QuestSystem
                     QuestBriefPanel.AnimCircle.anchoredPosition = Vector3.zero;
                     QuestBriefPanel.AnimCircle.localScale = Vector3.one;
 
-                    UIPanelController.Instance.Go.onClick.AddListener(() =>
+                    UnityAction onGo = null;
+                    onGo = () =>
                     {
+                        UIPanelController.Instance.Go.onClick.RemoveListener(onGo);
                         GameManager.Instance.CurrentTutorial++;
 
                         InteractButtonDestroyed(false, UIPanelController.Instance.Go.gameObject);
@@ -542,7 +552,8 @@ namespace QuestSystem
                         QuestBriefPanel.TextLine.rectTransform.anchoredPosition += new Vector2(0, 100f);
 
                         StartCoroutine(GarageInit());
-                    });
+                    };
+                    UIPanelController.Instance.Go.onClick.AddListener(onGo);
                     return;
                 }
             }
@@ -842,6 +853,11 @@ namespace QuestSystem
                 QuestBriefPanel.Briefing.text =
                     Localizator.Get(gdb.TutorialQuests[GameManager.Instance.CurrentTutorial]
                         .Briefing[j]);
+
+                if (j < gdb.TutorialQuests[GameManager.Instance.CurrentTutorial].Briefing.Length - 1)
+                {
+                    continue;
+                }
 
                 Button timerButton = upgradeTimerSkip.GetComponent<Button>();
 
