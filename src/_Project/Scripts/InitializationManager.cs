@@ -351,6 +351,9 @@ public class InitializationManager : MonoBehaviour
 
     void onLoadVersion(string version)
     {
+        if (currentState != InitializationState.APPLICATION_VERSION)
+            return;
+
         Debug.Log(string.Format("Application version = {0}, Current version = {1}", Application.version, version));
         System.Version ss = new System.Version(Application.version);
         System.Version ss2 = new System.Version(version);

@@ -16,6 +16,9 @@ namespace Farm.Code
 
         public void Create()
         {
+            if (_quest != null)
+                Object.Destroy(_quest.HeaderQuest);
+
             _quest = new UiQuest
             {
                 HeaderQuest = Object.Instantiate(Resources.Load<GameObject>("UI/Quest[Farm]"))
