@@ -65,6 +65,39 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void OldProfileWithoutCarsKeepsItsProgressInTheNewFormat()
+    {
+        Host.Game.Start();
+        Until(() => ProfileData.Initialized);
+        var old = JsonConvert.DeserializeObject<DataBase.PlayerData>(JsonConvert.SerializeObject(ProfileData.Instance.PlayerData));
+        old.version = 0;
+        old.PlayerSilver = 1000;
+        old.Cars = new System.Collections.Generic.Dictionary<int, CarData>();
+        old.CarsFixed = null;
+        FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(FirebaseController.PlayerID).RemoveValueAsync();
+        PlayerPrefs.DeleteKey("ProfileDataV2");
+        PlayerPrefs.SetString("ProfileData", JsonConvert.SerializeObject(old));
+
+        Engine.Reset();
+        Host.Game.Start();
+        Until(() => ProfileData.Initialized);
+        Assert.Equal(1000 + 2000 * (old.PlayerLevel + 1) * (old.PlayerLevel + 1) + 3000, ProfileData.Instance.PlayerData.PlayerSilver);
+        Assert.Equal(old.installDate, ProfileData.Instance.PlayerData.installDate);
+        Assert.False(PlayerPrefs.HasKey("ProfileData"));
+    }
+
+    [Fact]
+    public void SecondStartFindsTheStaticCollectionsAsANewProcessHasThem()
+    {
+        Host.Game.Start();
+        AudioController.allSoundAudioSources.Add(null);
+
+        Engine.Reset();
+        Host.Game.Start();
+        Assert.Empty(AudioController.allSoundAudioSources);
+    }
+
+    [Fact]
     public void NewerServerVersionShowsUpdateRequiredAndOpensTheStore()
     {
         FirebaseDatabase.DefaultInstance.RootReference.Child("currentVersion3").SetValueAsync("1.1");
