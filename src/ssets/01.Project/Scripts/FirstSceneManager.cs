@@ -86,9 +86,9 @@ public class FirstSceneManager : MonoBehaviour
     private bool shouldShowRequestPermissionRationale()
     {
         Debug.Log("start shouldShowRequestPermissionRationale");
-        var unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
-        var compatClass = new AndroidJavaClass("android.support.v4.app.ActivityCompat");
+        using var unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using var compatClass = new AndroidJavaClass("android.support.v4.app.ActivityCompat");
         var result = compatClass.CallStatic<bool>("shouldShowRequestPermissionRationale", currentActivity, UniAndroidPermission.GetPermittionStr(AndroidPermission.READ_EXTERNAL_STORAGE));
         Debug.Log($"shouldShowRequestPermissionRationale resul={result}");
         return result;
