@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,11 @@ public class GarageTests : GameTest
             Play("click Back");
             Assert.True(Shows("[AutoStore]") && (p.Value == null || !Open(p.Value)), p.Key);
         }
+        // the daily button before the bonus check is done leaves the hub as it was
+        DailyBonusChecker.BonusChecked = false;
+        Play("click Daily");
+        DailyBonusChecker.BonusChecked = true;
+        Assert.True(Shows("[Daily]") && !Shows("[Back]") && UIPanelController.Instance.garageState == GarageState.MAIN);
         Play("click Leaderboard", "click Close", "click Fuel");
         Assert.True(Shows("FuelPanelCount: 10/10") && Shows("[AutoStore]") && !Shows("[FakeButtonTournament]"));
 
@@ -89,8 +95,8 @@ public class GarageTests : GameTest
         StartInGarage();
         Play("click Custom", "click Panel#2", "click BuyForSilver", "click yes", "click Panel#3", "click BuyForGold", "click Disks", "click Panel#2", "click BuyForGold");
         Assert.True(Shows("[openBank]") && P.PlayerSilver == 4000 && P.PlayerGold == 10);
-        Play("click Colors", "click Panel#2");
-        Assert.False(Shows("[BuyForSilver]"));
+        Play("click Colors", "click Colors", "click Panel#2");
+        Assert.True(!Shows("[BuyForSilver]") && Screen.Count(l => l == "[Panel]") == 3);
         Play("click Back");
         var car = JsonConvert.DeserializeObject<DataBase.PlayerData>(PlayerPrefs.GetString("ProfileDataV2")).GetCarById(1);
         Assert.Equal(new[] { true, true, true }, car.IsColorPurchased);

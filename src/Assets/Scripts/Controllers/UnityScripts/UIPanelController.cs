@@ -212,8 +212,8 @@ public class UIPanelController : MonoBehaviour
         ClickSetting += ShowBack;
         Settings.onClick.AddListener(ClickSetting);
 
-        UnityEngine.Events.UnityAction ClickDaily = ShowDaily;
-        ClickDaily += ShowBack;
+        UnityEngine.Events.UnityAction ClickDaily = ShowBack;
+        ClickDaily += ShowDaily;
         Daily.onClick.AddListener(ClickDaily);
 
         UnityEngine.Events.UnityAction ClickSilverShop = ShowMoneyStore;
@@ -327,9 +327,8 @@ public class UIPanelController : MonoBehaviour
             SettingsPanel.gameObject.SetActive(false);
             Destroy(SettingsPanel.gameObject);
             SettingsPanel = null;
+            SetAlphaTapFingers();
         }
-
-        SetAlphaTapFingers();
     }
 
     void            ShowLeaderboard()
@@ -501,9 +500,8 @@ public class UIPanelController : MonoBehaviour
             GoPanel.gameObject.SetActive(false);
             Destroy(GoPanel.gameObject);
             GoPanel = null;
+            SetAlphaTapFingers();
         }
-
-        SetAlphaTapFingers();
     }
 
     void            HideTopButtons()

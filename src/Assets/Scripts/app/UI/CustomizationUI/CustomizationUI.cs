@@ -313,7 +313,7 @@ public class CustomizationUI : MonoBehaviour
         switch (type)
         {
             case ("Color"):
-                if (CustomizeType == CustomizeType.DISKS)
+                if (Items != null)
                     OnDestruct();
                     
                 CustomizeType = CustomizeType.COLORS;
@@ -322,7 +322,7 @@ public class CustomizationUI : MonoBehaviour
                 break;
 
             case ("Disk"):
-                if (CustomizeType == CustomizeType.COLORS)
+                if (Items != null)
                     OnDestruct();
                     CustomizeType = CustomizeType.DISKS;
                 CurrentIndexDisk = OldIndexDisk = ProfileData.CurrentCar.DiskAndColorIndex[0];
@@ -511,6 +511,7 @@ public class CustomizationUI : MonoBehaviour
             rentType = "custom",
             value = chosenIndex
         });
-        AchivementsController.TriggerColorPurchase(GameManager.Instance.CurrentCar.CarId);
+        if (CustomizeType == CustomizeType.COLORS)
+            AchivementsController.TriggerColorPurchase(GameManager.Instance.CurrentCar.CarId);
     }
 }
