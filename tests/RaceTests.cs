@@ -43,6 +43,20 @@ public class RaceTests : GameTest
     }
 
     [Fact]
+    public void TrackLevelPricedInACarsDetailsTakesThatCarsDetails()
+    {
+        StartInGarage();
+        var price = GameData.Instance.GameDataBase.GetTraceById(1).Upgrades[1].Price;
+        price.MoneyType = MoneyType.Detail;
+        price.MoneySubIndex = 34;
+        price.PriceCount = 3;
+        P.AddCarDetails(34, 3);
+        P.OpenTrackUpgrade(1, 0); // first place on it
+        Play("click Go", "click Single", "click Drift", "click Buy1", "click yes");
+        Assert.Equal((1, 0, 5000), (P.getTrackLevel(1), P.GetDetailByCar(34), P.PlayerSilver));
+    }
+
+    [Fact]
     public void BetAgainstAnotherPlayersGhostIsPaidAndAWinPaysTwiceTheBet()
     {
         StartInGarage();

@@ -125,7 +125,7 @@ public class TraceContainerUI : MonoBehaviour
         if (ProfileData.Instance.PlayerData.purchasedTraces.Contains(traceId))
         {
             var price = ProfileData.Instance.PlayerData.getTrackUpgradePrice(traceId);
-            if (ProfileData.Instance.PlayerData.CheckMoney(price.PriceCount, price.MoneyType))
+            if (ProfileData.Instance.PlayerData.CheckMoney(price))
             {
                 if (price.MoneyType == default(MoneyType))
                 {

@@ -595,7 +595,7 @@ namespace DataBase
 					if (isTrackUpgradable(trackId))
 					{
 						var price = currTrack.Upgrades[trackLevel + 1].Price;
-						if (SpendMoney(price.PriceCount, price.MoneyType))
+						if (SpendMoney(price))
 						{
 							trackUpgrade.level++;
 							trackUpgrade.bestPlace = currTrack.Upgrades[trackUpgrade.level].ProfilesOpponents.Length;
