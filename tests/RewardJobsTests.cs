@@ -121,6 +121,28 @@ public class RewardJobsTests : GameTest
         Assert.Equal(gold + 2 * Db.VideoRewards[1].Value, P.PlayerGold);
     }
 
+    // With the tournament open, each reward for an ad can be doubled by another ad.
+    [Fact]
+    public void RewardForAnAdIsDoubledInTheTournamentEachTime()
+    {
+        StartInGarage();
+        P.PlayerLevel = 3;
+        Click("Back");
+        Press("Go", "Tournament");
+        Wait(2f);
+        int silver = P.PlayerSilver, gold = P.PlayerGold;
+        for (int i = 0; i < 2; i++)
+        {
+            Press("FreeGold", "DoubleReward");
+            Wait(0.5f);
+            Assert.Contains("RewardValue: " + 2 * Db.VideoRewards[i].Value, Screen);
+            Press("yes");
+            PlayerPrefs.SetString("lastFreeRewardTime", (NetworkTime.NowCached - Db.AdvRewardInterval - 1).ToString());
+            Wait(1f);
+        }
+        Assert.Equal((silver + 2 * Db.VideoRewards[0].Value, gold + 2 * Db.VideoRewards[1].Value), (P.PlayerSilver, P.PlayerGold));
+    }
+
     [Fact]
     public void GarageSchedulesFuelDailyAndComebackNotificationsOutOfTheNight()
     {

@@ -54,6 +54,7 @@ public class RewardPanel : MonoBehaviour
                 textValueField.text = (reward.Value * factor).ToString();
                 moneyValue = reward.Value;
                 moneyType = (MoneyType)reward.SubIndex;
+                showAdvButton.interactable = true;
 
                 string moneyResourceName = reward.SubIndex == 0 ? "Silver" : "Gold";
                 imageValueField.sprite = Resources.Load<Sprite>("UI/MoneyReward/" + moneyResourceName);
