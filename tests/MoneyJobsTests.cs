@@ -98,4 +98,21 @@ public class MoneyJobsTests : GameTest
         Press("CloseOffer");
         Assert.DoesNotContain("[BuyOffer]", Screen);
     }
+
+    [Fact]
+    public void OfferButtonPassesOverPaidOffersToTheOneLeftAtEachVisit()
+    {
+        GameFunctionsServer.Now = new DateTimeOffset(2026, 12, 9, 12, 0, 0, TimeSpan.Zero); // a Wednesday: no weekend offer
+        StartInGarage();
+        foreach (var paid in new[] { "first_days_offer", "no_ads", "advanced_pack", "pro_pack" })
+            StoreStandIn.Pay(paid);
+        for (int visit = 0; visit < 3; visit++)
+        {
+            Assert.Contains("[Offer]", Screen);
+            SceneManager.LoadScene(Loader.GARAGE_SCENE);
+            Wait(1f);
+            Click("Back");
+            Wait(0.5f);
+        }
+    }
 }

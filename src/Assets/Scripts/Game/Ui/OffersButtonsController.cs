@@ -86,7 +86,7 @@ public class OffersButtonsController : MonoBehaviour
             items.Remove(OfferType.Weekend);
         }
 
-        if (!items.Contains(OfferType.FirstDays) && !items.Contains(OfferType.Weekend))
+        if (!items.Contains(OfferType.FirstDays) && !items.Contains(OfferType.Weekend) && !items.Contains(OfferType.NoADS))
         {
             items.Add(OfferType.NoADS);
             items.Add(OfferType.RandomSpecial1);
@@ -129,9 +129,9 @@ public class OffersButtonsController : MonoBehaviour
                             Offer offer = getTimeOffer();
                             if (offer == null)
                             {
+                                offerButton.Hide();
                                 currentItem++;
                                 showCurrent(iteration += 1);
-                                offerButton.Hide();
                                 return;
                             }
                             else
@@ -156,6 +156,7 @@ public class OffersButtonsController : MonoBehaviour
                         {
                             currentItem++;
                             showCurrent(iteration += 1);
+                            return;
                         }
                         break;
 
@@ -167,9 +168,9 @@ public class OffersButtonsController : MonoBehaviour
                         {
                             Debug.Log("Disable spec offer 1");
                             specOff1 = null;
+                            offerButton.Hide();
                             currentItem++;
                             showCurrent(iteration += 1);
-                            offerButton.Hide();
                             return;
                         }
                         else
@@ -186,9 +187,9 @@ public class OffersButtonsController : MonoBehaviour
                         {
                             Debug.Log("Disable spec offer 2");
                             specOff2 = null;
+                            offerButton.Hide();
                             currentItem++;
                             showCurrent(iteration += 1);
-                            offerButton.Hide();
                             return;
                         }
                         else
@@ -205,9 +206,9 @@ public class OffersButtonsController : MonoBehaviour
                         {
                             Debug.Log("Disable spec offer 3");
                             specOff3 = null;
+                            offerButton.Hide();
                             currentItem++;
                             showCurrent(iteration += 1);
-                            offerButton.Hide();
                             return;
                         }
                         else
@@ -224,9 +225,9 @@ public class OffersButtonsController : MonoBehaviour
                         {
                             Debug.Log("Disable spec offer 4");
                             specOff4 = null;
+                            offerButton.Hide();
                             currentItem++;
                             showCurrent(iteration += 1);
-                            offerButton.Hide();
                             return;
                         }
                         else
