@@ -71,6 +71,13 @@ public class RaceTests : GameTest
         Assert.DoesNotContain("[Restart]", Host.Player.Screen());
         Play("click lookForNewOpponent");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && Host.Player.Screen().Any(l => l.StartsWith("betValue: ")));
+
+        // with less silver than the usual lowest bet, the bet is all the player has
+        player.PlayerSilver = 120;
+        Play("click Back", "click Go", "click Multiplayer", "click BetDrift", "click Track1", "wait 1");
+        Assert.Contains("betValue: 120", Host.Player.Screen());
+        Play("click goBet");
+        Assert.Equal(0, player.PlayerSilver);
     }
 
     [Fact]

@@ -54,7 +54,7 @@ public class BetView : MonoBehaviour
 
                     float maxValue = Mathf.Max(maxScoreReward, GameData.Instance.GameDataBase.MaxBetValue * (float)Math.Round(record.carStars, 2));
 
-                    betSlider.minValue = (int)(maxValue * 0.1f);
+                    betSlider.minValue = (int)Mathf.Min(maxValue * 0.1f, ProfileData.Instance.PlayerData.PlayerSilver);
                     betSlider.maxValue = (int)Mathf.Min(maxValue, ProfileData.Instance.PlayerData.PlayerSilver);
 
                     foreach (Image moneyIcon in betMoneyIcons) {
