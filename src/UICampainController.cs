@@ -498,7 +498,9 @@ public class UICampainController : MonoBehaviour, ILoadPrefab
         else
             CampainManager.Instance.IsRestartCompleteQuest = false;
 
+        QuestPopUp.Ok.onClick.RemoveAllListeners();
         QuestPopUp.Ok.onClick.AddListener(() => onClick_OkButton(buttonIndex));
+        QuestPopUp.Back.onClick.RemoveAllListeners();
         QuestPopUp.Back.onClick.AddListener(() => onClick_CancelButton());
     }
 

@@ -39,8 +39,9 @@ public class CampaignTests : GameTest
         StartInGarage();
         var player = ProfileData.Instance.PlayerData;
         int silver = player.PlayerSilver;
-        Play("click Go", "click Campaign");
+        Play("click Go", "click Campaign", "click Quest1", "click Cancel");
         RaceQuest("Quest1", 20);
+        Assert.Equal(9, player.FuelCount);
         Assert.Equal(new[] { true, false, false }, player.CarrerProgress.Chapters[0].QuestData[0].ApplyRewarded);
         Assert.Equal(silver + 1000, player.PlayerSilver);
         Assert.Contains("NextButtonText: " + Localizator.Get("Brief_Next"), Screen);
