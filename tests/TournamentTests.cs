@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -50,10 +51,59 @@ public class TournamentTests : GameTest
         Assert.Contains("LeagueText: " + Localizator.Get("league_1"), Screen);
         Assert.Contains(Screen, l => l.StartsWith("SeasonTimer: ") && l.Length > 14);
 
+        // a league below the first is shown as the first, as the quests take it
+        WWW.RegisterHost("game-functions.example", (url, form) => GameFunctionsServer.Handle(url, form).Replace("\"league\":1", "\"league\":0"));
+        Play("click Back", "click Go", "click Tournament", "wait 1");
+        Assert.Contains("LeagueText: " + Localizator.Get("league_1"), Screen);
+
         FirebaseController.AuthToken("");
         OpenTournament();
         Assert.Null(UITournament.Instance);
         Assert.Contains("messageText: " + Localizator.Get("login_is_required"), Screen);
+    }
+
+    [Fact]
+    public void QuestPanelTakesTheLoadedSeasonAndShowsTheRewardIconOfEachQuest()
+    {
+        StartInGarage();
+        // a second season, the loaded one: its first quest asks for four wins and its second gives a car
+        var db = TournamentManager.Instance.DB;
+        var next = JsonConvert.DeserializeObject<Season>(JsonConvert.SerializeObject(db.Seasons[0]));
+        next.League[0].RandomQuestChain[0].QuestChain[0].Condition.Value = 4;
+        next.League[0].RandomQuestChain[0].QuestChain[1].Reward[0].Type = GiftType.Car;
+        db.Seasons = new[] { db.Seasons[0], next };
+        db.LoadedSeason = 1;
+        OpenTournament();
+        Assert.Contains("CounterRewardText: 0 / 4", Screen);
+
+        Quests.currentQuest = 1;
+        Host.Player.Click("Parthnership");
+        Host.Player.Click("ParthnershipBack");
+        Assert.True(UITournament.Instance.RewardPanel._RawImage.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void PartnershipPanelShownAgainKeepsItsTimerAndTheChestOpensOnce()
+    {
+        StartInGarage();
+        OpenTournament();
+        // a season reward of a car on a line with no raw image
+        TournamentManager.Instance.SeasonRewards[0] = new Reward { Type = GiftType.Car, SubIndex = 1 };
+        UITournament.Instance.Parthnership.TournamentSlider.Lines[0].rewardRawImage = null;
+        Host.Player.Click("Parthnership");
+        Assert.Contains("TextReward: Car", Screen);
+
+        Host.Player.Click("ParthnershipBack");
+        Host.Player.Click("Parthnership");
+        var timer = Screen.Find(l => l.StartsWith("PanelTimer: "));
+        Engine.Run(2f);
+        Assert.DoesNotContain(timer, Screen);
+
+        Host.Player.Click("ParthnershipBack");
+        Host.Player.Click("ChestButton");
+        Host.Player.Click("ChestBack");
+        Engine.Run(1f);
+        Assert.DoesNotContain(UIPanelController.Instance.Back.transform.parent.Cast<Transform>(), t => t.name == "Back(Clone)");
     }
 
     [Fact]

@@ -33,9 +33,9 @@ public class UIParthnership : MonoBehaviour
                 if (TournamentSlider.Lines[i].rewardRawImage)
                 {
                     TournamentSlider.Lines[i].rewardRawImage.gameObject.SetActive(true);
+                    TournamentSlider.Lines[i].rewardRawImage.texture = TournamentManager.Instance.SeasonRewards[i].GetDetailCarIcon().texture;
                 }
 
-                TournamentSlider.Lines[i].rewardRawImage.texture = TournamentManager.Instance.SeasonRewards[i].GetDetailCarIcon().texture;
                 TournamentSlider.Lines[i].TextReward.text = "Car";
             }
             else if (TournamentManager.Instance.SeasonRewards[i].Type == GiftType.Detail)
@@ -133,6 +133,7 @@ public class UIParthnership : MonoBehaviour
 
     void OnDisable()
     {
+        routine2 = null;
         UITournament.Instance.enabled = true;
     }
 

@@ -279,11 +279,13 @@ public class UITournament : MonoBehaviour
         if (quest.Reward[0].Type == GiftType.Car )
         {
             RewardPanel._RawImage.texture = LoadMoneySprite(quest.Reward[0].SubIndex).texture;
+            RewardPanel._RawImage.gameObject.SetActive(true);
             RewardPanel._Image.gameObject.SetActive(false);
         }
         else
         {
             RewardPanel._Image.sprite = LoadMoneySprite(quest.Reward[0].SubIndex);
+            RewardPanel._Image.gameObject.SetActive(true);
             RewardPanel._RawImage.gameObject.SetActive(false);
         }
         RewardPanel.Value_RewardText.text = GetQuestTextValue(TournamentQuestController.Instance.State);
@@ -293,8 +295,9 @@ public class UITournament : MonoBehaviour
         }
         else
         {
-            RewardPanel.CounterRewardText.text = ProfileData.Instance.PlayerData.QuestData.subQuest + " / " + TournamentManager.Instance.DB.Seasons[0].League[TournamentController.Instance.leagueIndex].RandomQuestChain[0].QuestChain[ProfileData.Instance.PlayerData.QuestData.currentQuest].Condition.Value;
+            RewardPanel.CounterRewardText.text = ProfileData.Instance.PlayerData.QuestData.subQuest + " / " + TournamentManager.Instance.DB.Seasons[TournamentManager.Instance.DB.LoadedSeason].League[TournamentController.Instance.leagueIndex].RandomQuestChain[0].QuestChain[ProfileData.Instance.PlayerData.QuestData.currentQuest].Condition.Value;
         }
+        ChestButton.onClick.RemoveListener(OnClick_Chest);
         ChestButton.onClick.AddListener(OnClick_Chest);
         StartCoroutine(PopupShow());
     }

@@ -158,8 +158,8 @@ public class TournamentController : MonoBehaviour
             PanelTournament.LeaguePanel.LeagueScore.text = gameResponse.score.ToString();
             PanelTournament.SeasonPanel.SeasonText.text = string.Format(Localizator.Get("season_number"), (gameResponse.currentSeason + 1)) + ": " + Localizator.Get("season_name");
             PanelTournament.SeasonPanel.SeasonTimer.text = GetEndSeasonTime();
-            PanelTournament.LeaguePanel.CupImage.sprite = AddCup(gameResponse.league);
-            PanelTournament.LeaguePanel.LeagueText.text = GetTextLeague(gameResponse.league);
+            PanelTournament.LeaguePanel.CupImage.sprite = AddCup(CurrentLeague);
+            PanelTournament.LeaguePanel.LeagueText.text = GetTextLeague(CurrentLeague);
             if (TournamentQuestController.Instance.IsNewQuests())
             {
                 TournamentQuestController.Instance.UpdateChainQuests();
