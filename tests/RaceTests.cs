@@ -108,6 +108,7 @@ public class RaceTests : GameTest
         Assert.Contains("totalScoreField: 14432", screen);
         Assert.Contains("moneyField: 8101", screen);
         Assert.Equal(3000 + 8101 + 4000, player.PlayerSilver);
+        Assert.Equal(Regulation.Instance.GetTime().totalMSeconds(), UITimeCounter.Instance.TotalTimes.totalMSeconds());
     }
 
     [Fact]

@@ -62,15 +62,18 @@ public class UITimeCounter : MonoBehaviour {
     }
 
     private void onChangedMinutes(int m) {
+        CurrentTimes.minutes = m;
         CurrentTimerTextMinutes.text = m.ToString("00");
     }
 
     private void onChangedMSeconds(int m) {
+        CurrentTimes.mSeconds = m;
         m /= 10;
         CurrentTimerTextMSeconds.text = m.ToString("00");
     }
 
     private void onChangedSeconds(int s) {
+        CurrentTimes.seconds = s;
         CurrentTimerTextSeconds.text = s.ToString("00");
     }
 
