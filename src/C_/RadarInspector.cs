@@ -24,7 +24,7 @@ public class RadarInspector : MonoBehaviour
                 Singleton<GameManager>.Instance.CurrentCar.GetComponent<RCC_CarControllerV3>().driftingNow = false;
             }
 
-            IsActive = CurDist == MaxDist - 1f ? false : true;
+            IsActive = CurDist >= MaxDist - 1f ? false : true;
 
             OldDist = CurDist;
         }
