@@ -85,6 +85,13 @@ public class RaceTests : GameTest
         Assert.DoesNotContain("[Restart]", Host.Player.Screen());
         Play("click lookForNewOpponent");
         Until(() => SceneManager.GetActiveScene().name == Loader.GARAGE_SCENE && Host.Player.Screen().Any(l => l.StartsWith("betValue: ")));
+
+        // with less silver than the usual lowest bet, the bet is all the player has
+        player.PlayerSilver = 120;
+        Play("click Back", "click Go", "click Multiplayer", "click BetDrift", "click Track1", "wait 1");
+        Assert.Contains("betValue: 120", Host.Player.Screen());
+        Play("click goBet");
+        Assert.Equal(0, player.PlayerSilver);
     }
 
     [Fact]
@@ -115,6 +122,7 @@ public class RaceTests : GameTest
         Assert.Contains("totalScoreField: 14432", screen);
         Assert.Contains("moneyField: 8101", screen);
         Assert.Equal(3000 + 8101 + 4000, player.PlayerSilver);
+        Assert.Equal(Regulation.Instance.GetTime().totalMSeconds(), UITimeCounter.Instance.TotalTimes.totalMSeconds());
     }
 
     [Fact]
