@@ -17,7 +17,7 @@ public class RaceUIPauseButton : MonoBehaviour
 	private void ShowSettings()
 	{
 		if (activePauseMenu == null) {
-			activePauseMenu = Instantiate(pauseMenu, transform.parent) as GameObject;
+			activePauseMenu = Instantiate(pauseMenu, transform.parent);
 			TraceManager.Instance.Pause = activePauseMenu.GetComponent<PauseM> ();
 			activePauseMenu.gameObject.SetActive (true);
 		}
