@@ -342,7 +342,7 @@ public class FirebaseController : MonoBehaviour
             loadProfileCoroutine = Instance.StartCoroutine(waitForTimeout(callback));
 
             FirebaseDatabase.DefaultInstance
-                .RootReference.Child("users").Child(id).GetValueAsync().ContinueWith(x => {
+                .RootReference.Child("users").Child(id).GetValueAsync().ContinueWith(task => {
 
                 if (skipped)
                     return;
@@ -352,26 +352,26 @@ public class FirebaseController : MonoBehaviour
                     Instance.StopCoroutine(loadProfileCoroutine);
                 }
 
-                Debug.Log("TASK: " + (x == null));
+                Debug.Log("TASK: " + (task == null));
 
-                if (x == null)
+                if (task == null)
                 {
                     callback.Invoke(null);
                     return;
                 }
 
-                if (x.IsFaulted)
+                if (task.IsFaulted)
                 {
-                    Debug.Log("TASK EXCEPTION: " + (x.Exception == null));
+                    Debug.Log("TASK EXCEPTION: " + (task.Exception == null));
 
-                    Debug.LogError("GetValueAsync is failed " + x.Exception.Message);
+                    Debug.LogError("GetValueAsync is failed " + task.Exception.Message);
                     callback.Invoke(null);
                 }
-                else if (x.IsCompleted)
+                else if (task.IsCompleted)
                 {
                     Debug.Log("GetValueAsync is success");
 
-                    DataSnapshot snapshot = x.Result;
+                    DataSnapshot snapshot = task.Result;
                     DataBase.PlayerData playerData = null;
 
                     Debug.Log("SNAPSHOT: " + (snapshot == null));
@@ -591,25 +591,25 @@ public class FirebaseController : MonoBehaviour
     public static void GetCurrentVersion(Action<string> callback)
     {
         FirebaseDatabase.DefaultInstance
-                .RootReference.Child("currentVersion3").GetValueAsync().ContinueWith(x => {
-            if (x == null)
+                .RootReference.Child("currentVersion3").GetValueAsync().ContinueWith(task => {
+            if (task == null)
             {
                 callback.Invoke("0.0.0");
                 return;
             }
 
-            if (x.IsFaulted)
+            if (task.IsFaulted)
             {
-                Debug.Log("TASK EXCEPTION: " + (x.Exception == null));
+                Debug.Log("TASK EXCEPTION: " + (task.Exception == null));
 
-                Debug.LogError("GetCurrentVersion is failed " + x.Exception.Message);
+                Debug.LogError("GetCurrentVersion is failed " + task.Exception.Message);
                 callback.Invoke("0.0.0");
             }
-            else if (x.IsCompleted)
+            else if (task.IsCompleted)
             {
                 Debug.Log("GetCurrentVersion is success");
 
-                DataSnapshot snapshot = x.Result;
+                DataSnapshot snapshot = task.Result;
                 string version = snapshot.Value.ToString();
 
                 Debug.Log("GetCurrentVersion: " + version);
@@ -943,34 +943,34 @@ public class FirebaseController : MonoBehaviour
             Debug.Log("DATABASE: " + (FirebaseDatabase.DefaultInstance.RootReference == null));
 
             FirebaseDatabase.DefaultInstance
-                .RootReference.Child("usersDynamicData").Child(userId).GetValueAsync().ContinueWith(x => {
-                    Debug.Log("TASK: " + (x == null));
+                .RootReference.Child("usersDynamicData").Child(userId).GetValueAsync().ContinueWith(task => {
+                    Debug.Log("TASK: " + (task == null));
 
-                    if (x == null)
+                    if (task == null)
                     {
                         callback.Invoke(null);
                         return;
                     }
 
-                    if (x.IsFaulted)
+                    if (task.IsFaulted)
                     {
-                        Debug.Log("TASK EXCEPTION: " + (x.Exception == null));
+                        Debug.Log("TASK EXCEPTION: " + (task.Exception == null));
 
-                        Debug.LogError("GetValueAsync is failed " + x.Exception.Message);
-                        if(x.Exception.InnerExceptions != null)
+                        Debug.LogError("GetValueAsync is failed " + task.Exception.Message);
+                        if(task.Exception.InnerExceptions != null)
                         {
-                            foreach (Exception exception in x.Exception.InnerExceptions)
+                            foreach (Exception exception in task.Exception.InnerExceptions)
                             {
                                 Debug.LogError(exception.Message);
                             }
                         }
                         callback.Invoke(null);
                     }
-                    else if (x.IsCompleted)
+                    else if (task.IsCompleted)
                     {
                         Debug.Log("GetValueAsync is success");
 
-                        DataSnapshot snapshot = x.Result;
+                        DataSnapshot snapshot = task.Result;
                         UserDynamicData dynamicData = null;
 
                         Debug.Log("SNAPSHOT: " + (snapshot == null));
