@@ -802,8 +802,8 @@ public class FirebaseController : MonoBehaviour
     {
         if (data.rows.Count >= 100 && data.me != null)
         {
-            double x1 = (double)data.rows[data.rows.Count - 10].Score;
-            double x2 = (double)data.rows[0].Score;
+            double x1 = data.rows[data.rows.Count - 10].Score;
+            double x2 = data.rows[0].Score;
             double y = data.totalPlayers;
 
             double f1 = (y - 10) / ((x1 - x2) * x1);
@@ -811,7 +811,7 @@ public class FirebaseController : MonoBehaviour
             double a = f1 - f2;
             double b = f2 * x1 - f1 * x2;
 
-            double playerScore = (double)data.me.Score;
+            double playerScore = data.me.Score;
 
             double p = Math.Ceiling(y - (a * (playerScore * playerScore) + b * playerScore));
 
