@@ -26,10 +26,10 @@ public class UIPanelController : MonoBehaviour
 
     public GarageCounters GetCounters(string id)
     {
-        foreach (var C in GarageCounters)
+        foreach (var counter in GarageCounters)
         {
-            if (Equals(C.ID, id))
-                return C;
+            if (Equals(counter.ID, id))
+                return counter;
         }
         return null;
     }
@@ -155,12 +155,12 @@ public class UIPanelController : MonoBehaviour
     {
         UpdateArrows();
         UpdateGarageCounters();
-        var isActiveTut = !GameManager.Instance.IsActiveTutorial;
-        foreach (var C in GarageCounters)
-            if (C.body != null) C.body.gameObject.SetActive(isActiveTut);
-        StatsPanel.gameObject.SetActive(isActiveTut);
-        AchivementCarPanel.gameObject.SetActive(isActiveTut);
-        if (!isActiveTut) OpenChest.gameObject.SetActive(false);
+        var outsideTutorial = !GameManager.Instance.IsActiveTutorial;
+        foreach (var counter in GarageCounters)
+            if (counter.body != null) counter.body.gameObject.SetActive(outsideTutorial);
+        StatsPanel.gameObject.SetActive(outsideTutorial);
+        AchivementCarPanel.gameObject.SetActive(outsideTutorial);
+        if (!outsideTutorial) OpenChest.gameObject.SetActive(false);
         if (CampainManager.Instance.IsACampain)
         {
             _CampainPanel.gameObject.SetActive(true);
@@ -597,8 +597,8 @@ public class UIPanelController : MonoBehaviour
     {
         var initialCount = 0;
         ownedCount = 0;
-        foreach (var C in ProfileData.Instance.PlayerData.CarsFixed)
-            if (C.Value.RentType == RentType.FULL) ownedCount++;
+        foreach (var car in ProfileData.Instance.PlayerData.CarsFixed)
+            if (car.Value.RentType == RentType.FULL) ownedCount++;
         totalCount = initialCount + GameData.Instance.GameDataBase.AutomobileNumber();
     }
 
@@ -623,10 +623,10 @@ public class UIPanelController : MonoBehaviour
     void returnTuningCounts(out int purchasedCount, out int totalCount)
     {
         purchasedCount = 0;
-        foreach (var C in ProfileData.CurrentCar.IsDiskPurchased)
-            if (C) purchasedCount++;
-        foreach (var C in ProfileData.CurrentCar.IsColorPurchased)
-            if (C) purchasedCount++;
+        foreach (var purchased in ProfileData.CurrentCar.IsDiskPurchased)
+            if (purchased) purchasedCount++;
+        foreach (var purchased in ProfileData.CurrentCar.IsColorPurchased)
+            if (purchased) purchasedCount++;
 
         totalCount = ProfileData.CurrentCar.IsDiskPurchased.Length +
             ProfileData.CurrentCar.IsColorPurchased.Length;
