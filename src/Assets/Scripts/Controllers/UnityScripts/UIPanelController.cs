@@ -570,12 +570,12 @@ public class UIPanelController : MonoBehaviour
 
     void updateGarageCounters()
     {
-        int playerSaleCount;
-        int playerAllclearCount;
+        int ownedCarCount;
+        int totalCarCount;
         
         var counter = GetCounters("StoreCounter");
-        ReturnPlayerCars(out playerSaleCount, out playerAllclearCount);
-        counter.body.text = string.Format("{0}/{1}",playerSaleCount,playerAllclearCount);
+        ReturnPlayerCars(out ownedCarCount, out totalCarCount);
+        counter.body.text = string.Format("{0}/{1}",ownedCarCount,totalCarCount);
 
         counter = GetCounters("UpgradeCounter");
         int UpgradeCount;
@@ -595,11 +595,10 @@ public class UIPanelController : MonoBehaviour
 
     void ReturnPlayerCars(out int ownedCount, out int totalCount)
     {
-        var initialCount = 0;
         ownedCount = 0;
         foreach (var car in ProfileData.Instance.PlayerData.CarsFixed)
             if (car.Value.RentType == RentType.FULL) ownedCount++;
-        totalCount = initialCount + GameData.Instance.GameDataBase.AutomobileNumber();
+        totalCount = GameData.Instance.GameDataBase.AutomobileNumber();
     }
 
     void returnPlayerCustomUpgradeCount(out int currentCount, out int totalCount)
