@@ -135,9 +135,9 @@ public class GameManager : Singleton<GameManager>, IPurchaseble
 
     public IEnumerator SetInitCarAsync(int carId)
     {
-        ResourceRequest task = Resources.LoadAsync<GameObject>("Cars/" + GameData.Instance.GameDataBase.GetCarById(carId).NameId);
-        yield return task;
-        GameObject car = task.asset as GameObject;
+        ResourceRequest request = Resources.LoadAsync<GameObject>("Cars/" + GameData.Instance.GameDataBase.GetCarById(carId).NameId);
+        yield return request;
+        GameObject car = request.asset as GameObject;
         car.GetComponent<Car>().CarId = carId;
         CurrentSpawnCarPrefab = car;
         ProfileData.Instance.PlayerData.SetCurrentCarID(carId);
@@ -290,8 +290,8 @@ public class GameManager : Singleton<GameManager>, IPurchaseble
                             case GarageState.DONT_MAIN:
                                 if (CampainManager.Instance.IsACampain)
                                 {
-                                    var COmp = FindObjectOfType(typeof(UICampainController)) as UICampainController;
-                                    COmp.onClick_BackButton();
+                                    var campainController = FindObjectOfType(typeof(UICampainController)) as UICampainController;
+                                    campainController.onClick_BackButton();
                                 }
                                 else
                                 {
@@ -335,8 +335,8 @@ public class GameManager : Singleton<GameManager>, IPurchaseble
                             
                             if (FindObjectOfType(typeof(CompainFinish)) as CompainFinish)
                             {
-                                var complist = FindObjectOfType(typeof(CompainFinish)) as CompainFinish;
-                                complist.Skip();
+                                var compainFinish = FindObjectOfType(typeof(CompainFinish)) as CompainFinish;
+                                compainFinish.Skip();
                                 break;
                             }
                         }
