@@ -64,11 +64,11 @@ public class AdvRewardButton : MonoBehaviour
     {
         get
         {
-            var list = rewardsStats;
+            var stats = rewardsStats;
 
             int result = 0;
 
-            foreach (var time in list.all)
+            foreach (var time in stats.all)
             {
                 var rewardsTime = NetworkTime.FromTimestamp(time);
                 var now = NetworkTime.FromTimestamp(NetworkTime.NowCached);
@@ -195,9 +195,9 @@ public class AdvRewardButton : MonoBehaviour
         lastRewardIndex++;
         lastRewardTime = NetworkTime.NowCached;
 
-        var json = rewardsStats;
-        json.all.Add(lastRewardTime);
-        rewardsStats = json;
+        var stats = rewardsStats;
+        stats.all.Add(lastRewardTime);
+        rewardsStats = stats;
 
         disableButton();
         check();
