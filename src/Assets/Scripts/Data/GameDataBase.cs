@@ -341,20 +341,20 @@ public class GameDataBase
 
         for (var i = 0; i < rewardsNumber; i++)
         {
-            var newArray = chestData.Rewards.Where(x => x.Weight > 0).ToArray();
-            var array = newArray.OrderByDescending(x => x.Weight).ToArray();
+            var possibleRewards = chestData.Rewards.Where(x => x.Weight > 0).ToArray();
+            var sortedRewards = possibleRewards.OrderByDescending(x => x.Weight).ToArray();
 
             float previous = 0;
-            foreach (var reward in array)
+            foreach (var reward in sortedRewards)
             {
                 reward.Culmitive = previous + reward.Weight;
                 previous = reward.Culmitive;
             }
-            var randomWeight = UnityEngine.Random.Range(0f, 1f) * array[array.Length - 1].Culmitive;
-            chest.TakenRewards[i] = array.FirstOrDefault(x => randomWeight < x.Culmitive);
+            var randomWeight = UnityEngine.Random.Range(0f, 1f) * sortedRewards[sortedRewards.Length - 1].Culmitive;
+            chest.TakenRewards[i] = sortedRewards.FirstOrDefault(x => randomWeight < x.Culmitive);
             if (chest.TakenRewards[i] == null)
             {
-                chest.TakenRewards[i] = array[0];
+                chest.TakenRewards[i] = sortedRewards[0];
             }
         }
     }
