@@ -80,9 +80,7 @@ public class GameDataBase
                 from res in carStore
                 select res;
 
-                var joinList = new List<Automobile>(joinQuery);
-
-                _sortedAutomobiles = joinList;
+                _sortedAutomobiles = new List<Automobile>(joinQuery);
             }
             return _sortedAutomobiles;
         }
