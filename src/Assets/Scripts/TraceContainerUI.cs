@@ -127,7 +127,7 @@ public class TraceContainerUI : MonoBehaviour
             var price = ProfileData.Instance.PlayerData.getTrackUpgradePrice(traceId);
             if (ProfileData.Instance.PlayerData.CheckMoney(price))
             {
-                if (price.MoneyType == default(MoneyType))
+                if (price.MoneyType == MoneyType.InGame)
                 {
                     onPurchaseUpgrade();
                 }
