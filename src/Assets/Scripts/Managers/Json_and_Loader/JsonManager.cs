@@ -127,8 +127,7 @@ public class JsonManager : MonoBehaviour
     {
         string json = (Resources.Load("DB/tourData") as TextAsset).text;
         Debug.Log("GameData: " + json);
-        TempTournamentDB tempTD = JsonConvert.DeserializeObject<TempTournamentDB>(json);
-        TournamentManager.Instance.DB = tempTD;
+        TournamentManager.Instance.DB = JsonConvert.DeserializeObject<TempTournamentDB>(json);
         
 
     }
