@@ -31,8 +31,8 @@ public class DailyBonusChecker : MonoBehaviour
 
     private IEnumerator Start()
     {
-        var th = new Thread(ExecuteInForeground);
-        th.Start();
+        var thread = new Thread(ExecuteInForeground);
+        thread.Start();
 
         while (!dateChecked)
         {
