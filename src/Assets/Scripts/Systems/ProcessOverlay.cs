@@ -6,13 +6,13 @@ public class ProcessOverlay : MonoBehaviour
 {
     static ProcessOverlay instance;
 
-    CanvasGroup cnv;
+    CanvasGroup canvasGroup;
 
     void Awake()
     {
         instance = this;
 
-        cnv = GetComponent<CanvasGroup>();
+        canvasGroup = GetComponent<CanvasGroup>();
         hide();
     }
 
@@ -35,7 +35,7 @@ public class ProcessOverlay : MonoBehaviour
     private void show()
     {
         this.gameObject.SetActive(true);
-        cnv.alpha = 0.75F;
+        canvasGroup.alpha = 0.75F;
     }
 
     private void hide()
