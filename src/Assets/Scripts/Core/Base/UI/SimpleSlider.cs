@@ -16,7 +16,6 @@ public class SimpleSlider : MonoBehaviour {
 	public void setValue(float value){
 		value = Mathf.Min(value, maxValue);
 		this.value = value;
-		float n = value / maxValue;
-		setNormalizedValue(n);
+		setNormalizedValue(value / maxValue);
 	}
 }
