@@ -603,20 +603,20 @@ public class UIPanelController : MonoBehaviour
 
     void returnPlayerCustomUpgradeCount(out int currentCount, out int totalCount)
     {
-        int playerSuspensionCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension) + 1) * 5;
-        int playerMassCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass) + 1) * 5;
-        int playerMotorCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor) + 1) * 5;
-        int playerWheelsCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels) + 1) * 5;
-        int playerTurboCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo) + 1) * 5;
+        int totalSuspensionCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension) + 1) * 5;
+        int totalMassCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass) + 1) * 5;
+        int totalMotorCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor) + 1) * 5;
+        int totalWheelsCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels) + 1) * 5;
+        int totalTurboCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo) + 1) * 5;
 
-        int maxSuspensionCount = ProfileData.CurrentCar.IndexLevelSuspension - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension);
-        int maxMassCount = (ProfileData.CurrentCar.IndexLevelMass - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass));
-        int maxMotorCount = (ProfileData.CurrentCar.IndexLevelMotor - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor));
-        int maxWheelsCount = ProfileData.CurrentCar.IndexLevelWheels - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels);
-        int maxTurboCount = (ProfileData.CurrentCar.IndexLevelTurbo - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo));
+        int currentSuspensionCount = ProfileData.CurrentCar.IndexLevelSuspension - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension);
+        int currentMassCount = (ProfileData.CurrentCar.IndexLevelMass - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass));
+        int currentMotorCount = (ProfileData.CurrentCar.IndexLevelMotor - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor));
+        int currentWheelsCount = ProfileData.CurrentCar.IndexLevelWheels - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels);
+        int currentTurboCount = (ProfileData.CurrentCar.IndexLevelTurbo - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo));
 
-        currentCount = maxSuspensionCount + maxMassCount + maxMotorCount + maxWheelsCount + maxTurboCount;
-        totalCount = playerSuspensionCount + playerMassCount + playerMotorCount + playerWheelsCount + playerTurboCount;
+        currentCount = currentSuspensionCount + currentMassCount + currentMotorCount + currentWheelsCount + currentTurboCount;
+        totalCount = totalSuspensionCount + totalMassCount + totalMotorCount + totalWheelsCount + totalTurboCount;
     }
 
     void returnTuningCounts(out int purchasedCount, out int totalCount)
