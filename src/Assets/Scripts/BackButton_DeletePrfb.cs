@@ -9,7 +9,7 @@ public class BackButton_DeletePrfb : MonoBehaviour
     }
     public void BackButton()
     {
-        DestroyObject(transform.parent.gameObject.transform.parent.gameObject);
+        DestroyObject(transform.parent.parent.gameObject);
     }
     void Start()
     {
