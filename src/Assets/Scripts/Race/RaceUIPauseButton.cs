@@ -19,7 +19,7 @@ public class RaceUIPauseButton : MonoBehaviour
 		if (activePauseMenu == null) {
 			activePauseMenu = Instantiate(pauseMenu, transform.parent);
 			TraceManager.Instance.Pause = activePauseMenu.GetComponent<PauseM> ();
-			activePauseMenu.gameObject.SetActive (true);
+			activePauseMenu.SetActive (true);
 		}
 	}
 	private void HideSettings()
