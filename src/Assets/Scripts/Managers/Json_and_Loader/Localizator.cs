@@ -72,19 +72,19 @@ public class Localizator : MonoBehaviour
 
 	public static string Get(string key)
 	{
-		string val = key;
+		string translation = key;
 		try
 		{
 			if (translations.GetType().GetField(key) != null)
 			{
 				FieldInfo valueInfo = translations.GetType().GetField(key);
-				val = valueInfo.GetValue(translations) as string;
+				translation = valueInfo.GetValue(translations) as string;
 			}
         } 	catch (Exception)
 		{
             Debug.LogError("Cannot get translation by key: " + key);
 		}
-        return val;
+        return translation;
 	}
 
     public static void SetLanguage(Language newLanguage) {
