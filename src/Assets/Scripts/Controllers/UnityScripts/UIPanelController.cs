@@ -26,10 +26,10 @@ public class UIPanelController : MonoBehaviour
 
     public GarageCounters GetCounters(string id)
     {
-        foreach (var C in GarageCounters)
+        foreach (var counter in GarageCounters)
         {
-            if (Equals(C.ID, id))
-                return C;
+            if (Equals(counter.ID, id))
+                return counter;
         }
         return null;
     }
@@ -155,12 +155,12 @@ public class UIPanelController : MonoBehaviour
     {
         UpdateArrows();
         UpdateGarageCounters();
-        var isActiveTut = !GameManager.Instance.IsActiveTutorial;
-        foreach (var C in GarageCounters)
-            if (C.body != null) C.body.gameObject.SetActive(isActiveTut);
-        StatsPanel.gameObject.SetActive(isActiveTut);
-        AchivementCarPanel.gameObject.SetActive(isActiveTut);
-        if (!isActiveTut) OpenChest.gameObject.SetActive(false);
+        var outsideTutorial = !GameManager.Instance.IsActiveTutorial;
+        foreach (var counter in GarageCounters)
+            if (counter.body != null) counter.body.gameObject.SetActive(outsideTutorial);
+        StatsPanel.gameObject.SetActive(outsideTutorial);
+        AchivementCarPanel.gameObject.SetActive(outsideTutorial);
+        if (!outsideTutorial) OpenChest.gameObject.SetActive(false);
         if (CampainManager.Instance.IsACampain)
         {
             _CampainPanel.gameObject.SetActive(true);
@@ -570,12 +570,12 @@ public class UIPanelController : MonoBehaviour
 
     void updateGarageCounters()
     {
-        int playerSaleCount;
-        int playerAllclearCount;
+        int ownedCarCount;
+        int totalCarCount;
         
         var counter = GetCounters("StoreCounter");
-        ReturnPlayerCars(out playerSaleCount, out playerAllclearCount);
-        counter.body.text = string.Format("{0}/{1}",playerSaleCount,playerAllclearCount);
+        ReturnPlayerCars(out ownedCarCount, out totalCarCount);
+        counter.body.text = string.Format("{0}/{1}",ownedCarCount,totalCarCount);
 
         counter = GetCounters("UpgradeCounter");
         int UpgradeCount;
@@ -595,38 +595,37 @@ public class UIPanelController : MonoBehaviour
 
     void ReturnPlayerCars(out int ownedCount, out int totalCount)
     {
-        var initialCount = 0;
         ownedCount = 0;
-        foreach (var C in ProfileData.Instance.PlayerData.CarsFixed)
-            if (C.Value.RentType == RentType.FULL) ownedCount++;
-        totalCount = initialCount + GameData.Instance.GameDataBase.AutomobileNumber();
+        foreach (var car in ProfileData.Instance.PlayerData.CarsFixed)
+            if (car.Value.RentType == RentType.FULL) ownedCount++;
+        totalCount = GameData.Instance.GameDataBase.AutomobileNumber();
     }
 
     void returnPlayerCustomUpgradeCount(out int currentCount, out int totalCount)
     {
-        int playerSuspensionCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension) + 1) * 5;
-        int playerMassCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass) + 1) * 5;
-        int playerMotorCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor) + 1) * 5;
-        int playerWheelsCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels) + 1) * 5;
-        int playerTurboCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo) + 1) * 5;
+        int totalSuspensionCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension) + 1) * 5;
+        int totalMassCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass) + 1) * 5;
+        int totalMotorCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor) + 1) * 5;
+        int totalWheelsCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels) + 1) * 5;
+        int totalTurboCount = (UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo) + 1) * 5;
 
-        int maxSuspensionCount = ProfileData.CurrentCar.IndexLevelSuspension - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension);
-        int maxMassCount = (ProfileData.CurrentCar.IndexLevelMass - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass));
-        int maxMotorCount = (ProfileData.CurrentCar.IndexLevelMotor - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor));
-        int maxWheelsCount = ProfileData.CurrentCar.IndexLevelWheels - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels);
-        int maxTurboCount = (ProfileData.CurrentCar.IndexLevelTurbo - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo));
+        int currentSuspensionCount = ProfileData.CurrentCar.IndexLevelSuspension - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelSuspension);
+        int currentMassCount = (ProfileData.CurrentCar.IndexLevelMass - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMass));
+        int currentMotorCount = (ProfileData.CurrentCar.IndexLevelMotor - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelMotor));
+        int currentWheelsCount = ProfileData.CurrentCar.IndexLevelWheels - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelWheels);
+        int currentTurboCount = (ProfileData.CurrentCar.IndexLevelTurbo - UpgradeUi.GetCurrentTear(ProfileData.CurrentCar.IndexLevelTurbo));
 
-        currentCount = maxSuspensionCount + maxMassCount + maxMotorCount + maxWheelsCount + maxTurboCount;
-        totalCount = playerSuspensionCount + playerMassCount + playerMotorCount + playerWheelsCount + playerTurboCount;
+        currentCount = currentSuspensionCount + currentMassCount + currentMotorCount + currentWheelsCount + currentTurboCount;
+        totalCount = totalSuspensionCount + totalMassCount + totalMotorCount + totalWheelsCount + totalTurboCount;
     }
 
     void returnTuningCounts(out int purchasedCount, out int totalCount)
     {
         purchasedCount = 0;
-        foreach (var C in ProfileData.CurrentCar.IsDiskPurchased)
-            if (C) purchasedCount++;
-        foreach (var C in ProfileData.CurrentCar.IsColorPurchased)
-            if (C) purchasedCount++;
+        foreach (var purchased in ProfileData.CurrentCar.IsDiskPurchased)
+            if (purchased) purchasedCount++;
+        foreach (var purchased in ProfileData.CurrentCar.IsColorPurchased)
+            if (purchased) purchasedCount++;
 
         totalCount = ProfileData.CurrentCar.IsDiskPurchased.Length +
             ProfileData.CurrentCar.IsColorPurchased.Length;
