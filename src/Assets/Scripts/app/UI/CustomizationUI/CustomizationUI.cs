@@ -226,10 +226,10 @@ public class CustomizationUI : MonoBehaviour
 
                 if (!item.ItemPurchased.activeSelf)
                 {
-                    MoneyType type1 = (MoneyType)car.Colors[index].MoneyType;
+                    MoneyType moneyType = car.Colors[index].MoneyType;
                     Sprite[] sprites = new Sprite[] { BuyManager.Instance.ButtonMoneyIcon, BuyManager.Instance.ButtonPriceIcon };
-                    int priceCount = (int)car.Colors[index].PriceCount;
-                    item.MoneyIcon.overrideSprite = type1 == MoneyType.Gold ? sprites[1] : sprites[0];
+                    int priceCount = car.Colors[index].PriceCount;
+                    item.MoneyIcon.overrideSprite = moneyType == MoneyType.Gold ? sprites[1] : sprites[0];
                     item.Price.text = priceCount.ToString();
                 }
                 break;
@@ -259,10 +259,10 @@ public class CustomizationUI : MonoBehaviour
 
                 if (!item.ItemPurchased.activeSelf)
                 {
-                    MoneyType type1 = (MoneyType)CurDisk.MoneyType;
+                    MoneyType moneyType = CurDisk.MoneyType;
                     Sprite[] sprites = new Sprite[] { BuyManager.Instance.ButtonMoneyIcon, BuyManager.Instance.ButtonPriceIcon };
-                    int priceCount = (int)CurDisk.PriceCount;
-                    item.MoneyIcon.overrideSprite = type1 == MoneyType.Gold ? sprites[1] : sprites[0];
+                    int priceCount = CurDisk.PriceCount;
+                    item.MoneyIcon.overrideSprite = moneyType == MoneyType.Gold ? sprites[1] : sprites[0];
                     item.Price.text = priceCount.ToString();
                 }
                 break;
@@ -466,9 +466,9 @@ public class CustomizationUI : MonoBehaviour
 
         if (GameManager.Instance.CurrentTutorial != 6)
         {
-            if (GameManager.Instance.CheckMoney(price.PriceCount, (MoneyType)price.MoneyType, true))
+            if (GameManager.Instance.CheckMoney(price.PriceCount, price.MoneyType, true))
             {
-                if ((MoneyType)price.MoneyType == MoneyType.Gold)
+                if (price.MoneyType == MoneyType.Gold)
                 {
                     onClick_yes();
                 }
@@ -499,7 +499,7 @@ public class CustomizationUI : MonoBehaviour
                 break;
 
         }
-        GameManager.Instance.Purchase(price.PriceCount, (MoneyType)(int)price.MoneyType, MoneySource.Custom);
+        GameManager.Instance.Purchase(price.PriceCount, price.MoneyType, MoneySource.Custom);
         PurchaseUI.Instance.Purchase(id, GetIndex());
         
         Items[chosenIndex].ItemPurchased.SetActive(true);
