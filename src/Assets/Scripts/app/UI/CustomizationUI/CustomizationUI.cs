@@ -51,16 +51,16 @@ public class CustomizationUI : MonoBehaviour
     {
         get
         {
-            var t = 0;
+            var count = 0;
             if (CustomizeType == CustomizeType.COLORS)
             {
-                t = GameData.Instance.GameDataBase.GetCarById(GameManager.Instance.CurrentCar.CarId).Colors.Length;
+                count = GameData.Instance.GameDataBase.GetCarById(GameManager.Instance.CurrentCar.CarId).Colors.Length;
 			}
 			else if (CustomizeType == CustomizeType.DISKS)
 			{
-                t = GameData.Instance.GameDataBase.GetCarById(GameManager.Instance.CurrentCar.CarId).Disks.Length;
+                count = GameData.Instance.GameDataBase.GetCarById(GameManager.Instance.CurrentCar.CarId).Disks.Length;
             }
-            return t;
+            return count;
         }
     }
 
@@ -144,43 +144,43 @@ public class CustomizationUI : MonoBehaviour
         {
             case CustomizeType.COLORS:
                 
-                var IndexColor = CurrentIndexColor;
-                Debug.Log("CustomizationUI.AcceptColor: index=" + IndexColor);
+                var index = CurrentIndexColor;
+                Debug.Log("CustomizationUI.AcceptColor: index=" + index);
                 
-                Colors CurrentColor = currentCar.Colors[IndexColor];
-                ProfileData.CurrentCar.ColorBodyIndex = IndexColor;
+                Colors CurrentColor = currentCar.Colors[index];
+                ProfileData.CurrentCar.ColorBodyIndex = index;
                 
-                Color LastHEXmyCurrentMaterialColor = IconImage[IndexColor].color;
-                var LastPictureSkin = IconImage[IndexColor].material.GetTexture("_MainTex");
+                Color LastHEXmyCurrentMaterialColor = IconImage[index].color;
+                var LastPictureSkin = IconImage[index].material.GetTexture("_MainTex");
                 float MaterialScale = CurrentColor.Tiling == 0 ? 5 : CurrentColor.Tiling;
                 //Random Color check
-                if (currentCar.Colors[IndexColor].SkinId == null)
+                if (currentCar.Colors[index].SkinId == null)
                 {
                     LastHEXmyCurrentMaterialColor.a = 0f;
                 }
-                GameManager.Instance.CurrentCar.SetStylingColor(IndexColor);
+                GameManager.Instance.CurrentCar.SetStylingColor(index);
                 GameManager.Instance.CurrentCar.BodyMaterial[0].SetTextureScale("_Castom_Diffuse", 
                                                                        MaterialScale *
                                                                        Vector2.one);
                 
-                chosenIndex = IndexColor;
-                Debug.Log("AcceptSettings: " + (!ProfileData.CurrentCar.IsColorPurchased[IndexColor])+" "+ chosenIndex);
-                PanelPrice.SetActive(!ProfileData.CurrentCar.IsColorPurchased[IndexColor]);
+                chosenIndex = index;
+                Debug.Log("AcceptSettings: " + (!ProfileData.CurrentCar.IsColorPurchased[index])+" "+ chosenIndex);
+                PanelPrice.SetActive(!ProfileData.CurrentCar.IsColorPurchased[index]);
                 
-                Debug.Log("RentActive: " + (!ProfileData.CurrentCar.IsColorPurchased[IndexColor]));
-                Debug.Log("index: " + IndexColor);
+                Debug.Log("RentActive: " + (!ProfileData.CurrentCar.IsColorPurchased[index]));
+                Debug.Log("index: " + index);
                 break;
 
             case CustomizeType.DISKS:
 
-                IndexColor = CurrentIndexDisk;
-                Debug.Log("CustomizationUI.AcceptDisk: index=" + IndexColor);
-                Disks CurrentDisk = currentCar.Disks[IndexColor];
-                ProfileData.CurrentCar.DiskAndColorIndex[0] = IndexColor;
-                GameManager.Instance.CurrentCar.SetDisk(IndexColor);
+                index = CurrentIndexDisk;
+                Debug.Log("CustomizationUI.AcceptDisk: index=" + index);
+                Disks CurrentDisk = currentCar.Disks[index];
+                ProfileData.CurrentCar.DiskAndColorIndex[0] = index;
+                GameManager.Instance.CurrentCar.SetDisk(index);
 
-                chosenIndex = IndexColor;
-                PanelPrice.SetActive(!ProfileData.CurrentCar.IsDiskPurchased[IndexColor]);
+                chosenIndex = index;
+                PanelPrice.SetActive(!ProfileData.CurrentCar.IsDiskPurchased[index]);
                 break;
         }
     }
