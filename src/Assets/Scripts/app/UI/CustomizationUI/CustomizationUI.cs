@@ -236,8 +236,7 @@ public class CustomizationUI : MonoBehaviour
 
             case CustomizeType.DISKS:
                 ItemButtons[index].interactable = index == CurrentIndexDisk;
-                Disks[] disk = car.Disks;
-                var CurDisk = disk[index];
+                var CurDisk = car.Disks[index];
                 IconMaterial.SetTexture("_MainTex", Resources.Load<Texture>("Cars/DiskIcons/" + CurDisk.Id));
                 IconImage[index].rectTransform.sizeDelta = new Vector2(70, 70);
                 item.ItemPurchased.SetActive(ProfileData.CurrentCar.IsDiskPurchased[index]);
