@@ -18,19 +18,19 @@ public class PurchaseUI : MonoBehaviour
                 case "Auto":
                     ProfileData.Instance.PlayerData.GetCarById(index).UpdateRentData(RentType.FULL, 0);
                     AutoStoreUIController.Instance.UpdateInfo();
-                    SoundSystem.Instance.AddClipAndPlay(0);
+                    SoundSystem.Instance.AddClipAndPlay(SoundsEnum.BUY);
                     JsonManager.Serialize(true);
                     break;
                 case "Color":
                     ProfileData.CurrentCar.IsColorPurchased[index] = true;
                     CustomizationUI.Instance.UpdateInfo(CustomizeType.COLORS);
-                    SoundSystem.Instance.AddClipAndPlay(0);
+                    SoundSystem.Instance.AddClipAndPlay(SoundsEnum.BUY);
                     JsonManager.Serialize(true);
                     break;
                 case "Disk":
                     ProfileData.CurrentCar.IsDiskPurchased[index] = true;
                     CustomizationUI.Instance.UpdateInfo(CustomizeType.DISKS);
-                    SoundSystem.Instance.AddClipAndPlay(0);
+                    SoundSystem.Instance.AddClipAndPlay(SoundsEnum.BUY);
                     JsonManager.Serialize(true);
                     break;
                 case "UpGrade":
