@@ -106,7 +106,7 @@ public class NotEnoughMoneyUI : MonoBehaviour
                     UIPanelController.Instance.Back.onClick.Invoke();
                     if (isTournamentDetail)
                     {
-                        if (ProfileData.Instance.PlayerData.PlayerLevel < 3)
+                        if (ProfileData.Instance.PlayerData.PlayerLevel < MapSelectionUI.leagueLevelLock)
                         {
                             UIPanelController.Instance.Go.onClick.Invoke();
                         }
