@@ -394,7 +394,7 @@ public class MapSelectionUI : MonoBehaviour {
     {
         wait = 0.15f;
         var maxCount = (tracksScroll.content.childCount) * 0.5f;
-        tracksScroll.normalizedPosition = new Vector2(currentMapIndex / (float)(maxCount - 1), 0);
+        tracksScroll.normalizedPosition = new Vector2(currentMapIndex / (maxCount - 1), 0);
         left.gameObject.SetActive(currentMapIndex > 0);
         right.gameObject.SetActive(currentMapIndex < maxCount - 1);
     }
@@ -403,7 +403,7 @@ public class MapSelectionUI : MonoBehaviour {
     {
         Debug.Log("Set initial position");
         var maxCount = (tracksScroll.content.childCount) * 0.5f;
-        float pos = currentMapIndex / (float)(maxCount - 1);
+        float pos = currentMapIndex / (maxCount - 1);
         tracksScroll.normalizedPosition = new Vector2(pos, 0);
         wait = 0.15f;
 
@@ -455,7 +455,7 @@ public class MapSelectionUI : MonoBehaviour {
             
             var maxCount = (tracksScroll.content.childCount) * 0.5f;
             var pos = tracksScroll.normalizedPosition.x;
-            var target = currentMapIndex / (float)(maxCount - 1);
+            var target = currentMapIndex / (maxCount - 1);
             float dist = Mathf.Abs(target - pos);
             if (dist > 0.001f)
             {
