@@ -92,8 +92,8 @@ public class MapSelectionUI : MonoBehaviour {
             ChosenTrackId = traceId;
             ChosenTrackSceneName = view.TraceSceneName;
             var data = GameData.Instance.GameDataBase.GetTraceById(traceId);
-            var isPurchazed = ProfileData.Instance.PlayerData.purchasedTraces.Contains(traceId);
-            if (!isPurchazed)
+            var isPurchased = ProfileData.Instance.PlayerData.purchasedTraces.Contains(traceId);
+            if (!isPurchased)
             {
                 var canPurchase = Singleton<GameManager>.Instance.CheckMoney(data.PriceCount, data.MoneyType, true);
                 if (canPurchase)
@@ -234,11 +234,11 @@ public class MapSelectionUI : MonoBehaviour {
 
     private void startLoading(int traceId, string trackSceneName)
     {
-        var trase = GameData.Instance.GameDataBase.GetTraceById(traceId);
+        var trace = GameData.Instance.GameDataBase.GetTraceById(traceId);
         Singleton<GameManager>.Instance.CurrentTraceId = traceId;
         Loader.Instance.SetType(chosenMode);
         Loader.Instance.LoadGameScene(trackSceneName);
-        Loader.Instance.SetReverce(trase.IsReversed);
+        Loader.Instance.SetReverce(trace.IsReversed);
     }
 
     public void onClick_GoBet()
