@@ -39,7 +39,7 @@ public class MapSelectionUI : MonoBehaviour {
     private float prevVal;
     private float direction;
 
-    private int tempCurrent;
+    private int swipedMapIndex;
     private void Awake()
     {
         Instance = this;
@@ -188,12 +188,12 @@ public class MapSelectionUI : MonoBehaviour {
         Debug.Log("Go bet isSilver=" + chooseSilver + " trackId=" + ChosenTrackId + " mode=" + mode);
         LoadingOverlay.Show();
         if (chooseSilver)
-            FirebaseController.GetTrackRecord(ChosenTrackId, mode, rating, ProfileData.CurrentCar.carId, callback);
+            FirebaseController.GetTrackRecord(ChosenTrackId, mode, rating, ProfileData.CurrentCar.carId, onTrackRecordLoaded);
         else
-            FirebaseController.GetGoldTrackRecord(ChosenTrackId, mode, GameData.Instance.GameDataBase.GetCarLevelById(ProfileData.CurrentCar.carId), rating, callback);
+            FirebaseController.GetGoldTrackRecord(ChosenTrackId, mode, GameData.Instance.GameDataBase.GetCarLevelById(ProfileData.CurrentCar.carId), rating, onTrackRecordLoaded);
     }
     
-    private static void callback(bool status, TrackRecordComplete record)
+    private static void onTrackRecordLoaded(bool status, TrackRecordComplete record)
     {
         LoadingOverlay.Hide();
         if (!status)
@@ -419,7 +419,7 @@ public class MapSelectionUI : MonoBehaviour {
             if (wait < 0)
             {
                 var maxCount = (tracksScroll.content.childCount) * 0.5f;
-                tempCurrent = (int)Mathf.Clamp(currentMapIndex + direction, 0, maxCount - 1);
+                swipedMapIndex = (int)Mathf.Clamp(currentMapIndex + direction, 0, maxCount - 1);
                 dirtyLevel = true;
             }
         }
@@ -447,7 +447,7 @@ public class MapSelectionUI : MonoBehaviour {
         {
             if (dirtyLevel)
             {
-                currentMapIndex = tempCurrent;
+                currentMapIndex = swipedMapIndex;
                 dirtyLevel = false;
                 Debug.Log(currentMapIndex);
             }
