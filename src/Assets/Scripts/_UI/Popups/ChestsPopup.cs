@@ -262,9 +262,9 @@ public class ChestsPopup : MonoBehaviour
 
                 chooseCard.gameObject.SetActive(false);
                 chooseCard.color = Color.clear;
-                foreach (Text tmp in YourChose)
+                foreach (Text label in YourChose)
                 {
-                    tmp.gameObject.SetActive(false);
+                    label.gameObject.SetActive(false);
                 }
 
                 OpenMoreGold.gameObject.SetActive(false);
@@ -347,24 +347,24 @@ public class ChestsPopup : MonoBehaviour
 			}
 		}
 
-		Dictionary<string, int[]> tmp = new Dictionary<string, int[]>();
+		Dictionary<string, int[]> valueRanges = new Dictionary<string, int[]>();
 
-		foreach (ChestReward tmpReward in chest.Rewards)
+		foreach (ChestReward reward in chest.Rewards)
         {
-			string compiledKey = tmpReward.Type+"_"+tmpReward.SubIndex;
-			if (!tmp.ContainsKey(compiledKey))
+			string compiledKey = reward.Type+"_"+reward.SubIndex;
+			if (!valueRanges.ContainsKey(compiledKey))
             {
-				tmp.Add(compiledKey, new int[]{tmpReward.Value, tmpReward.Value});
+				valueRanges.Add(compiledKey, new int[]{reward.Value, reward.Value});
 			}
             else
             {
-				if (tmp[compiledKey][0] > tmpReward.Value)
+				if (valueRanges[compiledKey][0] > reward.Value)
                 {
-					tmp[compiledKey][0] = tmpReward.Value;
+					valueRanges[compiledKey][0] = reward.Value;
 				}
-				if (tmp[compiledKey][1] < tmpReward.Value)
+				if (valueRanges[compiledKey][1] < reward.Value)
                 {
-					tmp[compiledKey][1] = tmpReward.Value;
+					valueRanges[compiledKey][1] = reward.Value;
 				}
 			}
 		}
@@ -375,7 +375,7 @@ public class ChestsPopup : MonoBehaviour
         for (int i = 0; i < chest.Rewards.Length; i++)
         {
 			string compiledRewardKey = chest.Rewards[i].Type + "_" + chest.Rewards[i].SubIndex;
-			int[] values = tmp[compiledRewardKey];
+			int[] values = valueRanges[compiledRewardKey];
 			if (!initializedRewards.Contains(compiledRewardKey))
             {
 				initializedRewards.Add(compiledRewardKey);
@@ -384,7 +384,7 @@ public class ChestsPopup : MonoBehaviour
                 {
 					instantiatedButton = Instantiate(itemTemplate, layout);
 				}
-				instantiatedButton.initialize(chest, i, false, this, values, initializedRewardsCount == tmp.Count - 1);
+				instantiatedButton.initialize(chest, i, false, this, values, initializedRewardsCount == valueRanges.Count - 1);
 
 				initializedRewardsCount++;
 			}
@@ -463,8 +463,8 @@ public class ChestsPopup : MonoBehaviour
             }
 
             RectTransform rect = (YourChose[i].transform as RectTransform);
-            Vector2 tmp = ChestModelController.GetCardScreenPosition(i);
-            rect.anchoredPosition = new Vector2(tmp.x / Screen.width * ((rect.parent as RectTransform).rect.width), tmp.y / Screen.height * ((rect.parent as RectTransform).rect.height));
+            Vector2 cardPosition = ChestModelController.GetCardScreenPosition(i);
+            rect.anchoredPosition = new Vector2(cardPosition.x / Screen.width * ((rect.parent as RectTransform).rect.width), cardPosition.y / Screen.height * ((rect.parent as RectTransform).rect.height));
         }
     }
 
@@ -490,8 +490,8 @@ public class ChestsPopup : MonoBehaviour
             }
             
             RectTransform rect = (CardsPrices[i].transform.parent as RectTransform);
-            Vector2 tmp = ChestModelController.GetCardScreenPosition(i);
-            rect.anchoredPosition = new Vector2(tmp.x / Screen.width * ((rect.parent as RectTransform).rect.width), tmp.y / Screen.height * ((rect.parent as RectTransform).rect.height));
+            Vector2 cardPosition = ChestModelController.GetCardScreenPosition(i);
+            rect.anchoredPosition = new Vector2(cardPosition.x / Screen.width * ((rect.parent as RectTransform).rect.width), cardPosition.y / Screen.height * ((rect.parent as RectTransform).rect.height));
         }
     }
 
