@@ -435,7 +435,6 @@ public class ChestsPopup : MonoBehaviour
 
 			for (int i = 0; i < chest.TakenRewards.Length; i++)
             {
-				ChestReward reward = chest.TakenRewards[i];
 				myRewards[i].initialize(chest, i, true, this);
 			}
 
