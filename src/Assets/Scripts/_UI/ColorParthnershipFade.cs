@@ -11,17 +11,17 @@ public class ColorParthnershipFade : MonoBehaviour {
         {
             if (go.GetComponent<Image>())
             {
-                Color _date = go.GetComponent<Image>().color;
-                _date.a = 0.3f;
+                Color color = go.GetComponent<Image>().color;
+                color.a = 0.3f;
                 
-                go.GetComponent<Image>().color = _date;
+                go.GetComponent<Image>().color = color;
             }
             else if (go.GetComponent<Text>())
             {
-                Color _date = go.GetComponent<Text>().color;
-                _date.a = 0.3f;
+                Color color = go.GetComponent<Text>().color;
+                color.a = 0.3f;
 
-                go.GetComponent<Text>().color = _date;
+                go.GetComponent<Text>().color = color;
             }
         }
     }
@@ -32,17 +32,17 @@ public class ColorParthnershipFade : MonoBehaviour {
         {
             if (go.GetComponent<Image>())
             {
-                Color _date = go.GetComponent<Image>().color;
-                _date.a = 1f;
+                Color color = go.GetComponent<Image>().color;
+                color.a = 1f;
 
-                go.GetComponent<Image>().color = _date;
+                go.GetComponent<Image>().color = color;
             }
             else if (go.GetComponent<Text>())
             {
-                Color _date = go.GetComponent<Text>().color;
-                _date.a = 1f;
+                Color color = go.GetComponent<Text>().color;
+                color.a = 1f;
 
-                go.GetComponent<Text>().color = _date;
+                go.GetComponent<Text>().color = color;
             }
         }
     }
