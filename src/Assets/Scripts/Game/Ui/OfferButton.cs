@@ -141,8 +141,7 @@ public class OfferButton : MonoBehaviour
             timer.gameObject.SetActive(true);
             title.text = Localizator.Get("offer_title");
 
-            Texture2D txt = Resources.Load<Texture2D>("Offers/" + product.GetStoreProductID() + "_button");
-            background.texture = txt;
+            background.texture = Resources.Load<Texture2D>("Offers/" + product.GetStoreProductID() + "_button");
         }
         else if (specialOffer != null)
         {
@@ -173,8 +172,7 @@ public class OfferButton : MonoBehaviour
 
             Debug.Log(offerName + " " + specialOffer.Id);
 
-            Texture2D txt = Resources.Load<Texture2D>("Offers/" + offerName + "_button");
-            background.texture = txt;
+            background.texture = Resources.Load<Texture2D>("Offers/" + offerName + "_button");
         }
     }
 

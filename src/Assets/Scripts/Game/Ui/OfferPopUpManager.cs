@@ -163,8 +163,7 @@ public class OfferPopUpManager : MonoBehaviour
                     det.gameObject.SetActive(false);
                 }
             }
-            Texture2D txt = Resources.Load<Texture2D>("Offers/" + product.GetStoreProductID() + "_bg");
-            offerMainImage.texture = txt;
+            offerMainImage.texture = Resources.Load<Texture2D>("Offers/" + product.GetStoreProductID() + "_bg");
 
             Reward[] rewards = GameData.Instance.GameDataBase.GetGooglePlayProduct(offer.Price.GetStoreProductID()).Rewards;
             for (int i = 0; i < rewards.Length; i++)
