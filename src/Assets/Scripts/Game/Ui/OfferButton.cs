@@ -99,7 +99,7 @@ public class OfferButton : MonoBehaviour
 
     public void showPopup(Offer offer)
     {
-        OfferPopUpManager popup = Instantiate(offerPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform) as OfferPopUpManager;
+        OfferPopUpManager popup = Instantiate(offerPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform);
         popup.transform.SetAsLastSibling();
         popup.Initialize(offer);
         updateTimeUI();
@@ -107,7 +107,7 @@ public class OfferButton : MonoBehaviour
 
     public void showPopup(SpecialOffer offer)
     {
-        SpecialOfferBankPopup popup = Instantiate(SpecialOfferPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform) as SpecialOfferBankPopup;
+        SpecialOfferBankPopup popup = Instantiate(SpecialOfferPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform);
         popup.transform.SetAsLastSibling();
         popup.Initialize(specialOffer);
     }
