@@ -10,7 +10,7 @@ public class PremiumTimer : MonoBehaviour
     [SerializeField]
     private Text timerText;
 
-    private string tempFormatter = "{3}: {0}:{1}:{2}";
+    private string timerFormat = "{3}: {0}:{1}:{2}";
 
     void Awake()
     {
@@ -53,7 +53,7 @@ public class PremiumTimer : MonoBehaviour
             long hours = minutes / 60;
             long days = hours / 24;
 
-            timerText.text = string.Format(tempFormatter, days.ToString("00"), (hours % 24).ToString("00"), (minutes % 60).ToString("00"), Localizator.Get("premium"));
+            timerText.text = string.Format(timerFormat, days.ToString("00"), (hours % 24).ToString("00"), (minutes % 60).ToString("00"), Localizator.Get("premium"));
             yield return new WaitForSeconds(60f);
         }
     }
