@@ -193,8 +193,7 @@ public class UITournament : MonoBehaviour
 
     public Sprite UpdateSprite(string name, int tear)
     {
-        var sprite = Resources.Load<Sprite>("Details/" + name + "_" + tear.ToString());
-        return sprite;
+        return Resources.Load<Sprite>("Details/" + name + "_" + tear.ToString());
     }
 
     private Sprite LoadMoneySprite(int subIndex)
