@@ -97,9 +97,9 @@ public class OffersButtonsController : MonoBehaviour
 
         if (needNew)
         {
-            OfferType[] temp = items.ToArray();
-            Utils.reshuffle(temp);
-            items = new List<OfferType>(temp);
+            OfferType[] shuffled = items.ToArray();
+            Utils.reshuffle(shuffled);
+            items = new List<OfferType>(shuffled);
         }
 
         if(Instance != null)
