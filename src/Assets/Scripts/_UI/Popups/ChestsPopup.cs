@@ -39,7 +39,7 @@ public class ChestsPopup : MonoBehaviour
 
     private ChestType chosenChestType;
     [SerializeField] ScrollRect rewardsScrollRect;
-    private bool scrollFlag = true;
+    private bool autoScrollAllowed = true;
     private float scrollBlockTimer = 1.0f;
     private float dir = 1f;
 
@@ -496,19 +496,19 @@ public class ChestsPopup : MonoBehaviour
 
     public void onScrollEnter ()
     {
-        scrollFlag = false;
+        autoScrollAllowed = false;
         scrollBlockTimer = 1f;
     }
 
     public void onScrollExit ()
     {
-        scrollFlag = true;
+        autoScrollAllowed = true;
         scrollBlockTimer = 1f;
     }
 
     void Update ()
     {
-        if (scrollFlag)
+        if (autoScrollAllowed)
         {
             scrollBlockTimer -= Time.deltaTime;
         }
