@@ -39,7 +39,7 @@ public class MapSelectionUI : MonoBehaviour {
     private float prevVal;
     private float direction;
 
-    private int tempCurrent;
+    private int swipedMapIndex;
     private void Awake()
     {
         Instance = this;
@@ -92,8 +92,8 @@ public class MapSelectionUI : MonoBehaviour {
             ChosenTrackId = traceId;
             ChosenTrackSceneName = view.TraceSceneName;
             var data = GameData.Instance.GameDataBase.GetTraceById(traceId);
-            var isPurchazed = ProfileData.Instance.PlayerData.purchasedTraces.Contains(traceId);
-            if (!isPurchazed)
+            var isPurchased = ProfileData.Instance.PlayerData.purchasedTraces.Contains(traceId);
+            if (!isPurchased)
             {
                 var canPurchase = Singleton<GameManager>.Instance.CheckMoney(data.PriceCount, data.MoneyType, true);
                 if (canPurchase)
@@ -188,12 +188,12 @@ public class MapSelectionUI : MonoBehaviour {
         Debug.Log("Go bet isSilver=" + chooseSilver + " trackId=" + ChosenTrackId + " mode=" + mode);
         LoadingOverlay.Show();
         if (chooseSilver)
-            FirebaseController.GetTrackRecord(ChosenTrackId, mode, rating, ProfileData.CurrentCar.carId, callback);
+            FirebaseController.GetTrackRecord(ChosenTrackId, mode, rating, ProfileData.CurrentCar.carId, onTrackRecordLoaded);
         else
-            FirebaseController.GetGoldTrackRecord(ChosenTrackId, mode, GameData.Instance.GameDataBase.GetCarLevelById(ProfileData.CurrentCar.carId), rating, callback);
+            FirebaseController.GetGoldTrackRecord(ChosenTrackId, mode, GameData.Instance.GameDataBase.GetCarLevelById(ProfileData.CurrentCar.carId), rating, onTrackRecordLoaded);
     }
     
-    private static void callback(bool status, TrackRecordComplete record)
+    private static void onTrackRecordLoaded(bool status, TrackRecordComplete record)
     {
         LoadingOverlay.Hide();
         if (!status)
@@ -234,11 +234,11 @@ public class MapSelectionUI : MonoBehaviour {
 
     private void startLoading(int traceId, string trackSceneName)
     {
-        var trase = GameData.Instance.GameDataBase.GetTraceById(traceId);
+        var trace = GameData.Instance.GameDataBase.GetTraceById(traceId);
         Singleton<GameManager>.Instance.CurrentTraceId = traceId;
         Loader.Instance.SetType(chosenMode);
         Loader.Instance.LoadGameScene(trackSceneName);
-        Loader.Instance.SetReverce(trase.IsReversed);
+        Loader.Instance.SetReverce(trace.IsReversed);
     }
 
     public void onClick_GoBet()
@@ -394,7 +394,7 @@ public class MapSelectionUI : MonoBehaviour {
     {
         wait = 0.15f;
         var maxCount = (tracksScroll.content.childCount) * 0.5f;
-        tracksScroll.normalizedPosition = new Vector2(currentMapIndex / (float)(maxCount - 1), 0);
+        tracksScroll.normalizedPosition = new Vector2(currentMapIndex / (maxCount - 1), 0);
         left.gameObject.SetActive(currentMapIndex > 0);
         right.gameObject.SetActive(currentMapIndex < maxCount - 1);
     }
@@ -403,7 +403,7 @@ public class MapSelectionUI : MonoBehaviour {
     {
         Debug.Log("Set initial position");
         var maxCount = (tracksScroll.content.childCount) * 0.5f;
-        float pos = currentMapIndex / (float)(maxCount - 1);
+        float pos = currentMapIndex / (maxCount - 1);
         tracksScroll.normalizedPosition = new Vector2(pos, 0);
         wait = 0.15f;
 
@@ -419,7 +419,7 @@ public class MapSelectionUI : MonoBehaviour {
             if (wait < 0)
             {
                 var maxCount = (tracksScroll.content.childCount) * 0.5f;
-                tempCurrent = (int)Mathf.Clamp(currentMapIndex + direction, 0, maxCount - 1);
+                swipedMapIndex = (int)Mathf.Clamp(currentMapIndex + direction, 0, maxCount - 1);
                 dirtyLevel = true;
             }
         }
@@ -447,7 +447,7 @@ public class MapSelectionUI : MonoBehaviour {
         {
             if (dirtyLevel)
             {
-                currentMapIndex = tempCurrent;
+                currentMapIndex = swipedMapIndex;
                 dirtyLevel = false;
                 Debug.Log(currentMapIndex);
             }
@@ -455,7 +455,7 @@ public class MapSelectionUI : MonoBehaviour {
             
             var maxCount = (tracksScroll.content.childCount) * 0.5f;
             var pos = tracksScroll.normalizedPosition.x;
-            var target = currentMapIndex / (float)(maxCount - 1);
+            var target = currentMapIndex / (maxCount - 1);
             float dist = Mathf.Abs(target - pos);
             if (dist > 0.001f)
             {

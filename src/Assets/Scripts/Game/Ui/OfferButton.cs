@@ -99,7 +99,7 @@ public class OfferButton : MonoBehaviour
 
     public void showPopup(Offer offer)
     {
-        OfferPopUpManager popup = Instantiate(offerPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform) as OfferPopUpManager;
+        OfferPopUpManager popup = Instantiate(offerPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform);
         popup.transform.SetAsLastSibling();
         popup.Initialize(offer);
         updateTimeUI();
@@ -107,7 +107,7 @@ public class OfferButton : MonoBehaviour
 
     public void showPopup(SpecialOffer offer)
     {
-        SpecialOfferBankPopup popup = Instantiate(SpecialOfferPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform) as SpecialOfferBankPopup;
+        SpecialOfferBankPopup popup = Instantiate(SpecialOfferPopupPrefab, gameObject.GetComponentInParent<Canvas>().transform);
         popup.transform.SetAsLastSibling();
         popup.Initialize(specialOffer);
     }
@@ -141,8 +141,7 @@ public class OfferButton : MonoBehaviour
             timer.gameObject.SetActive(true);
             title.text = Localizator.Get("offer_title");
 
-            Texture2D txt = Resources.Load<Texture2D>("Offers/" + product.GetStoreProductID() + "_button");
-            background.texture = txt;
+            background.texture = Resources.Load<Texture2D>("Offers/" + product.GetStoreProductID() + "_button");
         }
         else if (specialOffer != null)
         {
@@ -173,8 +172,7 @@ public class OfferButton : MonoBehaviour
 
             Debug.Log(offerName + " " + specialOffer.Id);
 
-            Texture2D txt = Resources.Load<Texture2D>("Offers/" + offerName + "_button");
-            background.texture = txt;
+            background.texture = Resources.Load<Texture2D>("Offers/" + offerName + "_button");
         }
     }
 
