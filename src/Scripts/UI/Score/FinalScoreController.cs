@@ -88,36 +88,36 @@ public class FinalScoreController : MonoBehaviour {
 
     private void Update() {
         if (this.targetScore > 0 && this.targetScore != this.currentScore) {
-            this.currentScore = Mathf.Min((int)((float)this.currentScore + Mathf.Max((float)this.speed * Time.deltaTime, 1f)), this.targetScore);
+            this.currentScore = Mathf.Min((int)(this.currentScore + Mathf.Max(this.speed * Time.deltaTime, 1f)), this.targetScore);
             string text = this.currentScore.ToString();
             this.totalScoreField.text = text;
             this.totalScoreTableField.text = text;
         }
 
         if (this.targetMoney > 0 && this.targetMoney != this.currentMoney) {
-            this.currentMoney = Mathf.Min((int)((float)this.currentMoney + Mathf.Max((float)this.speedMoney * Time.deltaTime, 1f)), this.targetMoney);
+            this.currentMoney = Mathf.Min((int)(this.currentMoney + Mathf.Max(this.speedMoney * Time.deltaTime, 1f)), this.targetMoney);
             this.setMoneyField(this.currentMoney);
 
         }
 
         if (this.targetExp > 0 && this.targetExp != this.currentExp) {
-            this.currentExp = Mathf.Min((int)((float)this.currentExp + Mathf.Max((float)this.speedExp * Time.deltaTime, 1f)), this.targetExp);
+            this.currentExp = Mathf.Min((int)(this.currentExp + Mathf.Max(this.speedExp * Time.deltaTime, 1f)), this.targetExp);
             this.setExpField(this.currentExp);
         }
 
         if (this.targetTime != 0 && this.targetTime != this.currentTime) {
             switch (Singleton<GameManager>.Instance.GetTypePlay()) {
             case TypePlay.FREE_DRIFT:
-                this.currentTime = Mathf.Min((int)((float)this.currentTime + Mathf.Max((float)this.timeSpeed * Time.deltaTime, 1f)), this.targetTime);
-                string text2 = this.currentTime.ToString();
-                this.timeAnimationField.text = text2;
-                this.timeField.text = text2;
+                this.currentTime = Mathf.Min((int)(this.currentTime + Mathf.Max(this.timeSpeed * Time.deltaTime, 1f)), this.targetTime);
+                string timeValue = this.currentTime.ToString();
+                this.timeAnimationField.text = timeValue;
+                this.timeField.text = timeValue;
                 break;
             case TypePlay.TIME_DRIFT:
-                this.currentTime = Mathf.Max((int)((float)this.currentTime + (float)this.timeSpeed * Time.deltaTime), this.targetTime);
-                string text3 = this.formatTime(this.currentTime);
-                this.timeAnimationField.text = text3;
-                this.timeField.text = text3;
+                this.currentTime = Mathf.Max((int)(this.currentTime + this.timeSpeed * Time.deltaTime), this.targetTime);
+                string timeText = this.formatTime(this.currentTime);
+                this.timeAnimationField.text = timeText;
+                this.timeField.text = timeText;
                 break;
             }
         }
@@ -164,41 +164,39 @@ public class FinalScoreController : MonoBehaviour {
             this.raceTime = playerData.Time.totalSeconds();
             break;
         }
-        int num = (int)(playerData.Score / factor);
+        int baseScore = (int)(playerData.Score / factor);
         int trackLevel = ProfileData.Instance.PlayerData.getTrackLevel(Singleton<GameManager>.Instance.CurrentTraceId);
         LeaderData[] profilesOpponents = GameData.Instance.GameDataBase.GetTraceById(Singleton<GameManager>.Instance.CurrentTraceId).Upgrades[trackLevel].ProfilesOpponents;
-        int num2 = -1;
-        int num3 = -1;
-        int num4 = -1;
-        num2 = getPlace(profilesOpponents, playerData.Score);
-        if (num2 > -1) {
-            ProfileData.Instance.PlayerData.OpenTrackUpgrade(Singleton<GameManager>.Instance.CurrentTraceId, num2);
+        int place = -1;
+        int basePlace = -1;
+        int firstRow = -1;
+        place = getPlace(profilesOpponents, playerData.Score);
+        if (place > -1) {
+            ProfileData.Instance.PlayerData.OpenTrackUpgrade(Singleton<GameManager>.Instance.CurrentTraceId, place);
         }
-        num4 = Mathf.Clamp(num2 - 4, 0, profilesOpponents.Length - 9);
-        if (num2 == -1) {
-            num2 = profilesOpponents.Length;
-            num4 = profilesOpponents.Length - 9;
+        firstRow = Mathf.Clamp(place - 4, 0, profilesOpponents.Length - 9);
+        if (place == -1) {
+            place = profilesOpponents.Length;
+            firstRow = profilesOpponents.Length - 9;
         }
-        num3 = getPlace(profilesOpponents, num);
-        if (num3 == -1) {
-            num3 = profilesOpponents.Length;
+        basePlace = getPlace(profilesOpponents, baseScore);
+        if (basePlace == -1) {
+            basePlace = profilesOpponents.Length;
         }
         for (int i = 0; i < 10; i++) {
-            if (num4 + i < profilesOpponents.Length) {
-                LeaderData leaderData = profilesOpponents[num4 + i];
+            if (firstRow + i < profilesOpponents.Length) {
+                LeaderData leaderData = profilesOpponents[firstRow + i];
                 this.table.initializeRow(i, leaderData.Name, leaderData.Score);
             } else {
                 this.table.clearRow(i);
             }
         }
         this.table.initializePlayer(playerData.Name, playerData.Score);
-        this.table.setPlacesFrom(num4 + 1);
+        this.table.setPlacesFrom(firstRow + 1);
         Canvas.ForceUpdateCanvases();
-        int num5 = num2 - num4;
-        int num6 = num3 - num4;
-        this.firstPlace = num6;
-        this.secondPlace = num5;
-        this.firstScore = num;
+        this.firstPlace = basePlace - firstRow;
+        this.secondPlace = place - firstRow;
+        this.firstScore = baseScore;
         this.secondsScore = playerData.Score;
         this.scoreAnimation.SetInteger("Type", PremiumController.IsActive ? 1 : 0);
         this.scoreAnimation.SetTrigger("Go");
@@ -234,7 +232,7 @@ public class FinalScoreController : MonoBehaviour {
             break;
         }
 
-        if (num2 == 0) {
+        if (place == 0) {
             int trackId = ProfileData.Instance.PlayerData.getTrackLevel(Singleton<GameManager>.Instance.CurrentTraceId);
             AchivementsController.TriggerLeagueWin(trackId);
         }
@@ -300,17 +298,17 @@ public class FinalScoreController : MonoBehaviour {
     }
 
     private void updateSpeed() {
-        int num = this.targetScore - this.currentScore;
-        this.speed = Mathf.Max((int)((float)num * 2f * this.speedFactor), 1);
-        num = this.targetMoney - this.currentMoney;
-        this.speedMoney = Mathf.Max((int)((float)num * (this.speedFactor * 2f)), 1);
-        num = this.targetExp - this.currentExp;
-        this.speedExp = Mathf.Max((int)((float)num * (this.speedFactor * 2f)), 1);
-        num = this.targetTime - this.currentTime;
-        if (num > 0) {
-            this.timeSpeed = Mathf.Max((int)((float)num * this.speedFactor), 1);
+        int delta = this.targetScore - this.currentScore;
+        this.speed = Mathf.Max((int)(delta * 2f * this.speedFactor), 1);
+        delta = this.targetMoney - this.currentMoney;
+        this.speedMoney = Mathf.Max((int)(delta * (this.speedFactor * 2f)), 1);
+        delta = this.targetExp - this.currentExp;
+        this.speedExp = Mathf.Max((int)(delta * (this.speedFactor * 2f)), 1);
+        delta = this.targetTime - this.currentTime;
+        if (delta > 0) {
+            this.timeSpeed = Mathf.Max((int)(delta * this.speedFactor), 1);
         } else {
-            this.timeSpeed = Mathf.Min((int)((float)num * this.speedFactor), -1);
+            this.timeSpeed = Mathf.Min((int)(delta * this.speedFactor), -1);
         }
     }
 
