@@ -54,16 +54,16 @@ public class FinalScoreControllerBet : MonoBehaviour {
 
     public void initialize(LeaderData playerData, float factor, int totalExp, int totalExpPrem, int totalMoney, int totalMoneyPrem) {
         this.view.initialize(InputScaner.RecordReading);
-        bool flag = false;
+        bool isWin = false;
         switch (Regulation.Instance.GetTypeGame()) {
         case TypeGame.DRIFT:
         case TypeGame.BET_DRIFT:
         case TypeGame.BET_DRIFT_GOLD:
             int score = playerData.Score;
-            int num = InputScaner.RecordReading.TotalScore();
+            int enemyScore = InputScaner.RecordReading.TotalScore();
             this.raceResultMy.text = playerData.Score.ToString();
-            this.raceResultEnemy.text = num.ToString();
-            flag = (score >= num);
+            this.raceResultEnemy.text = enemyScore.ToString();
+            isWin = (score >= enemyScore);
             foreach (GameObject cross in crosses) {
                 cross.SetActive(false);
             }
@@ -71,17 +71,17 @@ public class FinalScoreControllerBet : MonoBehaviour {
         case TypeGame.TIME:
         case TypeGame.BET_TIME:
         case TypeGame.BET_TIME_GOLD:
-            int num2 = playerData.Time.totalMSeconds();
+            int myTime = playerData.Time.totalMSeconds();
             int totalTime = InputScaner.RecordReading.totalTime;
-            this.raceResultMy.text = formatTime(num2);
+            this.raceResultMy.text = formatTime(myTime);
             this.raceResultEnemy.text = formatTime(totalTime);
-            flag = (num2 <= totalTime);
+            isWin = (myTime <= totalTime);
             break;
         }
-        view.setWinDefeat(flag);
-        this.win.SetActive(flag);
-        this.defeat.SetActive(!flag);
-        if (flag) {
+        view.setWinDefeat(isWin);
+        this.win.SetActive(isWin);
+        this.defeat.SetActive(!isWin);
+        if (isWin) {
             AchivementsController.TriggerBetWin();
             totalMoney = BetView.ChosenBet * 2;
             totalMoneyPrem = Mathf.FloorToInt(totalMoney * GameData.Instance.GameDataBase.PremiumSilverFactor);
