@@ -31,11 +31,11 @@ public class TableRowController : MonoBehaviour {
 
     public void moveToZeroPosition(float speedFactor) {
         if (this.contentContainer.localPosition.y != 0f) {
-            float num = 300f * Time.deltaTime * speedFactor;
-            if (Mathf.Abs(this.contentContainer.localPosition.y) < num) {
+            float step = 300f * Time.deltaTime * speedFactor;
+            if (Mathf.Abs(this.contentContainer.localPosition.y) < step) {
                 this.contentContainer.localPosition = Vector3.zero;
             } else {
-                this.contentContainer.localPosition += new Vector3(0f, num * Mathf.Sign(this.contentContainer.localPosition.y) * -1f, 0f);
+                this.contentContainer.localPosition += new Vector3(0f, step * Mathf.Sign(this.contentContainer.localPosition.y) * -1f, 0f);
             }
         }
     }
@@ -45,7 +45,7 @@ public class TableRowController : MonoBehaviour {
     }
 
     public bool isUnder(float y) {
-        float y2 = (base.transform as RectTransform).rect.y;
-        return this.getContentPosition().y + y2 * 1.5f <= y;
+        float rectY = (base.transform as RectTransform).rect.y;
+        return this.getContentPosition().y + rectY * 1.5f <= y;
     }
 }
