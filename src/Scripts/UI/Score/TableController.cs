@@ -38,18 +38,18 @@ public class TableController : MonoBehaviour {
         TableRowController tableRowController = null;
         if (siblingIndex > index) {
             tableRowController = this.getRow(index);
-            Vector3 contentPosition = this.getRow(index + 1).getContentPosition();
-            Vector3 contentPosition2 = tableRowController.getContentPosition();
-            Vector3 contentPosition3 = this.animatedRow.getContentPosition();
+            Vector3 nextPosition = this.getRow(index + 1).getContentPosition();
+            Vector3 rowPosition = tableRowController.getContentPosition();
+            Vector3 animatedPosition = this.animatedRow.getContentPosition();
             this.animatedRow.transform.SetSiblingIndex(index);
             Canvas.ForceUpdateCanvases();
-            tableRowController.setContentPosition(contentPosition2);
-            this.animatedRow.setContentPosition(contentPosition3);
+            tableRowController.setContentPosition(rowPosition);
+            this.animatedRow.setContentPosition(animatedPosition);
             for (int i = index + 2; i <= siblingIndex; i++) {
                 tableRowController = this.getRow(i);
-                Vector3 contentPosition4 = tableRowController.getContentPosition();
-                tableRowController.setContentPosition(contentPosition);
-                contentPosition = contentPosition4;
+                Vector3 currentPosition = tableRowController.getContentPosition();
+                tableRowController.setContentPosition(nextPosition);
+                nextPosition = currentPosition;
             }
             base.StartCoroutine(this.moveContentToStartPosition());
         }
