@@ -22,13 +22,13 @@ public class Buttons : MonoBehaviour
         }
 
         int inc = 0;
-        int val = 0;
+        int currentIndex = 0;
         Automobile currentCar = ProfileData.CurrentAuto;
         foreach (var key in keys)
         {
             if (currentCar.Id == fixedCars[key].carId)
             {
-                val = inc;
+                currentIndex = inc;
                 break;
             }
             inc++;
@@ -37,10 +37,10 @@ public class Buttons : MonoBehaviour
         switch (type)
         {
             case "FORWARD":
-                ChoiseItem(val < FixedCount - 1 ? fixedCars[keys[val + 1]].carId : fixedCars[keys[0]].carId);
+                ChoiseItem(currentIndex < FixedCount - 1 ? fixedCars[keys[currentIndex + 1]].carId : fixedCars[keys[0]].carId);
                 break;
             case "PREV":
-                ChoiseItem(val > 0 ? fixedCars[keys[val - 1]].carId : fixedCars[keys[FixedCount - 1]].carId);
+                ChoiseItem(currentIndex > 0 ? fixedCars[keys[currentIndex - 1]].carId : fixedCars[keys[FixedCount - 1]].carId);
                 break;
         }
     }
