@@ -12,8 +12,8 @@ public class UIParthnership : MonoBehaviour
     public long currentNextDay;
     public QuestPanel T_QuestPanel;
 
-    private Coroutine routine;
-    private Coroutine routine2;
+    private Coroutine questTimerRoutine;
+    private Coroutine panelTimerRoutine;
 
     private const int TimeOffset = 18000;
 
@@ -118,22 +118,22 @@ public class UIParthnership : MonoBehaviour
             }
         }
 
-        if (routine2 == null)
+        if (panelTimerRoutine == null)
         {
-            routine2 = StartCoroutine(TimerPanel());
+            panelTimerRoutine = StartCoroutine(TimerPanel());
         }
 
         Debug.Log(TournamentQuestController.Instance.State + " Init_State");
 
         if (TournamentQuestController.Instance.State == QuestState.QUEST_IN_DELAY)
         {
-            routine = StartCoroutine(ActiveQuestTimer(T_QuestPanel));
+            questTimerRoutine = StartCoroutine(ActiveQuestTimer(T_QuestPanel));
         }
     }
 
     void OnDisable()
     {
-        routine2 = null;
+        panelTimerRoutine = null;
         UITournament.Instance.enabled = true;
     }
 
@@ -146,9 +146,9 @@ public class UIParthnership : MonoBehaviour
 
             if (ProfileData.Instance.PlayerData.SpendMoney(product.PriceCount, product.MoneyType, MoneySource.Unknown))
             {
-                if (routine != null)
+                if (questTimerRoutine != null)
                 {
-                    StopCoroutine(routine);
+                    StopCoroutine(questTimerRoutine);
                 }
 
                 TournamentQuestController.Instance.UpdateQuest();
