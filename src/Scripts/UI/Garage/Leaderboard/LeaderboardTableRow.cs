@@ -36,15 +36,15 @@ public class LeaderboardTableRow : MonoBehaviour {
 
 	void _initialize(string usernameValue, float carRatingValue, int carIdValue, int scoreValue, int palceNumber, bool isMine, bool drawCups) {
 		if (drawCups) {
-			if (FirstPlace == (Sprite)null)  {
+			if (FirstPlace == null)  {
 				FirstPlace = Resources.Load<Sprite>("UI/Leaderboard/FirstPlace");
 			}
 
-			if (SecondPlace == (Sprite)null) {
+			if (SecondPlace == null) {
 				SecondPlace = Resources.Load<Sprite>("UI/Leaderboard/SecondPlace");
 			}
 				
-			if (ThirdPlace == (Sprite)null) {
+			if (ThirdPlace == null) {
 				ThirdPlace = Resources.Load<Sprite>("UI/Leaderboard/ThirdPlace");
 			}
 
