@@ -180,8 +180,8 @@ public class Finish_UI : MonoBehaviour {
             }
         }
         if (totalExpReward == 0) {
-            totalExpReward = ((float)_score / leaderData.Score) * leaderData.RewardExp * (float)0.5;
-            reward = ((float)_score / ScoreCountable[leaderData.Name]) * leaderData.RewardSilver * (float)0.5;
+            totalExpReward = ((float)_score / leaderData.Score) * leaderData.RewardExp * 0.5f;
+            reward = ((float)_score / ScoreCountable[leaderData.Name]) * leaderData.RewardSilver * 0.5f;
         }
 
         bool betSucessfull = false;
