@@ -266,8 +266,7 @@ public class ChestModelController : MonoBehaviour
     {
         if (Instance != null)
         {
-            bool isAnimationOver = Instance.lastCardAnimator.GetCurrentAnimatorStateInfo(0).IsName("PushMe");
-            return isAnimationOver;
+            return Instance.lastCardAnimator.GetCurrentAnimatorStateInfo(0).IsName("PushMe");
             
         }
 
