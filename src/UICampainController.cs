@@ -248,14 +248,14 @@ public class UICampainController : MonoBehaviour, ILoadPrefab
         {
             case TypeGame.DRIFT:
                 {
-                    foreach (var item in quest.Cups)
+                    foreach (var cup in quest.Cups)
                     {
-                        foreach (var item2 in item.Reward)
+                        foreach (var reward in cup.Reward)
                         {
-                            if (item2.Type == GiftType.Unlockcar)
+                            if (reward.Type == GiftType.Unlockcar)
                             {
                                 carImage.gameObject.SetActive(true);
-                                carImage.texture = Resources.Load<Texture>("Cars/Icons/" + GameData.Instance.GameDataBase.GetCarById(item2.SubIndex).NameId);
+                                carImage.texture = Resources.Load<Texture>("Cars/Icons/" + GameData.Instance.GameDataBase.GetCarById(reward.SubIndex).NameId);
                                 button.transform.localScale = Vector3.one * 1.2f;
                                 return button.gameObject;
                             }
