@@ -114,23 +114,23 @@ namespace UI
 
         public int ShowCarParams(TypeCarParams type, float value)
         {
-            int value1;
+            int shownValue;
             switch (type)
             {
                 case TypeCarParams.MAXSPEED:
-                    value1 = (int) (value * 8.9f - 650f);
+                    shownValue = (int) (value * 8.9f - 650f);
                     break;
                 case TypeCarParams.ACCELERATION:
-                    value1 = (int) (value * 9f - 630f);
+                    shownValue = (int) (value * 9f - 630f);
                     break;
                 case TypeCarParams.CLUTCH:
-                    value1 = (int) (value * 9.1f - 660f);
+                    shownValue = (int) (value * 9.1f - 660f);
                     break;
                 default:
                     throw new System.ArgumentOutOfRangeException("type", type, null);
             }
 
-            return value1;
+            return shownValue;
         }
 
         public int CalculateUpgradeStats(float function, float value)
