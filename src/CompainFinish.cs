@@ -419,13 +419,13 @@ public class CompainFinish : MonoBehaviour
         bool trigger = currentScore >= currentQuest.Cups[0].ScoreToWin;
         bool isWon = trigger;
 
-        int hlp = 0;
-        while (hlp < ProfileData.Instance.PlayerData.CarrerProgress.Chapters.Length)
+        int completedChapters = 0;
+        while (completedChapters < ProfileData.Instance.PlayerData.CarrerProgress.Chapters.Length)
         {
-            if (ProfileData.Instance.PlayerData.CarrerProgress.Chapters[hlp]
-                .QuestData[ProfileData.Instance.PlayerData.CarrerProgress.Chapters[hlp].QuestData.Length - 1].ApplyRewarded[0])
+            if (ProfileData.Instance.PlayerData.CarrerProgress.Chapters[completedChapters]
+                .QuestData[ProfileData.Instance.PlayerData.CarrerProgress.Chapters[completedChapters].QuestData.Length - 1].ApplyRewarded[0])
             {
-                hlp++;
+                completedChapters++;
             }
             else
             {
