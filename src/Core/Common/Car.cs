@@ -96,11 +96,11 @@ public class Car : MonoBehaviour, IPurchaseble
         SetDisk(ProfileData.Instance.PlayerData.GetCarById(CarId).DiskAndColorIndex[0]);  
         var meshs = GetComponentsInChildren<MeshRenderer>();
         var cubemaps = FindObjectOfType<reflectionCustom>().CubeMaps;
-        foreach(var i in meshs)
+        foreach(var mesh in meshs)
         {
-            if (i!= null)
+            if (mesh!= null)
             {
-                foreach(var m in i.sharedMaterials)
+                foreach(var m in mesh.sharedMaterials)
                 {
                     if (m != null && m.HasProperty("_CubMap"))
                         m.SetTexture("_CubMap",cubemaps[0]);
