@@ -233,8 +233,8 @@ public class FinalScoreController : MonoBehaviour {
         }
 
         if (place == 0) {
-            int trackId = ProfileData.Instance.PlayerData.getTrackLevel(Singleton<GameManager>.Instance.CurrentTraceId);
-            AchivementsController.TriggerLeagueWin(trackId);
+            int currentTrackLevel = ProfileData.Instance.PlayerData.getTrackLevel(Singleton<GameManager>.Instance.CurrentTraceId);
+            AchivementsController.TriggerLeagueWin(currentTrackLevel);
         }
     }
 
