@@ -209,7 +209,7 @@ namespace Host
                 var title = views[id - 1] = (TournamentLeaderboard.LeagueTitle)Build.Add(section, typeof(TournamentLeaderboard.LeagueTitle));
                 title.leagueId = id;
                 var rows = Build.Child(section, "Rows" + id);
-                Build.Set(title, "rows", Enumerable.Range(0, 5).Select(i => Build.Child<LeaderboardTableRow>(rows, "Row" + i)).Cast<LeaderboardTableRow>().ToArray());
+                Build.Set(title, "rows", Enumerable.Range(0, 5).Select(i => Build.Child<LeaderboardTableRow>(rows, "Row" + i)).ToArray());
                 var rewards = Build.Child<TournamentLeaderboard.RewardsContainer>(section, "Rewards" + id);
                 Build.Set(rewards, "rewardViews", RewardViews(rewards.gameObject, "League" + id + "Reward"));
                 Build.Set(title, "rewardsContainer", rewards);
