@@ -126,7 +126,7 @@ public class RewardJobsTests : GameTest
     public void RewardForAnAdIsDoubledInTheTournamentEachTime()
     {
         StartInGarage();
-        P.PlayerLevel = 3;
+        P.PlayerLevel = MapSelectionUI.leagueLevelLock;
         Click("Back");
         Press("Go", "Tournament");
         Wait(2f);

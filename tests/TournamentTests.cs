@@ -10,7 +10,7 @@ public class TournamentTests : GameTest
     static TournamentQuestData Quests => P.QuestData;
 
     // A player at level 3 (as the profile stores it) opens the tournament: Go, Tournament.
-    static void OpenTournament(int level = 3)
+    static void OpenTournament(int level = MapSelectionUI.leagueLevelLock)
     {
         P.PlayerLevel = level;
         Host.Player.Click("Back");
