@@ -37,8 +37,7 @@ public class DevFirebase : MonoBehaviour
 	{
 		UnityEngine.Object.DontDestroyOnLoad(this);
 		Instance = this;
-		FirebaseApp defaultInstance = FirebaseApp.DefaultInstance;
-		defaultInstance.SetEditorDatabaseUrl("https://example-project.firebaseio.example/");
+		FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://example-project.firebaseio.example/");
 	}
 
 	private void Start()
@@ -120,50 +119,50 @@ public class DevFirebase : MonoBehaviour
 				recordComplete.OnAfterDeserialize();
 				if (recordComplete.mode == TrackMode.Freestyle)
 				{
-					int num = totalDriftScore(recordComplete.trackRecord);
-					if (num > maxDrift.Score)
+					int driftScore = totalDriftScore(recordComplete.trackRecord);
+					if (driftScore > maxDrift.Score)
 					{
-						maxDrift.Score = num;
+						maxDrift.Score = driftScore;
 						maxDrift.CarId = recordComplete.carId;
 						maxDrift.CarRating = recordComplete.carStars;
 						maxDrift.Username = recordComplete.playerName;
 					}
-					LeaderboardScoreData leaderboardScoreData = new LeaderboardScoreData(recordComplete.playerName, num, recordComplete.carId, recordComplete.carStars);
-					string childPath = "_" + 0 + "_" + recordComplete.trackId;
-					FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(childPath)
-						.SetRawJsonValueAsync(JsonConvert.SerializeObject(leaderboardScoreData));
-					UnityEngine.Debug.Log("Drift score=" + num);
+					LeaderboardScoreData driftTrackScore = new LeaderboardScoreData(recordComplete.playerName, driftScore, recordComplete.carId, recordComplete.carStars);
+					string driftTrackPath = "_" + 0 + "_" + recordComplete.trackId;
+					FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(driftTrackPath)
+						.SetRawJsonValueAsync(JsonConvert.SerializeObject(driftTrackScore));
+					UnityEngine.Debug.Log("Drift score=" + driftScore);
 				}
 				else
 				{
-					Times maxTime2 = GameData.Instance.GameDataBase.GetTraceById(recordComplete.trackId).MaxTime;
-					int totalSec = recordComplete.totalTime;
-					int num2 = Mathf.CeilToInt(GetTimeScore(maxTime2, totalSec) * recordComplete.carStars);
-					if (num2 > maxTime.Score)
+					Times trackMaxTime = GameData.Instance.GameDataBase.GetTraceById(recordComplete.trackId).MaxTime;
+					int totalMSec = recordComplete.totalTime;
+					int timeScore = Mathf.CeilToInt(GetTimeScore(trackMaxTime, totalMSec) * recordComplete.carStars);
+					if (timeScore > maxTime.Score)
 					{
-						maxTime.Score = num2;
+						maxTime.Score = timeScore;
 						maxTime.CarId = recordComplete.carId;
 						maxTime.CarRating = recordComplete.carStars;
 						maxTime.Username = recordComplete.playerName;
 					}
-					LeaderboardScoreData leaderboardScoreData2 = new LeaderboardScoreData(recordComplete.playerName, num2, recordComplete.carId, recordComplete.carStars);
-					string childPath2 = "_" + 1 + "_" + recordComplete.trackId;
-					FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(childPath2)
-						.SetRawJsonValueAsync(JsonConvert.SerializeObject(leaderboardScoreData2));
-					UnityEngine.Debug.Log("Time score=" + num2);
+					LeaderboardScoreData timeTrackScore = new LeaderboardScoreData(recordComplete.playerName, timeScore, recordComplete.carId, recordComplete.carStars);
+					string timeTrackPath = "_" + 1 + "_" + recordComplete.trackId;
+					FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(timeTrackPath)
+						.SetRawJsonValueAsync(JsonConvert.SerializeObject(timeTrackScore));
+					UnityEngine.Debug.Log("Time score=" + timeScore);
 				}
 				yield return null;
 			}
 			if (!string.IsNullOrEmpty(maxDrift.Username) && maxDrift.Score > 0)
 			{
-				string childPath3 = "_" + 0;
-				FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(childPath3)
+				string driftPath = "_" + 0;
+				FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(driftPath)
 					.SetRawJsonValueAsync(JsonConvert.SerializeObject(maxDrift));
 			}
 			if (!string.IsNullOrEmpty(maxTime.Username) && maxTime.Score > 0)
 			{
-				string childPath4 = "_" + 1;
-				FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(childPath4)
+				string timePath = "_" + 1;
+				FirebaseDatabase.DefaultInstance.RootReference.Child("/leaderboard").Child(child.Key).Child(timePath)
 					.SetRawJsonValueAsync(JsonConvert.SerializeObject(maxTime));
 			}
 			UnityEngine.Debug.Log("end up with " + i + " row of " + snapshot.ChildrenCount);
@@ -179,22 +178,22 @@ public class DevFirebase : MonoBehaviour
 
 	private static int GetTimeScore(Times MaxTime, int myMSec)
 	{
-		int num = TotalMSec(MaxTime.minutes, MaxTime.seconds, MaxTime.mSeconds);
-		int num2 = num - myMSec;
-		return (int)((float)num2 * MSecToScoreValue);
+		int maxMSec = TotalMSec(MaxTime.minutes, MaxTime.seconds, MaxTime.mSeconds);
+		int mSecLeft = maxMSec - myMSec;
+		return (int)(mSecLeft * MSecToScoreValue);
 	}
 
 	private static int totalDriftScore(TrackRecord trackRecord)
 	{
-		int num = 0;
+		int total = 0;
 		if (trackRecord != null)
 		{
 			foreach (KeyValuePair<int, int> item in trackRecord.driftScore)
 			{
-				num += item.Value;
+				total += item.Value;
 			}
-			return num;
+			return total;
 		}
-		return num;
+		return total;
 	}
 }
