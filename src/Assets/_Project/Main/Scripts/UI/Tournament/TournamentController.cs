@@ -87,7 +87,7 @@ public class TournamentController : MonoBehaviour
             {
                 InputScaner.RecordReading = record;
                 League league = TournamentManager.Instance.DB.Seasons[CurrentSeason].League[leagueIndex];
-                Regulation.Instance.SetTypeGame(10);
+                Regulation.Instance.SetTypeGame((int)TypeGame.LEAGUE);
                 Singleton<GameManager>.Instance.SetTypePlay(TypePlay.FREE_DRIFT);
                 Loader.Instance.startLoading(record.trackId);
             }
