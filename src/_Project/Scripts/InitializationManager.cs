@@ -33,8 +33,8 @@ public class InitializationManager : MonoBehaviour
         {
             if (currentPersantage < targetPersantage)
             {
-                float a = targetPersantage - currentPersantage;
-                currentPersantage = Mathf.Clamp(currentPersantage + Mathf.Clamp(a / 15f, .5f, 1.5f),
+                float remaining = targetPersantage - currentPersantage;
+                currentPersantage = Mathf.Clamp(currentPersantage + Mathf.Clamp(remaining / 15f, .5f, 1.5f),
                     0, targetPersantage);
                 setPercentage(currentPersantage);
             }
@@ -106,10 +106,10 @@ public class InitializationManager : MonoBehaviour
                 GameManager.Instance.InitializeTutorial();
                 if (ProfileData.Instance.PlayerData.IsTutorialComplete == 1)
                 {
-                    GameObject go = Resources.Load<GameObject>("Tutorial/CanvasTutorial");
-                    GameObject goInstant = Instantiate(go) as GameObject;
-                    goInstant.transform.SetParent(GameManager.Instance.transform);
-                    goInstant.SetActive(false);
+                    GameObject tutorialPrefab = Resources.Load<GameObject>("Tutorial/CanvasTutorial");
+                    GameObject tutorialCanvas = Instantiate(tutorialPrefab);
+                    tutorialCanvas.transform.SetParent(GameManager.Instance.transform);
+                    tutorialCanvas.SetActive(false);
                 }
                 currentState = InitializationState.READY;
 
@@ -217,7 +217,7 @@ public class InitializationManager : MonoBehaviour
             {
                 if (!ProfileData.Instance.PlayerData.UnlockedCars.ContainsKey(item.NameId))
                     ProfileData.Instance.PlayerData.UnlockedCars.Add(item.NameId, item.Id == 1 || item.GetStoreProductID() != null
-                        || ProfileData.Instance.GetRentData(carId).IsEnabled ? true : false);
+                        || ProfileData.Instance.GetRentData(carId).IsEnabled);
                 if (item.MoneyType == MoneyType.Detail)
                 {
                     if (ProfileData.Instance.PlayerData.UnlockedCars.ContainsKey(item.NameId))
@@ -355,9 +355,9 @@ public class InitializationManager : MonoBehaviour
             return;
 
         Debug.Log(string.Format("Application version = {0}, Current version = {1}", Application.version, version));
-        System.Version ss = new System.Version(Application.version);
-        System.Version ss2 = new System.Version(version);
-        if (ss < ss2)
+        System.Version appVersion = new System.Version(Application.version);
+        System.Version currentVersion = new System.Version(version);
+        if (appVersion < currentVersion)
         {
             currentState = InitializationState.FAILED;
             updateIsRequiredView.SetActive(true);
