@@ -33,8 +33,8 @@ public class InitializeInAppPrice : MonoBehaviour
 
     public void updateTranslations()
     {
-        GooglePlayProduct g = GameData.Instance.GameDataBase.GetGooglePlayProduct(productId);
-        switch ((MoneyType)g.Rewards[0].SubIndex)
+        GooglePlayProduct product = GameData.Instance.GameDataBase.GetGooglePlayProduct(productId);
+        switch ((MoneyType)product.Rewards[0].SubIndex)
         {
             case MoneyType.Gold:
                 moneyTypeField.text = Localizator.Get("gold");
@@ -43,64 +43,64 @@ public class InitializeInAppPrice : MonoBehaviour
                 moneyTypeField.text = Localizator.Get("money");
                 break;
         }
-        if (!string.IsNullOrEmpty(g.Price))
+        if (!string.IsNullOrEmpty(product.Price))
         {
-            priceField.text = g.Price;
+            priceField.text = product.Price;
             if (moneyIcon != null)
                 moneyIcon.gameObject.SetActive(false);
         }
-        else if (g.IngamePrice != null)
+        else if (product.IngamePrice != null)
         {
-            priceField.text = g.IngamePrice.PriceCount.ToString();
+            priceField.text = product.IngamePrice.PriceCount.ToString();
             if (moneyIcon != null)
             {
                 moneyIcon.gameObject.SetActive(true);
-                moneyIcon.sprite = BuyManager.GetPriceIcon(g.IngamePrice);
+                moneyIcon.sprite = BuyManager.GetPriceIcon(product.IngamePrice);
             }
         }
         
-        countField.text = g.Rewards[0].Value.ToString();
+        countField.text = product.Rewards[0].Value.ToString();
         oldPrice.gameObject.SetActive(false);
         oldReward.gameObject.SetActive(false);
         bestOffer.SetActive(false);
         if (FirstPurchaseBonus)
         {
             oldReward.gameObject.SetActive(true);
-            oldReward.text = g.Rewards[0].Value.ToString();
-            countField.text = (g.Rewards[0].Value * 2).ToString();
+            oldReward.text = product.Rewards[0].Value.ToString();
+            countField.text = (product.Rewards[0].Value * 2).ToString();
             bottomImage.gameObject.SetActive(true);
             bottomImage.sprite = bonusSprite;
             bottomText.text = string.Format(Localizator.Get("first_purchase_bonus"));
         }
-        else if (g.Bonus > 0)
+        else if (product.Bonus > 0)
         {
             oldReward.gameObject.SetActive(true);
-            float persantage = (100 + g.Bonus) / 100f;
-            float tmp = g.Rewards[0].Value / persantage;
-            tmp = (int)(tmp / 1000) * 1000;
-            oldReward.text = tmp.ToString();
+            float persantage = (100 + product.Bonus) / 100f;
+            float baseReward = product.Rewards[0].Value / persantage;
+            baseReward = (int)(baseReward / 1000) * 1000;
+            oldReward.text = baseReward.ToString();
             bottomImage.gameObject.SetActive(true);
             bottomImage.sprite = bonusSprite;
-            bottomText.text = string.Format(Localizator.Get("bonus"), g.Bonus);
+            bottomText.text = string.Format(Localizator.Get("bonus"), product.Bonus);
         }
-        else if (g.Discount > 0)
+        else if (product.Discount > 0)
         {
             oldPrice.gameObject.SetActive(true);
-            float persantage = (100 - g.Discount) / 100f;
-            if (!string.IsNullOrEmpty(g.Price))
-                oldPrice.text = (g.IntPrice / persantage).ToString("#0");
-            else if (g.IngamePrice != null)
-                oldPrice.text = ((g.IngamePrice.PriceCount / persantage)).ToString("#0");
+            float persantage = (100 - product.Discount) / 100f;
+            if (!string.IsNullOrEmpty(product.Price))
+                oldPrice.text = (product.IntPrice / persantage).ToString("#0");
+            else if (product.IngamePrice != null)
+                oldPrice.text = ((product.IngamePrice.PriceCount / persantage)).ToString("#0");
             bottomImage.gameObject.SetActive(true);
             bottomImage.sprite = discountSprite;
-            bottomText.text = string.Format("{0} {1}%", Localizator.Get("discount"), g.Discount);
+            bottomText.text = string.Format("{0} {1}%", Localizator.Get("discount"), product.Discount);
         }
         else
         {
             bottomImage.gameObject.SetActive(false);
         }
 
-        if (g.BestOffer && !FirstPurchaseBonus)
+        if (product.BestOffer && !FirstPurchaseBonus)
         {
             bestOffer.SetActive(true);
             bottomImage.gameObject.SetActive(false);
