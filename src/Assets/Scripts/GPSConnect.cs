@@ -17,12 +17,12 @@ public class GPSConnect : MonoBehaviour
     get
     {
       bool hasKey = PlayerPrefs.HasKey("GPSLogoutPressed");
-      Debug.Log((object) ("Get DontAskForAuthAgain=" + (object) hasKey));
+      Debug.Log("Get DontAskForAuthAgain=" + hasKey);
       return hasKey;
     }
     set
     {
-      Debug.Log((object) ("Set DontAskForAuthAgain=" + (object) value));
+      Debug.Log("Set DontAskForAuthAgain=" + value);
       if (value)
         PlayerPrefs.SetInt("GPSLogoutPressed", 1);
       else
@@ -61,54 +61,54 @@ public class GPSConnect : MonoBehaviour
 
   public static void Connect()
   {
-    Debug.Log((object) "Authenticate GPSConnect connect");
+    Debug.Log("Authenticate GPSConnect connect");
     GPSConnect.alreadyStarted = false;
     if (!GPSConnect.DontAskForAuthAgain)
     {
-      Debug.Log((object) "Authenticate GPSConnect start connecting");
-      PlayGamesPlatform.InitializeInstance((PlayGamesClientConfiguration) new PlayGamesClientConfiguration.Builder().AddOauthScope("profile").RequestServerAuthCode(false).RequestIdToken().Build());
+      Debug.Log("Authenticate GPSConnect start connecting");
+      PlayGamesPlatform.InitializeInstance(new PlayGamesClientConfiguration.Builder().AddOauthScope("profile").RequestServerAuthCode(false).RequestIdToken().Build());
       PlayGamesPlatform.DebugLogEnabled = false;
       PlayGamesPlatform.Activate();
       GPSConnect.Instance.StartCoroutine(GPSConnect.Instance.Authenticate());
     }
     else
     {
-      Debug.Log((object) "Authenticate GPSConnect Go without google play account");
+      Debug.Log("Authenticate GPSConnect Go without google play account");
       FirebaseController.CheckDependencesAndAuth(string.Empty, string.Empty);
     }
   }
 
   private IEnumerator Authenticate()
   {
-    Debug.Log((object) "Authenticate starts");
-    yield return (object) new WaitForEndOfFrame();
-    yield return (object) new WaitForEndOfFrame();
+    Debug.Log("Authenticate starts");
+    yield return new WaitForEndOfFrame();
+    yield return new WaitForEndOfFrame();
     if (!GPSConnect.checking)
     {
       GPSConnect.checking = true;
       this.waitCor = this.StartCoroutine(this.waitForAuth());
-      Social.localUser.Authenticate((Action<bool>) (success =>
+      Social.localUser.Authenticate(success =>
       {
         GPSConnect.checking = false;
         if (this.waitCor != null)
           this.StopCoroutine(this.waitCor);
         if (GPSConnect.alreadyStarted)
         {
-          Debug.Log((object) "Authenticate FirebaseController already started, dont use google account");
+          Debug.Log("Authenticate FirebaseController already started, dont use google account");
         }
         else
         {
           if (success)
           {
-            Debug.Log((object) "Authenticate. Social.localUser.Authenticate SUCCESS.");
+            Debug.Log("Authenticate. Social.localUser.Authenticate SUCCESS.");
             string idToken = PlayGamesPlatform.Instance.GetIdToken();
-            Debug.Log((object) "Authenticate. GetIdToken completed.");
+            Debug.Log("Authenticate. GetIdToken completed.");
             string serverAuthCode = PlayGamesPlatform.Instance.GetServerAuthCode();
-            Debug.Log((object) "Authenticate. GetServerAuthCode completed.");
+            Debug.Log("Authenticate. GetServerAuthCode completed.");
             ProfileData.Instance.PlayerData._PlayerName = Social.localUser.userName;
             if (string.IsNullOrEmpty(idToken) || string.IsNullOrEmpty(serverAuthCode))
             {
-              Debug.LogError((object) "Authenticate. idToken or accessToken is null. Go without firebase auth");
+              Debug.LogError("Authenticate. idToken or accessToken is null. Go without firebase auth");
               FirebaseController.CheckDependencesAndAuth(GPSConnect.idTokenSaved, GPSConnect.serverTokenSaved);
             }
             else
@@ -120,23 +120,23 @@ public class GPSConnect : MonoBehaviour
           }
           else
           {
-            Debug.LogError((object) "Authenticate. Social.localUser.Authenticate fail, message:");
+            Debug.LogError("Authenticate. Social.localUser.Authenticate fail, message:");
             FirebaseController.CheckDependencesAndAuth(string.Empty, string.Empty);
           }
         }
-      }));
+      });
     }
     else
-      Debug.LogError((object) "Authenticate GPSConnect already checking");
+      Debug.LogError("Authenticate GPSConnect already checking");
   }
 
   private IEnumerator waitForAuth()
   {
-    Debug.Log((object) "Authenticate wait for auth start");
-    yield return (object) new WaitForSeconds(12f);
+    Debug.Log("Authenticate wait for auth start");
+    yield return new WaitForSeconds(12f);
     GPSConnect.alreadyStarted = true;
     GPSConnect.checking = false;
-    Debug.Log((object) "Authenticate start without google play account");
+    Debug.Log("Authenticate start without google play account");
     FirebaseController.CheckDependencesAndAuth(string.Empty, string.Empty);
   }
 }

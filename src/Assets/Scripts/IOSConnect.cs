@@ -13,12 +13,12 @@ public class IOSConnect : MonoBehaviour
     get
     {
       bool hasKey = PlayerPrefs.HasKey("GPSLogoutPressed");
-      Debug.Log((object) ("Get DontAskForAuthAgain=" + (object) hasKey));
+      Debug.Log("Get DontAskForAuthAgain=" + hasKey);
       return hasKey;
     }
     set
     {
-      Debug.Log((object) ("Set DontAskForAuthAgain=" + (object) value));
+      Debug.Log("Set DontAskForAuthAgain=" + value);
       if (value)
         PlayerPrefs.SetInt("GPSLogoutPressed", 1);
       else
@@ -49,18 +49,18 @@ public class IOSConnect : MonoBehaviour
 
   private IEnumerator Authenticate()
   {
-    Debug.Log((object) "Authenticate starts");
-    yield return (object) new WaitForEndOfFrame();
-    yield return (object) new WaitForEndOfFrame();
+    Debug.Log("Authenticate starts");
+    yield return new WaitForEndOfFrame();
+    yield return new WaitForEndOfFrame();
   }
 
   private IEnumerator waitForAuth()
   {
-    Debug.Log((object) "Authenticate wait for auth start");
-    yield return (object) new WaitForSeconds(12f);
+    Debug.Log("Authenticate wait for auth start");
+    yield return new WaitForSeconds(12f);
     IOSConnect.alreadyStarted = true;
     IOSConnect.checking = false;
-    Debug.Log((object) "Authenticate start without google play account");
+    Debug.Log("Authenticate start without google play account");
     FirebaseController.AuthToken(string.Empty);
   }
 }
