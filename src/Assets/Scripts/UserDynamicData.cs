@@ -20,9 +20,9 @@ public class UserDynamicData
         {
             return;
         }
-        foreach (Reward Reward in this.Rewards)
+        foreach (Reward reward in this.Rewards)
         {
-            Reward.TakeReward(MoneySource.Unknown);
+            reward.TakeReward(MoneySource.Unknown);
         }
         PlayerPrefs.SetString("user_dynamic_data_" + this.id, "taken");
     }
