@@ -85,9 +85,9 @@ namespace QuestSystem
 
             for (int i = min; i >= max; i--)
             {
-                Transform tmp = rccTrace.transform.GetChild(i);
-                tmp.gameObject.SetActive(true);
-                rccTrace.waypoints.Add(tmp);
+                Transform waypoint = rccTrace.transform.GetChild(i);
+                waypoint.gameObject.SetActive(true);
+                rccTrace.waypoints.Add(waypoint);
             }
 
             rccTrace.TriggersRace = new bool[rccTrace.waypoints.Count];
@@ -1157,19 +1157,19 @@ namespace QuestSystem
 
         #endregion
 
-        private void InteractButtonDestroyed(bool isActive, GameObject obj)
+        private void InteractButtonDestroyed(bool isActive, GameObject target)
         {
             if (isActive)
             {
-                Canvas canvas = obj.AddComponent<Canvas>();
+                Canvas canvas = target.AddComponent<Canvas>();
                 canvas.overrideSorting = true;
                 canvas.sortingOrder = 10;
-                obj.AddComponent<UnityEngine.UI.GraphicRaycaster>();
+                target.AddComponent<UnityEngine.UI.GraphicRaycaster>();
             }
             else
             {
-                Destroy(obj.GetComponent<GraphicRaycaster>());
-                Destroy(obj.GetComponent<Canvas>());
+                Destroy(target.GetComponent<GraphicRaycaster>());
+                Destroy(target.GetComponent<Canvas>());
             }
         }
     }
