@@ -27,19 +27,19 @@ public class LeaderboardTable : MonoBehaviour
         scroll.normalizedPosition = Vector2.one;
         meAlreadyShown = false;
         this.data = data;
-        i = 1;
+        currentPlace = 1;
         StartCoroutine(initialize());
     }
 
-    int i;
+    int currentPlace;
     IEnumerator initialize()
     {
         yield return null;
         int myPlace = data.myPlace;
-        while (i <= data.rows.Count)
+        while (currentPlace <= data.rows.Count)
         {
             dots.gameObject.SetActive(true);
-            int index = data.rows.Count - i;
+            int index = data.rows.Count - currentPlace;
             int place = data.rows.Count - index;
             bool isMine = data.me != null && data.rows[index].Score == data.me.Score && data.rows[index].Username == data.me.Username && data.rows[index].CarId == data.me.CarId;
             rowsPool[index].transform.SetSiblingIndex(place - 1);
@@ -50,16 +50,16 @@ public class LeaderboardTable : MonoBehaviour
                 myPlace = place;
             }
 
-            if (i % 5 == 0 || i == data.rows.Count)
+            if (currentPlace % 5 == 0 || currentPlace == data.rows.Count)
             {
                 layout.Recalculate();
                 yield return null;
             }
 
-            i++;
+            currentPlace++;
         }
 
-        if (!meAlreadyShown && data.rows.Count == i - 1)
+        if (!meAlreadyShown && data.rows.Count == currentPlace - 1)
         {
             meAlreadyShown = true;
             if (data.me != null && data.myPlace > 100)
