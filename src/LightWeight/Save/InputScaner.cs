@@ -225,9 +225,9 @@ public class InputScaner : MonoBehaviour {
 		CarControllerBot.AIController = true;
 		CarControllerBot.maxspeed = RecordReading.carMaxSpeed;
 		CarControllerBot.Mass = RecordReading.carMass;
-		Car car_disk = CarControllerBot.GetComponent<Car>();
-		car_disk.SetColorByIndex(RecordReading.colorIndex, true);
-		car_disk.SetDisk(RecordReading.diskAndColorIndex[0]);
+		Car botCar = CarControllerBot.GetComponent<Car>();
+		botCar.SetColorByIndex(RecordReading.colorIndex, true);
+		botCar.SetDisk(RecordReading.diskAndColorIndex[0]);
 
 		FrameCount = 0;
 
@@ -244,7 +244,7 @@ public class InputScaner : MonoBehaviour {
 		CarControllerBot.transform.eulerAngles = rotation;
 
 		CarBot.gameObject.SetLayer(12, true);
-		car_disk.moveShadowToRCCLayer();
+		botCar.moveShadowToRCCLayer();
 		MiniMap.SetOpponent(CarControllerBot.transform);
 		Debug.Log("OpponentScore length = " + RecordReading.trackRecord.driftScore.Count);
 
@@ -287,7 +287,7 @@ public class InputScaner : MonoBehaviour {
 	}
 
 	void SaveTrackDataLocaly(TrackRecordComplete record) {
-		Debug.Log(("Try to save record"));
+		Debug.Log("Try to save record");
 		try {
 			record.OnBeforeSerialize();
 			string json = JsonConvert.SerializeObject(record);
