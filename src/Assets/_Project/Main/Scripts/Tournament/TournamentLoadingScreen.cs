@@ -55,7 +55,7 @@ public class TournamentLoadingScreen : MonoBehaviour
             rightCarInfo[2].text = string.Empty;
         }
         updateLeftTear();
-        updatRightTear();
+        updateRightTear();
         gameObject.SetActive(true);
 
     }
@@ -83,7 +83,7 @@ public class TournamentLoadingScreen : MonoBehaviour
         leftDetails[4].sprite = getDetailSprite(TypeDetail.Mass, tearMass);
     }
 
-    private void updatRightTear()
+    private void updateRightTear()
     {
         if (InputScaner.RecordReading != null)
         {
@@ -91,7 +91,7 @@ public class TournamentLoadingScreen : MonoBehaviour
             float starsDelta = InputScaner.RecordReading.carStars - baseCar.Stars;
             int[] parts = new int[5];
             int i = 0;
-            for (float dadd = 0; dadd <= starsDelta; dadd += 0.05f)
+            for (float addedStars = 0; addedStars <= starsDelta; addedStars += 0.05f)
             {
                 if (i >= parts.Length) i = 0;
                 parts[i]++;
