@@ -169,13 +169,13 @@ public class FinishTournament : MonoBehaviour
         Debug.Log(TournamentManager.Instance.DB.Seasons[TournamentManager.Instance.DB.LoadedSeason].League[TournamentController.Instance.leagueIndex].RandomQuestChain[0].QuestChain.Length + ": QuestChainLength");
         Debug.Log(ProfileData.Instance.PlayerData.QuestData.currentQuest + ": currentCuest");
 
-        TournamentQuest _currentQuest = TournamentManager.Instance.DB.Seasons[TournamentManager.Instance.DB.LoadedSeason]
+        TournamentQuest currentQuest = TournamentManager.Instance.DB.Seasons[TournamentManager.Instance.DB.LoadedSeason]
                                                                     .League[TournamentController.Instance.leagueIndex]
                                                                     .RandomQuestChain[0].QuestChain[ProfileData.Instance.PlayerData.QuestData.currentQuest];
 
 
-        tournamentParthner.I_Reward.sprite = _currentQuest.Reward[0].GetHighQualityIcon();
-        tournamentParthner.T_Reward.text = _currentQuest.Reward[0].Value.ToString();
+        tournamentParthner.I_Reward.sprite = currentQuest.Reward[0].GetHighQualityIcon();
+        tournamentParthner.T_Reward.text = currentQuest.Reward[0].Value.ToString();
         tournamentParthner.T_Completed.text = string.Format(Localizator.Get("season_quest_count_to_goal"), ProfileData.Instance.PlayerData.QuestData.subQuest, TempPlayerDB.Instance.CurrentConditionValue);
         tournamentParthner.Briefing.text = string.Format(Localizator.Get("quest_goal"), TempPlayerDB.Instance.CurrentConditionValue);
         Next.onClick.AddListener(onClick_Next);
