@@ -110,7 +110,7 @@ public class InputScaner : MonoBehaviour {
 	public void Initialize(Transform Car) {
 		Debug.Log("Initialize Input Scaner");
 		CarMain = Car;
-		OpponentCamera.SetTraget1(Car);
+		OpponentCamera.SetPlayerTarget(Car);
 		MiniMap.SetTarget(Car);
 		initializeFields();
 	}
@@ -215,7 +215,7 @@ public class InputScaner : MonoBehaviour {
 		GameObject loadedCar = Singleton<GameManager>.Instance.LoadedCar(car.NameId, carId);
 		CarBot = Instantiate(loadedCar).transform;
 		OpponentCamera.InstantiateCamera();
-		OpponentCamera.SetTraget2(CarBot);
+		OpponentCamera.SetOpponentTarget(CarBot);
 
 		Regulation.Instance.AddCar(CarBot.GetComponent<Rigidbody>());
 		CarBot.GetComponent<SideInspector>().mode = SideInspector.Mode.Opponent;

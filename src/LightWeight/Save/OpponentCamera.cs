@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class OpponentCamera : MonoBehaviour
 {
-    private static Transform target1;
-    private static Transform target2;
+    private static Transform playerTarget;
+    private static Transform opponentTarget;
 
     public Vector3 Offset = new Vector3(0f, 3f, -6f);
 
@@ -14,19 +14,19 @@ public class OpponentCamera : MonoBehaviour
         go.AddComponent<OpponentCamera>();
     }
 
-    public static void SetTraget1(Transform target)
+    public static void SetPlayerTarget(Transform target)
     {
-        target1 = target;
+        playerTarget = target;
     }
 
-    public static void SetTraget2(Transform target)
+    public static void SetOpponentTarget(Transform target)
     {
-        target2 = target;
+        opponentTarget = target;
     }
 
     private void LateUpdate()
     {
-        Transform target = target2 != null ? target2 : target1;
+        Transform target = opponentTarget != null ? opponentTarget : playerTarget;
         if (target == null)
             return;
         transform.position = target.position + target.rotation * Offset;
