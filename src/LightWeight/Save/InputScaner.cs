@@ -110,7 +110,7 @@ public class InputScaner : MonoBehaviour {
 	public void Initialize(Transform Car) {
 		Debug.Log("Initialize Input Scaner");
 		CarMain = Car;
-		OpponentCamera.SetTraget1(Car);
+		OpponentCamera.SetPlayerTarget(Car);
 		MiniMap.SetTarget(Car);
 		initializeFields();
 	}
@@ -215,7 +215,7 @@ public class InputScaner : MonoBehaviour {
 		GameObject loadedCar = Singleton<GameManager>.Instance.LoadedCar(car.NameId, carId);
 		CarBot = Instantiate(loadedCar).transform;
 		OpponentCamera.InstantiateCamera();
-		OpponentCamera.SetTraget2(CarBot);
+		OpponentCamera.SetOpponentTarget(CarBot);
 
 		Regulation.Instance.AddCar(CarBot.GetComponent<Rigidbody>());
 		CarBot.GetComponent<SideInspector>().mode = SideInspector.Mode.Opponent;
@@ -225,9 +225,9 @@ public class InputScaner : MonoBehaviour {
 		CarControllerBot.AIController = true;
 		CarControllerBot.maxspeed = RecordReading.carMaxSpeed;
 		CarControllerBot.Mass = RecordReading.carMass;
-		Car car_disk = CarControllerBot.GetComponent<Car>();
-		car_disk.SetColorByIndex(RecordReading.colorIndex, true);
-		car_disk.SetDisk(RecordReading.diskAndColorIndex[0]);
+		Car botCar = CarControllerBot.GetComponent<Car>();
+		botCar.SetColorByIndex(RecordReading.colorIndex, true);
+		botCar.SetDisk(RecordReading.diskAndColorIndex[0]);
 
 		FrameCount = 0;
 
@@ -244,7 +244,7 @@ public class InputScaner : MonoBehaviour {
 		CarControllerBot.transform.eulerAngles = rotation;
 
 		CarBot.gameObject.SetLayer(12, true);
-		car_disk.moveShadowToRCCLayer();
+		botCar.moveShadowToRCCLayer();
 		MiniMap.SetOpponent(CarControllerBot.transform);
 		Debug.Log("OpponentScore length = " + RecordReading.trackRecord.driftScore.Count);
 
@@ -287,7 +287,7 @@ public class InputScaner : MonoBehaviour {
 	}
 
 	void SaveTrackDataLocaly(TrackRecordComplete record) {
-		Debug.Log(("Try to save record"));
+		Debug.Log("Try to save record");
 		try {
 			record.OnBeforeSerialize();
 			string json = JsonConvert.SerializeObject(record);
