@@ -127,7 +127,7 @@ public class TraceContainerUI : MonoBehaviour
             var price = ProfileData.Instance.PlayerData.getTrackUpgradePrice(traceId);
             if (ProfileData.Instance.PlayerData.CheckMoney(price))
             {
-                if (price.MoneyType == MoneyType.InGame)
+                if (price.MoneyType == default(MoneyType))
                 {
                     onPurchaseUpgrade();
                 }

@@ -92,8 +92,8 @@ public class MapSelectionUI : MonoBehaviour {
             ChosenTrackId = traceId;
             ChosenTrackSceneName = view.TraceSceneName;
             var data = GameData.Instance.GameDataBase.GetTraceById(traceId);
-            var isPurchased = ProfileData.Instance.PlayerData.purchasedTraces.Contains(traceId);
-            if (!isPurchased)
+            var isPurchazed = ProfileData.Instance.PlayerData.purchasedTraces.Contains(traceId);
+            if (!isPurchazed)
             {
                 var canPurchase = Singleton<GameManager>.Instance.CheckMoney(data.PriceCount, data.MoneyType, true);
                 if (canPurchase)

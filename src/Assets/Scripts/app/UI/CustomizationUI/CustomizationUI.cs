@@ -465,9 +465,9 @@ public class CustomizationUI : MonoBehaviour
 
         if (GameManager.Instance.CurrentTutorial != 6)
         {
-            if (GameManager.Instance.CheckMoney(price.PriceCount, price.MoneyType, true))
+            if (GameManager.Instance.CheckMoney(price.PriceCount, (MoneyType)price.MoneyType, true))
             {
-                if (price.MoneyType == MoneyType.Gold)
+                if ((MoneyType)price.MoneyType == MoneyType.Gold)
                 {
                     onClick_yes();
                 }
@@ -498,7 +498,7 @@ public class CustomizationUI : MonoBehaviour
                 break;
 
         }
-        GameManager.Instance.Purchase(price.PriceCount, price.MoneyType, MoneySource.Custom);
+        GameManager.Instance.Purchase(price.PriceCount, (MoneyType)(int)price.MoneyType, MoneySource.Custom);
         PurchaseUI.Instance.Purchase(id, GetIndex());
         
         Items[chosenIndex].ItemPurchased.SetActive(true);
