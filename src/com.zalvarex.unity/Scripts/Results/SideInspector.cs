@@ -79,7 +79,6 @@ public class SideInspector : MonoBehaviour {
 
     void OpenRotateDetector(GameObject Car)
     {
-        bool _true = true;
         var _car = Car.transform;
         managerUI.NewWay = currentCheckPoint.IsAction;
         managerUI.NoGoodSideDialog.SetActive(Detection(_car));
@@ -88,7 +87,7 @@ public class SideInspector : MonoBehaviour {
         {
             _angle = 160; return;
         }
-        else if (same == _true)
+        else if (same)
         {
             _angle = 90; managerUI._controller.driftingNow = false; return;
         }
